@@ -1,0 +1,108 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Threading.Tasks;
+using Microsoft.AspNet.SignalR.Client;
+using CyveLia.Models;
+using CyveLia.Db;
+
+namespace CyveLia.Service;
+
+public class NetworkEngine
+{
+    public event EventHandler<TbmConfig> OnConnectionAvailable;
+
+    public Dictionary<KeyValuePair<string, string>, IHubProxy> HubProxies { get; set; }
+    public Dictionary<KeyValuePair<string, string>, HubConnection> Connections { get; set; }
+
+    /// <summary>
+    /// Tries every endpoint of the machine at once. The first endpoint that answers with this
+    /// machine's id becomes the default, and its address and version are saved.
+    /// </summary>
+    public void FindAvailableEndpoints(TbmConfig tbms, IDataAccess dataAccess)
+    {
+        // The connections and proxies are rebuilt first, so the lookups below always find an entry
+        // for every endpoint.
+        CreateConnections(tbms);
+        Parallel.ForEach(tbms.EndPoints, async (endPoint, state) =>
+        {
+            try
+            {
+                var idEndPoint = new KeyValuePair<string, string>(tbms.ConfigBase.TbmId, endPoint.url);
+                // The handler is attached before Start and Invoke, so a reply to GetTbmId cannot
+                // arrive before anyone is listening for it.
+                HubProxies[idEndPoint].On<Message>("SendTbmId", async tbmID =>
+                {
+                    var tbmPrincipal = tbms.ConfigBase.TbmId;
+                    var tbmVersion = tbmID.Value;
+                    // A reply that carries another machine's id is ignored, and the endpoint keeps
+                    // its current state.
+                    if (tbmPrincipal != tbmID.Text)
+                        return;
+                    endPoint.ConnectionState = Models.ConnectionState.Connected;
+                    var uri = new Uri(idEndPoint.Value);
+                    Models.EndPoint defaultEndPoint = null;
+                    foreach (var ep in tbms.EndPoints)
+                    {
+                        if (ep.url != endPoint.url) continue;
+                        defaultEndPoint = ep;
+                        break;
+                    }
+
+                    if (defaultEndPoint != null)
+                        defaultEndPoint.IsDefault = true;
+                    // The first address DNS returns for the endpoint host is stored as the default
+                    // address.
+                    tbms.ConfigBase.DefaultIp = Dns.GetHostAddresses(uri.Host)[0].ToString();
+                    tbms.CurrentVersion = tbmVersion;
+                    await dataAccess.AddItemAsync(tbms.ConfigBase);
+                    // Listeners are notified only after the config has been saved.
+                    OnOnConnectionAvailable(tbms);
+                    state.Break();
+                });
+                if (Connections[idEndPoint].State != Microsoft.AspNet.SignalR.Client.ConnectionState.Connected)
+                    await Connections[idEndPoint].Start(new CustomHttpClient());
+                await HubProxies[idEndPoint].Invoke("GetTbmId");
+            }
+            catch (HttpRequestException)
+            {
+                // A failed start or invoke marks only this endpoint as Disconnected. The others
+                // keep trying.
+                var ep = tbms.EndPoints.FirstOrDefault(ep => ep.url == endPoint.url);
+                if (ep != null)
+                    ep.ConnectionState = Models.ConnectionState.Disconnected;
+            }
+            catch (Exception)
+            {
+                var ep = tbms.EndPoints.FirstOrDefault(ep => ep.url == endPoint.url);
+                if (ep != null)
+                    ep.ConnectionState = Models.ConnectionState.Disconnected;
+            }
+        });
+    }
+
+    /// <summary>
+    /// Builds one connection and one hub proxy for each key pair of TbmId and url. Endpoints that
+    /// share a url share one connection.
+    /// </summary>
+    private void CreateConnections(TbmConfig tbms)
+    {
+        Connections = new Dictionary<KeyValuePair<string, string>, HubConnection>();
+        HubProxies = new Dictionary<KeyValuePair<string, string>, IHubProxy>();
+        foreach (var endPoint in tbms.EndPoints)
+        {
+            var idEndPoint = new KeyValuePair<string, string>(tbms.ConfigBase.TbmId, endPoint.url);
+            if (!Connections.ContainsKey(idEndPoint))
+                Connections.Add(idEndPoint, new HubConnection(endPoint.url));
+            if (!HubProxies.ContainsKey(idEndPoint))
+                HubProxies.Add(idEndPoint, Connections[idEndPoint].CreateHubProxy("MobileAccessHub"));
+        }
+    }
+
+    protected virtual void OnOnConnectionAvailable(TbmConfig e)
+    {
+        OnConnectionAvailable?.Invoke(this, e);
+    }
+}

@@ -1,0 +1,17 @@
+using CyveLia.Core.Services;
+using CyveLia.Core.ViewModels;
+
+namespace CyveLia.Views.App;
+
+public partial class MenuPage : ContentPage
+{
+	/// <summary>
+	/// Binding context comes from the Locator resource in XAML, not here.
+	/// </summary>
+	public MenuPage()
+	{
+		this.Title = "Menu";
+		
+		InitializeComponent();
+	}
+}

@@ -1,0 +1,44 @@
+using CyveLia.Services;
+using Microsoft.AspNet.SignalR.Client;
+using System.Linq.Expressions;
+using CyveLia.Models;
+using CommunityToolkit.Maui.Views;
+using CyveLia.Extensions;
+using DLToolkit.Maui.Controls;
+using Maui.DataGrid;
+
+namespace CyveLia.Views.Pririzo.FreeStationingWizard;
+
+public partial class FreeStationingWizardPage1 : ContentView
+{
+    private DataTemplate CreatePointIdTemplate()
+    {
+        // The factory runs once per row, so each row gets its own label and frame.
+        return new DataTemplate(() =>
+        {
+            var pointIdLabel = new Label
+            {
+                FontSize = GetDefaultFontSize(),
+                VerticalTextAlignment = TextAlignment.Center
+            };
+            pointIdLabel.SetBinding(Label.TextProperty, "PointID");
+
+            return new Frame
+            {
+                BackgroundColor = Colors.Gainsboro,
+                Padding = new Thickness(8, 0, 0, 0),
+                Content = pointIdLabel
+            };
+        });
+    }
+
+    private double GetDefaultFontSize()
+    {
+        // A value in this view's own resources takes precedence over the application-wide one.
+        if (Resources.TryGetValue("DefaultFontSize", out var fontSize))
+            return (double)fontSize;
+
+        // Throws if the application lacks the key too, or if the value isn't a double.
+        return (double)Application.Current.Resources["DefaultFontSize"];
+    }
+}

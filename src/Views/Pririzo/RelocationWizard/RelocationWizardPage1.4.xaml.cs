@@ -1,0 +1,27 @@
+using System.Reactive.Linq;
+using CommunityToolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.ComponentModel;
+using CyveLia.Models.Master;
+using CyveLia.Models.Pririzo;
+using System.Diagnostics;
+
+namespace CyveLia.Views.Pririzo.RelocationWizard;
+
+public partial class RelocationWizardPage1 : ContentView
+{
+    private static DataTemplate CreateMeasureSwitchTemplate()
+    {
+        // Runs once per row, so each item gets its own Switch.
+        return new DataTemplate(() =>
+        {
+            var measureSwitch = new Switch
+            {
+                HorizontalOptions = LayoutOptions.Center
+            };
+            // Resolved against each row's item; IsToggled binds two-way by default, so toggling
+            // updates IsToBeMeasured.
+            measureSwitch.SetBinding(Switch.IsToggledProperty, "IsToBeMeasured");
+            return measureSwitch;
+        });
+    }
+}

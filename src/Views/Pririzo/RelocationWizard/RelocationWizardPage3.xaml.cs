@@ -1,0 +1,31 @@
+using Microsoft.Maui.Controls;
+using Newtonsoft.Json;
+using CyveLia.Classes.Services;
+using CommunityToolkit.Maui.Views;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using Microsoft.AspNet.SignalR.Client;
+using SQLite;
+using Maui.DataGrid;
+using Microsoft.Extensions.DependencyInjection;
+using CommunityToolkit.Maui.Storage;
+using CyveLia.Classes.EFMODULE;
+using CyveLia.Classes.EFMODULE.Pririzo;
+using Microsoft.Maui.ApplicationModel.DataTransfer;
+
+namespace CyveLia.Views.Pririzo.RelocationWizard;
+
+[XamlCompilation(XamlCompilationOptions.Compile)]
+public partial class RelocationWizardPage3 : ContentView
+{
+	/// <summary>
+	/// Keeps no state and does no work beyond loading its markup, so each wizard step instance can
+	/// be created cheaply and reused.
+	/// </summary>
+	public RelocationWizardPage3()
+	{
+		// Builds the controls declared in the paired markup; named elements stay null until this
+		// call returns.
+		InitializeComponent();
+	}
+}
