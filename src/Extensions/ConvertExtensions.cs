@@ -120,6 +120,16 @@ namespace CyveLia.Extensions
 
 
 
+        /// <summary>
+        /// Compares with double.Epsilon; any non-real input gives false.
+        /// </summary>
+        public static bool EqualsEpsilon(this double value1, double value2)
+        {
+            return value1.EqualsEpsilon(value2, double.Epsilon, false);
+        }
+
+
+
 
         public static bool EqualsEpsilon(this double? value1, double? value2, double epsilon)
         {

@@ -31,7 +31,7 @@ namespace CyveLia.Models
         /// This is true once any endpoint is Connected. It is false when the list is empty or null.
         /// </summary>
         public bool IsAvailable => EndPoints?.FirstOrDefault(ep => ep.ConnectionState == ConnectionState.Connected) != null;
-        public ObservableCollectionEx<EndPoint> EndPoints { get; set; }
+        public ObservableCollectionExt<EndPoint> EndPoints { get; set; }
         public bool IsRecentlyScanned { get; set; }
 
         public TbmConfig()
@@ -53,7 +53,7 @@ namespace CyveLia.Models
             ConfigBase.LanguageCode = tbmConfigBase.LanguageCode;
             ConfigBase.MobileAppType = tbmConfigBase.MobileAppType;
 
-            EndPoints = new ObservableCollectionEx<EndPoint>();
+            EndPoints = new ObservableCollectionExt<EndPoint>();
             IpNumbers?.ForEach(x => EndPoints.Add(new EndPoint() { url = "http://" + x + ":" + ConfigBase.Port + "/tunisservice", ConnectionState = ConnectionState.Unknown, IsDefault = !string.IsNullOrWhiteSpace(ConfigBase.DefaultIp) && x == ConfigBase.DefaultIp }));
 
             // IsAvailable is raised only when endpoints are added or removed, not when an existing

@@ -1,6 +1,5 @@
 using Microsoft.AspNet.SignalR.Client.Http;
 using Microsoft.AspNet.SignalR.Client;
-using ZXing;
 
 namespace CyveLia.Service
 {

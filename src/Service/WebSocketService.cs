@@ -13,9 +13,10 @@ using Microsoft.AspNet.SignalR.Client;
 using Microsoft.Extensions.DependencyInjection;
 using Pririzo.Web.WebSockets;
 using CyveLia.Extensions;
-using CyveLia.Helper;
+using JetBrains.Annotations;
 using CyveLia.Models;
 using ConnectionState = CyveLia.Models.ConnectionState;
+using Connection = CyveLia.Models.Connection;
 
 namespace CyveLia.Service;
 

@@ -14,7 +14,7 @@ namespace CyveLia.ViewModels
     using Newtonsoft.Json.Linq;
 
     using System;
-    using Pririzo.Web.WebSockets;
+    using global::Pririzo.Web.WebSockets;
     using CyveLia.Service;
     using CyveLia.ViewModels.App;
 

@@ -41,7 +41,7 @@ public class AboutPageViewModel : ConnectedObservableObject
     /// </summary>
     public override void InitializeViewModel(object param)
     {
-        App.MenuIsPresented = false;
+        CyveLia.App.MenuIsPresented = false;
         Version = VersionTracking.Default.CurrentVersion;
         OnPropertyChanged(nameof(Version));
     }

@@ -53,7 +53,7 @@ public class ChangeLanguageViewViewModel : ConnectedObservableObject
 
     public override void InitializeViewModel(object param)
     {
-        App.MenuIsPresented = false;
+        CyveLia.App.MenuIsPresented = false;
 
         OnPropertyChanged(nameof(Languages));
 

@@ -8,7 +8,6 @@ using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui.Controls;
 using CyveLia.Extensions;
 using CyveLia.Models;
-using CyveLia.Dto;
 using CyveLia.Db;
 using CyveLia.Interactions.App;
 using CyveLia.Service;
@@ -227,7 +226,7 @@ public class LandingPageViewModel : ConnectedObservableObject
 
         // A machine newer than the app is refused. An equal or older one is opened with its
         // version passed to the view provider.
-        if (App.AppVersion < cfgVersion)
+        if (CyveLia.App.AppVersion < cfgVersion)
         {
             _ = m_dialogService.ShowMessageAsync(LanguageHelper.GetStringFromKey("Common.Dialogs.Failure"),
                                             LanguageHelper.GetStringFromKey("CyveLia.Core.Views.VersionCompatibilityFailure"),

@@ -2,7 +2,6 @@ using System;
 using CommunityToolkit.Mvvm.Input;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui.Controls;
-using Pririzo.Extensions;
 using CyveLia.Extensions;
 using CyveLia.Service;
 using CyveLia.ViewModels.Service;
@@ -65,7 +64,7 @@ public class MenuPageViewModel: ConnectedObservableObject
             ViewProvider.ChangeView(ViewModelLocator.LandingPageKey);
         }
 
-        App.MenuIsPresented = false;
+        CyveLia.App.MenuIsPresented = false;
     }
 
     private void ScanNetwork()
@@ -73,6 +72,6 @@ public class MenuPageViewModel: ConnectedObservableObject
         var vm = DependencyRegistry.Services.GetService<LandingPageViewModel>();
         // Unlike MainViewModel, this does not check for null when the service is missing.
         vm.CheckTbms();
-        App.MenuIsPresented = false;
+        CyveLia.App.MenuIsPresented = false;
     }
 }

@@ -6,10 +6,10 @@ using Newtonsoft.Json;
 using ZXing.Net.Maui;
 using CyveLia.Extensions;
 using CyveLia.Service;
-using CyveLia.Dto;
 using CyveLia.Models;
 using CyveLia.Views.Service;
-using Newtonsoft.Json.Serialization;
+using ErrorEventArgs = Newtonsoft.Json.Serialization.ErrorEventArgs;
+using CyveLia.ViewModels.Service;
 
 namespace CyveLia.ViewModels.App;
 

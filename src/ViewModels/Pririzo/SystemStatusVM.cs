@@ -7,7 +7,7 @@ namespace CyveLia.ViewModels.Pririzo
     using System.Linq;
     using System.Threading;
     using System.Threading.Tasks;
-    using Pririzo.Web.WebSockets;
+    using global::Pririzo.Web.WebSockets;
     using CyveLia.Extensions;
     using CyveLia.Interactions;
     using CyveLia.Models;

@@ -380,7 +380,7 @@ public class TbmManagementMenuViewModel : ConnectedObservableObject, IWizardPage
             OnLanguageChanged);
         // Connection changes can also arrive through the messaging center. Both routes lead to the
         // same recompute, and the recompute is idempotent.
-        MessagingCenter.Subscribe<ConnectedObservableObject, string>(
+        MessagingCenter.Subscribe<ConnectedObservableObject, ConnectionState>(
             this,
             Events.ConnectionStateChanged,
             (sender, state) => ButtonStateHandler());
@@ -637,7 +637,7 @@ public class TbmManagementMenuViewModel : ConnectedObservableObject, IWizardPage
             m_webSocketService.IsLoggedIn = false;
         }
 
-        App.MenuIsPresented = false;
+        CyveLia.App.MenuIsPresented = false;
     }
 
     public override void HandleBroadcastStream(ServerBroadcast message)
@@ -729,7 +729,7 @@ public class TbmManagementMenuViewModel : ConnectedObservableObject, IWizardPage
         HasPermissionForCoordinateManager = !state.IsCoordinateManagerDisabled;
         HasPermissionForRingViewer = !state.IsRingViewerDisabled;
         m_isFreeStationingButtonEnabled = state.IsFreeStationingButtonEnabled;
-        m_isNewBacksightPrismButtonEnabled = state.IsFreeStationingButtonEnabled;
+        m_isNewBacksightPrismButtonEnabled = state.IsNewBacksightPrismButtonEnabled;
         IsLoadingTbmContent = false;
         PrerequisitesError = state.PrerequisitesError;
         // This counts only the wizards this app can show.

@@ -1,6 +1,4 @@
-using CommunityToolkit.Maui.Views;
 using System.Runtime.CompilerServices;
-using CyveLia.ViewModel.PopupVM;
 
 namespace CyveLia.Views.App;
 

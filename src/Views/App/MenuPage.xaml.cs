@@ -1,5 +1,3 @@
-using CyveLia.Core.Services;
-using CyveLia.Core.ViewModels;
 
 namespace CyveLia.Views.App;
 

@@ -120,6 +120,21 @@ namespace CyveLia.ViewModels.Pririzo.CoordinateManager
         }
 
         /// <summary>
+        /// The state payload is a JSON array of list rows.
+        /// </summary>
+        private void HandleGetStateResponse(object payload)
+        {
+            try
+            {
+                UpdateCoordinates(((JArray)payload).ToObject<List<ListCoordinateDto>>());
+            }
+            catch (Exception e)
+            {
+                ShowErrorMessage(e);
+            }
+        }
+
+        /// <summary>
         /// Attaches an open command to each received item and then applies the current sort order.
         /// </summary>
         private void UpdateCoordinates(IEnumerable<IListCoordinateDto> coordinates)

@@ -5,9 +5,7 @@ using Pririzo.Web.WebSockets;
 using CyveLia.Extensions;
 using CyveLia.Models;
 using CyveLia.Service;
-using CyveLia.ViewModels.Pririzo.ManualControlWizard;
 using CyveLia.Views.Service;
-using CyveLia.Views.Pririzo.ManualControlWizard;
 
 namespace CyveLia.ViewModels.Pririzo.DirectionControlWizard
 {

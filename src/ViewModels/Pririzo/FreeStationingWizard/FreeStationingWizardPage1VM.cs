@@ -29,6 +29,7 @@ public class FreeStationingWizardPage1VM : FreeStationingWizardPageBase
 	private bool m_useJoystick;
 
 	private bool m_otherPrismsExist;
+	private PrismMeasurementListItemDto m_otherSelectedPrism;
 
 	private MeasurementMode m_measurementMode;
 	private bool m_isMeasurementModeVisible;
@@ -41,8 +42,7 @@ public class FreeStationingWizardPage1VM : FreeStationingWizardPageBase
 	public FreeStationingWizardPage1VM(IWebSocketService webSocketService, IViewProvider viewProvider)
 		: base(webSocketService, viewProvider)
 	{
-		// The command's can-execute state is not re-evaluated when OtherSelectedPrism changes,
-		// because that property raises no notification.
+		// The command's can-execute state is re-evaluated whenever OtherSelectedPrism changes.
 		AddPrismCommand = new RelayCommand(AddPrismMethod, () => OtherSelectedPrism != null);
 		m_backsightPrisms = new ObservableCollectionExt<PrismMeasurementListItemDto>();
 
@@ -175,7 +175,15 @@ public class FreeStationingWizardPage1VM : FreeStationingWizardPageBase
 		}
 	}
 
-	public PrismMeasurementListItemDto OtherSelectedPrism { get; set; }
+	public PrismMeasurementListItemDto OtherSelectedPrism
+	{
+		get => m_otherSelectedPrism;
+		set
+		{
+			m_otherSelectedPrism = value;
+			((RelayCommand)AddPrismCommand).NotifyCanExecuteChanged();
+		}
+	}
 
 	public bool OtherPrismsExist
 	{

@@ -11,8 +11,6 @@ using CyveLia.Extensions;
 using CyveLia.Models;
 using CyveLia.Resources;
 using CyveLia.Service;
-using CyveLia.Service.Pririzo;
-using CyveLia.Services.Config;
 using CyveLia.ViewModels.Service;
 using CyveLia.ViewModels.Pririzo.FreeStationingWizard.Dtos;
 using CyveLia.ViewModels.Pririzo.OrientationWizard;

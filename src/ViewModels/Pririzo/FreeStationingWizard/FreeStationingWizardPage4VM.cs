@@ -6,11 +6,9 @@ using System.Linq;
 using Pririzo.Web.WebSockets;
 using CyveLia.Models;
 using CyveLia.Service;
-using CyveLia.Service.Connector;
 using CyveLia.ViewModels.Service;
 using CyveLia.ViewModels.Pririzo.FreeStationingWizard.Dtos;
 using CyveLia.Views.Service;
-using static CyveLia.Platforms.Android.Client.Common.ErrorHandlerHelpers;
 using static CyveLia.Service.VersionManager;
 using ConvertExtensions = CyveLia.Extensions.PririzoDesktop.ConvertExtensions;
 

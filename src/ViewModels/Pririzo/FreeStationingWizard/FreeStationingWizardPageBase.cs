@@ -1,11 +1,11 @@
 using System.Diagnostics;
+using System.Runtime.CompilerServices;
 using System.Windows.Input;
 using CommunityToolkit.Mvvm.Input;
 using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json.Linq;
 using Pririzo.Web.WebSockets;
 using CyveLia.Extensions;
-using CyveLia.Interfaces;
 using CyveLia.Models;
 using CyveLia.Service;
 using CyveLia.Views.Service;
@@ -148,12 +148,31 @@ public class FreeStationingWizardPageBase : ConnectedObservableObject, IWizardPa
 
         if (IsTryingToCancel && !pageDto.IsCancelling)
         {
+            m_connectionTimeOut?.Reset();
             ViewProvider.GoBackTo(VersionManager.PagesMapper[VersionManager.TbmManagementMenuKey]);
             IsTryingToCancel = false;
             return true;
         }
 
         return false;
+    }
+
+    /// <summary>
+    /// Sets the field like the toolkit's SetProperty and, when the value changed, also raises
+    /// PropertyChanged for each of the given dependent properties.
+    /// </summary>
+    protected bool SetProperty<T>(ref T field, T newValue, [CallerMemberName] string propertyName = null, params string[] dependedProperties)
+    {
+        var changed = base.SetProperty(ref field, newValue, propertyName);
+        if (changed)
+        {
+            foreach (var dependedProperty in dependedProperties)
+            {
+                OnPropertyChanged(dependedProperty);
+            }
+        }
+
+        return changed;
     }
 
     private void ShowErrorInfo(object param)

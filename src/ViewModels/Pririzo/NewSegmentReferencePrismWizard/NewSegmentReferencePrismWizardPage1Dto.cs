@@ -1,5 +1,3 @@
-using Pririzo.Web.WebSockets.DomainObjects.Prism;
-
 namespace CyveLia.ViewModels.Pririzo.NewSegmentReferencePrismWizard
 {
     /// <summary>

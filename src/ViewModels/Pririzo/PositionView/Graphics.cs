@@ -63,7 +63,7 @@ namespace CyveLia.ViewModels.Pririzo.PositionView
             InternalSetAndNotifyBoundingBoxAndScale(newScale);
         }
 
-        public void SetSize(SkiaSharp.SKSizeI newSize, bool zoomToFit)
+        public void SetSize(SkiaSharp.SKSizeI newSize, bool zoomToFit = false)
         {
             // Size is replaced when it changes, when zoom-to-fit is requested, or when a real size
             // replaces the initial zero size; the centerPoint and zoomToFit values are not

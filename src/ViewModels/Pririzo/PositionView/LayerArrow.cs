@@ -1,8 +1,6 @@
 using SkiaSharp;
 using CyveLia.Extensions;
-using CyveLia.Extensions.PririzoDesktop;
 using CyveLia.Models;
-using CyveLia.Models.DriftModel;
 using CyveLia.Resources.Styles;
 using System;
 using System.Collections.Generic;

@@ -3,7 +3,6 @@ using SkiaSharp;
 using CyveLia.Extensions;
 using CyveLia.Extensions.PririzoDesktop;
 using CyveLia.Models;
-using CyveLia.Models.DriftModel;
 using System;
 
 namespace CyveLia.ViewModels.Pririzo.PositionView

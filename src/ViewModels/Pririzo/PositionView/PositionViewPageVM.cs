@@ -142,7 +142,7 @@ namespace CyveLia.ViewModels.Pririzo.PositionView
         {
             if (m_navigationGraphicModelDto == null) return;
             var canvas = e.Surface.Canvas;
-            var tendencyBarCreator = new CreateTendencyBar(canvas, e.Info.Height, e.Info.Width, m_navigationGraphicModelDto.TendencyHorizontalDataModel, horizontal: true);
+            var tendencyBarCreator = new CreateTendencyBar(canvas, e.Info.Height, e.Info.Width, m_navigationGraphicModelDto.TendencyHorizontalDataModel, isHorizontal: true);
             tendencyBarCreator.Draw();
         }
 
@@ -150,7 +150,7 @@ namespace CyveLia.ViewModels.Pririzo.PositionView
         {
             if (m_navigationGraphicModelDto == null) return;
             var canvas = e.Surface.Canvas;
-            var tendencyBarCreator = new CreateTendencyBar(canvas, e.Info.Height, e.Info.Width, m_navigationGraphicModelDto.TendencyVerticalDataModel, horizontal: false);
+            var tendencyBarCreator = new CreateTendencyBar(canvas, e.Info.Height, e.Info.Width, m_navigationGraphicModelDto.TendencyVerticalDataModel, isHorizontal: false);
             tendencyBarCreator.Draw();
         }
 

@@ -4,7 +4,6 @@ using Newtonsoft.Json.Linq;
 using Pririzo.Web;
 using Pririzo.Web.WebSockets;
 using CyveLia.Extensions.PririzoDesktop;
-using CyveLia.Helpers;
 using CyveLia.Models;
 using CyveLia.Service;
 using CyveLia.Views.Service;
@@ -230,9 +229,9 @@ public class RelocationWizardPage3VM : RelocationWizardPageBase
   
     public override async void InitializeOnGoBackViewModel()
     {
+        IsWaitingData = true;
         await GetPageState();
         base.InitializeOnGoBackViewModel();
-        IsWaitingData = true;
     }
 
     public override bool CleanUpOnGoBack()

@@ -1,7 +1,6 @@
 using CommunityToolkit.Mvvm.Input;
 using Newtonsoft.Json.Linq;
 using Pririzo.Web.WebSockets;
-using CyveLia.Helpers;
 using CyveLia.Models;
 using CyveLia.Service;
 using CyveLia.Views.Service;

@@ -11,7 +11,7 @@ namespace CyveLia.ViewModels.Pririzo.RelocationWizard
 
     using Newtonsoft.Json.Linq;
 
-    using Pririzo.Web.WebSockets;
+    using global::Pririzo.Web.WebSockets;
 
     using CyveLia.Models;
     using CyveLia.Service;

@@ -13,7 +13,7 @@ namespace CyveLia.ViewModels.Pririzo.RelocationWizard
 
     using Newtonsoft.Json.Linq;
 
-    using Pririzo.Web.WebSockets;
+    using global::Pririzo.Web.WebSockets;
 
     using CyveLia.Extensions;
     using CyveLia.Extensions.PririzoDesktop;
@@ -129,7 +129,7 @@ namespace CyveLia.ViewModels.Pririzo.RelocationWizard
 
                 SetJoystickUsage(m_useJoystick);
                 // Raised so bindings that depend on the joystick choice are refreshed.
-                OnPropertyChanged(nameof(OrientationWizardPage1Dto));
+                OnPropertyChanged(nameof(RelocationWizardPage5Dto));
             }
         }
 

@@ -6,27 +6,15 @@ using Pririzo.Web.WebSockets;
 using CyveLia.Extensions;
 using CyveLia.Models;
 using CyveLia.Service;
-using static CyveLia.Models.StorageKeys;
 
 
 using System.ComponentModel;
-using CyveLia.Base;
-using CyveLia.Basistech.ControlInterface.DataContracts;
-using CyveLia.Controls;
-using CyveLia.Logging;
-using CyveLia.Models.Connection;
-using CyveLia.Models.Navigation;
-using CyveLia.Resources.Strings;
-using CyveLia.Services;
 using CyveLia.ViewModels.Pririzo.PositionView;
 using CyveLia.Views;
-using CyveLia.Views.Orientation;
 using Button = Microsoft.Maui.Controls.Button;
 using Color = Microsoft.Maui.Graphics.Color;
 using LanguageHelper = CyveLia.Extensions.LanguageHelper;
-using Orientation = LocalizationResourceManager.Maui.Orientation;
 using CyveLia.Views.Service;
-using CyveLia.Helpers;
 
 namespace CyveLia.ViewModels.Pririzo.RelocationWizard;
 

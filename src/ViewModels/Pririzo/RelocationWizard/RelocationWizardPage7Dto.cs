@@ -1,5 +1,3 @@
-using CyveLia.ViewModels.Pririzo.StationInfoWizard;
-
 namespace CyveLia.ViewModels.Pririzo.RelocationWizard;
 
 /// <summary>

@@ -5,7 +5,6 @@ using System.Windows.Input;
 using CyveLia.Extensions;
 using CyveLia.Models;
 using CyveLia.Service;
-using CyveLia.ViewModels.Pririzo.StationInfoWizard;
 using CyveLia.Views.Service;
 
 namespace CyveLia.ViewModels.Pririzo.RelocationWizard;
@@ -94,12 +93,12 @@ public class RelocationWizardPageBase : ConnectedObservableObject, IWizardPage
             m_connectionTimeOut = Stopwatch.StartNew();
         }
 
-        // After more than 15 seconds, or when not connected, a direct-control cancel is sent and
-        // the app leaves without waiting; otherwise a relocation cancel is requested and the next
-        // state decides.
+        // After more than 15 seconds, or when not connected, the cancel is sent again and the app
+        // leaves without waiting; otherwise a relocation cancel is requested and the next state
+        // decides.
         if (m_connectionTimeOut.Elapsed.TotalSeconds > 15 || State != ConnectionState.Connected)
         {
-            m_webSocketService.SendCommand(global::Pririzo.Web.WebSockets.RemoteCommandPaths.DirectionControl.Cancel);
+            m_webSocketService.SendCommand(global::Pririzo.Web.WebSockets.RemoteCommandPaths.Relocation.Cancel);
             m_connectionTimeOut.Stop();
             m_connectionTimeOut.Reset();
             IsTryingToCancel = false;
@@ -127,6 +126,7 @@ public class RelocationWizardPageBase : ConnectedObservableObject, IWizardPage
 
         if (IsTryingToCancel && !pageDto.IsCancelling)
         {
+            m_connectionTimeOut?.Stop(); m_connectionTimeOut?.Reset();
             ViewProvider.GoBackTo(VersionManager.PagesMapper[VersionManager.TbmManagementMenuKey]);
             IsTryingToCancel = false;
             return true;

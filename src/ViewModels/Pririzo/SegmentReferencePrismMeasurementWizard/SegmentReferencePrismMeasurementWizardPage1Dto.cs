@@ -1,13 +1,10 @@
 using Newtonsoft.Json;
 using CommunityToolkit.Mvvm.Input;
-using CyveLia.Constants.Pririzo.CommonConstants;
 using CyveLia.Extensions.PririzoDesktop;
 using CyveLia.Models;
 using CyveLia.Service;
 using CyveLia.Views.Service;
-using Pririzo.Web.WebSockets.Dto;
 using Newtonsoft.Json.Linq;
-using CyveLia.Constants.Pririzo.WizardServiceConstants;
 using System.Collections.ObjectModel;
 namespace CyveLia.ViewModels.Pririzo.SegmentReferencePrismMeasurementWizard;
 

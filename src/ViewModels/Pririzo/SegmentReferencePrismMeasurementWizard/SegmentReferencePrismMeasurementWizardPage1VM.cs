@@ -5,8 +5,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using CommunityToolkit.Mvvm.Input;
 using Newtonsoft.Json;
-using CyveLia.Constants.Pririzo.CommonConstants;
-using CyveLia.Constants.Pririzo.WizardServiceConstants;
 using CyveLia.Extensions;
 using CyveLia.Extensions.PririzoDesktop;
 using CyveLia.Models;
@@ -15,7 +13,6 @@ using CyveLia.ViewModels.Pririzo.OrientationWizard;
 using CyveLia.Views.Service;
 using CyveLia.Views.Pririzo.SegmentReferencePrismMeasurementWizard;
 using Pririzo.Web.WebSockets;
-using Pririzo.Web.WebSockets.Dto;
 using Newtonsoft.Json.Linq;
 using System.ComponentModel;
 

@@ -7,7 +7,6 @@ using CyveLia.Extensions;
 using CyveLia.Models;
 using CyveLia.Service;
 using CyveLia.Views.Service;
-using CyveLia.Views.Service.Controls;
 
 namespace CyveLia.ViewModels.Pririzo.SegmentReferencePrismMeasurementWizard;
 
@@ -151,6 +150,8 @@ public class SegmentReferencePrismMeasurementWizardPageBase : ConnectedObservabl
 
         if (IsTryingToCancel && !pageDto.IsCancelling)
         {
+            m_connectionTimeOut?.Stop();
+            m_connectionTimeOut?.Reset();
             ViewProvider?.GoBackTo(VersionManager.PagesMapper[VersionManager.TbmManagementMenuKey]);
             IsTryingToCancel = false;
             return true;

@@ -5,13 +5,11 @@ using System.Windows.Input;
 using CommunityToolkit.Mvvm.Input;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using CyveLia.Constants.Pririzo.CommonConstants;
 using CyveLia.Extensions;
 using CyveLia.Models;
 using CyveLia.Service;
 using CyveLia.Views.Service;
 using Pririzo.Web.WebSockets;
-using Pririzo.Web.WebSockets.Dto;
 namespace CyveLia.ViewModels.Pririzo.TotalStation;
 /// <summary>
 /// View model for the total station joystick page; it keeps no turning state of its own and mirrors
@@ -205,6 +203,7 @@ public class JoystickPageVM : ConnectedObservableObject
         OnPropertyChanged(nameof(JoystickDto));
         ViewProvider.CurrentViewDto = JoystickDto;
         IsJoystickEnabled = JoystickDto.IsJoystickEnabled;
+        TotalStationStateText = JoystickDto.TotalStationStateText;
         // The waiting indicator only clears after a non-null state has been applied; a failed or
         // null payload leaves it set.
         IsWaitingData = false;

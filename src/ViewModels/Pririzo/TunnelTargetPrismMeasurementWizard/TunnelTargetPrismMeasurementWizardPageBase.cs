@@ -122,6 +122,8 @@ namespace CyveLia.ViewModels.Pririzo.TunnelTargetPrismMeasurementWizard
 
             if (IsTryingToCancel && !pageDto.IsCancelling)
             {
+                m_connectionTimeOut?.Stop();
+                m_connectionTimeOut?.Reset();
                 ViewProvider.GoBackTo(VersionManager.PagesMapper[VersionManager.TbmManagementMenuKey]);
                 IsTryingToCancel = false;
                 return true;

@@ -1,8 +1,6 @@
-using CyveLia.Services;
 using Microsoft.AspNet.SignalR.Client;
 using System.Linq.Expressions;
 using CyveLia.Models;
-using CommunityToolkit.Maui.Views;
 using CyveLia.Extensions;
 using DLToolkit.Maui.Controls;
 using Maui.DataGrid;
@@ -36,9 +34,9 @@ public partial class FreeStationingWizardPage1 : ContentView
     {
         // A value in this view's own resources takes precedence over the application-wide one.
         if (Resources.TryGetValue("DefaultFontSize", out var fontSize))
-            return (double)fontSize;
+            return (OnIdiom<double>)fontSize;
 
         // Throws if the application lacks the key too, or if the value isn't a double.
-        return (double)Application.Current.Resources["DefaultFontSize"];
+        return (OnIdiom<double>)Application.Current.Resources["DefaultFontSize"];
     }
 }

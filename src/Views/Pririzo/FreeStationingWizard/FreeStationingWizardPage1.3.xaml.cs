@@ -1,15 +1,11 @@
 using Microsoft.Maui.Controls;
+using Microsoft.Maui.Controls.Internals;
 
 
 namespace CyveLia.Views.Pririzo.FreeStationingWizard;
 
 public partial class FreeStationingWizardPage1 : ContentView
 {
-	public FreeStationingWizardPage1()
-	{
-		InitializeComponent();
-	}
-
 	private static DataTemplate CreateIsToBeMeasuredTemplate()
 	{
 		// The factory runs for each row, so every row gets its own switch and name scope.

@@ -1,19 +1,12 @@
-using CommunityToolkit.Maui.Core.Extensions;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.Xaml;
 using Microsoft.Maui.Graphics;
-using CyveLia.Constants;
-using CyveLia.DataModels;
-using CyveLia.Factories;
-using CyveLia.Services;
-using static CyveLia.Enumerations.Constants;
 
 namespace CyveLia.Views.Pririzo.FreeStationingWizard
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    [XamlFilePath("Views\\Pririzo\\FreeStationingWizard\\FreeStationingWizardPage3.xaml")]
     public partial class FreeStationingWizardPage3 : ContentView
     {
         /// <summary>

@@ -122,7 +122,7 @@ public partial class FreeStationingWizardPage5 : ContentView
         var newPrismsGrid = new DataGrid
         {
             HeightRequest = 200d,
-            RowHeight = GetResource<int>("DataGridRowHeightForWizards"),
+            RowHeight = GetResource<OnIdiom<int>>("DataGridRowHeightForWizards"),
             BorderColor = GetResource<Color>("ApplicationBackgroundColor"),
             Columns =
             {
@@ -180,7 +180,7 @@ public partial class FreeStationingWizardPage5 : ContentView
         var backsightPrismsGrid = new DataGrid
         {
             HeightRequest = 200d,
-            RowHeight = GetResource<int>("DataGridRowHeightForWizards"),
+            RowHeight = GetResource<OnIdiom<int>>("DataGridRowHeightForWizards"),
             BorderColor = GetResource<Color>("ApplicationBackgroundColor"),
             Columns =
             {
@@ -252,6 +252,55 @@ public partial class FreeStationingWizardPage5 : ContentView
             Margin = GetResource<Thickness>("GroupContainerMargin"),
             Direction = FlexDirection.Column,
             Children = { pageScrollView, wizardButtons }
+        };
+    }
+
+    /// <summary>
+    /// Point ID cell of the new prisms grid, in the grey frame the prism grids use for their first
+    /// column.
+    /// </summary>
+    private object CreateNewPrismIdCell() => CreatePointIdCell();
+
+    /// <summary>
+    /// Usage cell of the new prisms grid: the prism's usage type as text.
+    /// </summary>
+    private object CreateNewPrismTypeCell()
+    {
+        var prismUsageLabel = new Label
+        {
+            FontSize = GetResource<OnIdiom<double>>("DefaultFontSize"),
+            VerticalTextAlignment = TextAlignment.Center
+        };
+        prismUsageLabel.SetBinding(Label.TextProperty, "PrismUsageAsString");
+        return prismUsageLabel;
+    }
+
+    private object CreateBacksightPrismIdCell() => CreatePointIdCell();
+
+    /// <summary>
+    /// "To remove" cell of the backsight prisms grid: a switch bound to the row's IsChecked.
+    /// </summary>
+    private object CreateBacksightPrismRemoveCell()
+    {
+        var removeSwitch = new Switch { HorizontalOptions = LayoutOptions.Center };
+        removeSwitch.SetBinding(Switch.IsToggledProperty, "IsChecked");
+        return removeSwitch;
+    }
+
+    private Frame CreatePointIdCell()
+    {
+        var pointIdLabel = new Label
+        {
+            FontSize = GetResource<OnIdiom<double>>("DefaultFontSize"),
+            VerticalTextAlignment = TextAlignment.Center
+        };
+        pointIdLabel.SetBinding(Label.TextProperty, "PointId");
+
+        return new Frame
+        {
+            BackgroundColor = Colors.Gainsboro,
+            Padding = new Thickness(8, 0, 0, 0),
+            Content = pointIdLabel
         };
     }
 

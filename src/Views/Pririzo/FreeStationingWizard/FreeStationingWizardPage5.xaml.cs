@@ -1,4 +1,3 @@
-using CommunityToolkit.Maui.Views;
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.Shapes;
@@ -7,7 +6,6 @@ using Microsoft.Maui.Graphics;
 using Microsoft.Maui.Layouts;
 using SkiaSharp.Views.Maui;
 using SkiaSharp.Views.Maui.Controls;
-using CyveLia.Models.Pririzo;
 using CyveLia.ViewModels.Pririzo;
 using CyveLia.ViewModels.Pririzo.FreeStationingWizard;
 using CyveLia.Views.Pririzo;

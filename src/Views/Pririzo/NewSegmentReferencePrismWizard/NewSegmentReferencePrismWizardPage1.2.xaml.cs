@@ -144,7 +144,7 @@ namespace CyveLia.Views.Pririzo.NewSegmentReferencePrismWizard
             Grid.SetColumn(prismTypeFrame, 1);
 
             BorderlessPicker prismTypePicker = new BorderlessPicker { HorizontalOptions = LayoutOptions.CenterAndExpand };
-            prismTypePicker.FontSize = (double)FindResource("DefaultFontSize");
+            prismTypePicker.FontSize = (OnIdiom<double>)FindResource("DefaultFontSize");
             prismTypePicker.SetBinding(Picker.ItemsSourceProperty, "NewSegmentReferencePrismWizardPage1Dto.AvailablePrismTypes");
             prismTypePicker.TextColor = (Color)FindResource("MenuBackground");
             prismTypePicker.SetBinding(Picker.SelectedItemProperty, "SelectedPrismType");

@@ -1,4 +1,3 @@
-using CyveLia.Items;
 using CyveLia.UIControls;
 
 namespace CyveLia.Views.Pririzo.OrientationWizard;
@@ -13,7 +12,7 @@ public partial class OrientationWizardPage1 : ContentView
             // double.
             var pointIdLabel = new Label
             {
-                FontSize = (double)FindResource("DefaultFontSize"),
+                FontSize = (OnIdiom<double>)FindResource("DefaultFontSize"),
                 VerticalTextAlignment = TextAlignment.Center
             };
             pointIdLabel.SetBinding(Label.TextProperty, new Binding("PointID"));

@@ -12,6 +12,8 @@ namespace CyveLia.Views.Pririzo.OrientationWizard
 {
 	public partial class OrientationWizardPage1 : ContentView
 	{
+		private DataGrid BacksightPrisms;
+
 		/// <summary>
 		/// Builds the whole page in code; the attribute lets nullable analysis treat
 		/// BacksightPrisms as set afterward.
@@ -152,12 +154,12 @@ namespace CyveLia.Views.Pririzo.OrientationWizard
 			{
 				StyleId = "BacksightPrisms",
 				HeaderLabelStyle = (Style)appResources["GridHeaderStyle"],
-				RowHeight = (int)appResources["DataGridRowHeightForWizards"],
+				RowHeight = (OnIdiom<int>)appResources["DataGridRowHeightForWizards"],
 				BorderColor = (Color)appResources["ApplicationBackgroundColor"]
 			};
 			BacksightPrisms.SetBinding(DataGrid.ItemsSourceProperty, new Binding("BacksightPrisms"));
 
-			var pointTemplate = new DataTemplate();
+			var pointTemplate = CreatePointIDTemplate();
 			var pointColumn = new DataGridColumn
 			{
 				PropertyName = ".",
@@ -166,14 +168,9 @@ namespace CyveLia.Views.Pririzo.OrientationWizard
 				Width = new GridLength(5.3, GridUnitType.Star),
 				CellTemplate = pointTemplate
 			};
-			pointTemplate.LoadTemplate = new cs
-			{
-				parentValues = new object[] { pointTemplate, pointColumn, BacksightPrisms, prismFrame, grid, this },
-				root = this
-			}.LoadDataTemplate;
 			BacksightPrisms.Columns.Add(pointColumn);
 
-			var checkTemplate = new DataTemplate();
+			var checkTemplate = (DataTemplate)LoadDataTemplate;
 			var checkColumn = new DataGridColumn
 			{
 				Title = Translate("CyveLia.Core.Modules.Navigation.Assistants.OrientationWizard.Header.BTCheck"),
@@ -181,14 +178,9 @@ namespace CyveLia.Views.Pririzo.OrientationWizard
 				Width = new GridLength(4, GridUnitType.Star),
 				CellTemplate = checkTemplate
 			};
-			checkTemplate.LoadTemplate = new ct
-			{
-				parentValues = new object[] { checkTemplate, checkColumn, BacksightPrisms, prismFrame, grid, this },
-				root = this
-			}.LoadDataTemplate;
 			BacksightPrisms.Columns.Add(checkColumn);
 
-			var firstTemplate = new DataTemplate();
+			var firstTemplate = new DataTemplate(LoadFirstBacksightTemplate);
 			var firstColumn = new DataGridColumn
 			{
 				Title = Translate("CyveLia.Core.Modules.Navigation.Assistants.OrientationWizard.Header.FirstBT"),
@@ -196,11 +188,6 @@ namespace CyveLia.Views.Pririzo.OrientationWizard
 				Width = new GridLength(4, GridUnitType.Star),
 				CellTemplate = firstTemplate
 			};
-			firstTemplate.LoadTemplate = new cu
-			{
-				parentValues = new object[] { firstTemplate, firstColumn, BacksightPrisms, prismFrame, grid, this },
-				root = this
-			}.LoadDataTemplate;
 			BacksightPrisms.Columns.Add(firstColumn);
 
 			prismFrame.Content = BacksightPrisms;

@@ -139,7 +139,7 @@ public partial class RelocationWizardPage1 : ContentView
             HeaderLabelStyle = (Style)FindStaticResource("GridHeaderStyle"),
         };
         prismGrid.SetBinding(DataGrid.ItemsSourceProperty, new Binding("BacksightPrisms"));
-        prismGrid.RowHeight = (int)FindStaticResource("DataGridRowHeightForWizards");
+        prismGrid.RowHeight = (OnIdiom<int>)FindStaticResource("DataGridRowHeightForWizards");
         prismGrid.BorderColor = (Color)FindStaticResource("ApplicationBackgroundColor");
 
         var pointIdColumn = new DataGridColumn
@@ -149,7 +149,7 @@ public partial class RelocationWizardPage1 : ContentView
             Title = GetText("CyveLia.Core.Modules.Navigation.Assistants.Common.PointID"),
             Width = new GridLength(2.1, GridUnitType.Star),
         };
-        pointIdColumn.CellTemplate = new DataTemplate(LoadPointIdCellTemplate);
+        pointIdColumn.CellTemplate = new DataTemplate(LoadDataTemplate);
         prismGrid.Columns.Add(pointIdColumn);
 
         var useMeasurementColumn = new DataGridColumn
@@ -157,7 +157,7 @@ public partial class RelocationWizardPage1 : ContentView
             Title = GetText("CyveLia.Core.Modules.Navigation.Assistants.DirectionControlWizard.UseMeasurement"),
             SortingEnabled = false,
         };
-        useMeasurementColumn.CellTemplate = new DataTemplate(LoadUseMeasurementCellTemplate);
+        useMeasurementColumn.CellTemplate = CreateMeasureSwitchTemplate();
         prismGrid.Columns.Add(useMeasurementColumn);
 
         prismFrame.Content = prismGrid;

@@ -17,22 +17,12 @@ public partial class RelocationWizardPage1 : ContentView
         __rootElement.SetValue(VisualElement.BackgroundColorProperty, Colors.Gainsboro);
         __rootElement.Padding = new Thickness(8d, 0d, 0d, 0d);
         __Label1 = new Label();
-        // Throws if the key is in neither dictionary, and the cast fails unless the stored value
-        // is a double.
-        __Label1.FontSize = (double)FindStaticResource("DefaultFontSize");
+        // The application stores DefaultFontSize as an OnIdiom<double>; the cast to it converts to
+        // the double for this device.
+        __Label1.FontSize = (OnIdiom<double>)FindStaticResource("DefaultFontSize");
         __Label1.SetBinding(Label.TextProperty, "PointID");
         __Label1.SetValue(Label.VerticalTextAlignmentProperty, TextAlignment.Center);
         __rootElement.Content = __Label1;
         return __rootElement;
-    }
-
-    object FindStaticResource(string key)
-    {
-        // Page-level resources take precedence over application resources with the same key.
-        if (Resources != null && Resources.TryGetValue(key, out var value))
-            return value;
-        if (Application.Current?.Resources != null && Application.Current.Resources.TryGetValue(key, out value))
-            return value;
-        throw new KeyNotFoundException($"StaticResource not found for key {key}");
     }
 }

@@ -1,9 +1,6 @@
 using System.Reactive.Linq;
 using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.ComponentModel;
-using CyveLia.Models.Master;
-using CyveLia.Models.Pririzo;
-using System.Diagnostics;
 
 namespace CyveLia.Views.Pririzo.RelocationWizard;
 

@@ -147,7 +147,7 @@ public partial class RelocationWizardPage3 : ContentView
 		var prismTypePicker = new BorderlessPicker
 		{
 			HorizontalOptions = LayoutOptions.CenterAndExpand,
-			FontSize = (double)FindStaticResource("DefaultFontSize"),
+			FontSize = (OnIdiom<double>)FindStaticResource("DefaultFontSize"),
 			TextColor = (Color)FindStaticResource("MenuBackground"),
 			ItemDisplayBinding = new Binding("Value"),
 			BackgroundColor = Colors.Transparent,

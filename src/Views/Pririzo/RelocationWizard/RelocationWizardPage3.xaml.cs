@@ -1,16 +1,11 @@
 using Microsoft.Maui.Controls;
 using Newtonsoft.Json;
-using CyveLia.Classes.Services;
-using CommunityToolkit.Maui.Views;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using Microsoft.AspNet.SignalR.Client;
 using SQLite;
 using Maui.DataGrid;
 using Microsoft.Extensions.DependencyInjection;
-using CommunityToolkit.Maui.Storage;
-using CyveLia.Classes.EFMODULE;
-using CyveLia.Classes.EFMODULE.Pririzo;
 using Microsoft.Maui.ApplicationModel.DataTransfer;
 
 namespace CyveLia.Views.Pririzo.RelocationWizard;

@@ -148,7 +148,7 @@ public partial class RelocationWizardPage5 : ContentView
 		BacksightPrisms = new DataGrid
 		{
 			HeaderLabelStyle = FindResource<Style>("GridHeaderStyle"),
-			RowHeight = FindResource<int>("DataGridRowHeightForWizards"),
+			RowHeight = FindResource<OnIdiom<int>>("DataGridRowHeightForWizards"),
 			BorderColor = FindResource<Color>("ApplicationBackgroundColor")
 		};
 		BacksightPrisms.SetBinding(DataGrid.ItemsSourceProperty, new Binding("BacksightPrisms"));

@@ -90,12 +90,12 @@ public partial class SegmentReferencePrismMeasurementWizardPage1 : ContentView
         {
             StyleId = "BacksightPrisms",
             HeaderLabelStyle = (Style)FindResource("GridHeaderStyle"),
-            RowHeight = (int)FindResource("DataGridRowHeightForWizards"),
+            RowHeight = (OnIdiom<int>)FindResource("DataGridRowHeightForWizards"),
             BorderColor = (Color)FindResource("ApplicationBackgroundColor")
         };
         var nameScope = new NameScope();
         NameScope.SetNameScope(this, nameScope);
-        nameScope.RegisterName("BacksightPrisms", BacksightPrisms);
+        ((INameScope)nameScope).RegisterName("BacksightPrisms", BacksightPrisms);
         BacksightPrisms.SetBinding(DataGrid.ItemsSourceProperty, "BacksightPrisms");
 
         BacksightPrisms.Columns.Add(new DataGridColumn

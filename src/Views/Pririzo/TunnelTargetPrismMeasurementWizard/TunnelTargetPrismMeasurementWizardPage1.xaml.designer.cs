@@ -80,7 +80,7 @@ public partial class TunnelTargetPrismMeasurementWizardPage1 : ContentView
         BacksightPrisms = new DataGrid
         {
             HeaderLabelStyle = (Style)LookupStaticResource("GridHeaderStyle"),
-            RowHeight = (int)LookupStaticResource("DataGridRowHeightForWizards"),
+            RowHeight = (OnIdiom<int>)LookupStaticResource("DataGridRowHeightForWizards"),
             BorderColor = (Color)LookupStaticResource("ApplicationBackgroundColor"),
         };
         BacksightPrisms.SetBinding(DataGrid.ItemsSourceProperty, "BacksightPrisms");

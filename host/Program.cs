@@ -1,0 +1,9 @@
+// The host example: starts the app as Android would and prints the page title and the current
+// view key each time they change, until its input closes.
+using CyveLia.Host;
+
+using var host = await AppHost.StartAsync();
+host.WatchScreen((title, viewKey) => Console.WriteLine($"screen: {title} [{viewKey}]"));
+while (Console.ReadLine() != null)
+{
+}

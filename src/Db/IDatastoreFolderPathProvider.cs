@@ -1,0 +1,6 @@
+namespace CyveLia.Db;
+
+public interface IDatastoreFolderPathProvider
+{
+    string GetPath();
+}

@@ -1,0 +1,10 @@
+namespace CyveLia.Interactions.TbmManagement
+{
+    public enum NavigationState
+    {
+        NavigationNotStarted = 0,
+        NavigationStopped,
+        NavigationStarted,
+        NavigationRunning
+    }
+}

@@ -1,0 +1,10 @@
+namespace CyveLia.Models
+{
+    public enum ConnectionState
+    {
+        Unknown,
+        Connecting,
+        Connected,
+        Disconnected
+    }
+}

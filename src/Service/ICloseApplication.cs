@@ -1,0 +1,6 @@
+namespace CyveLia.Service;
+
+public interface ICloseApplication
+{
+  void Close();
+}

@@ -1,0 +1,5 @@
+namespace CyveLia.Service.ServiceContracts;
+
+public interface INavigationToolbarState
+{
+}

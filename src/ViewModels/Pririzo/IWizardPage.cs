@@ -1,0 +1,8 @@
+namespace CyveLia.ViewModels.Pririzo
+{
+    public interface IWizardPage
+    {
+        void NextPage();
+        void PreviousPage();
+    }
+}
