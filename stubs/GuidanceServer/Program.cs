@@ -15,6 +15,8 @@ internal static class Program
     "Usage: GuidanceServer [--urls http://127.0.0.1:PORT] [--port PORT] [--scenario FILE] [--disconnect-timeout SECONDS] [--quiet]\n" +
     "  --urls      the URL to listen on (always bound to 127.0.0.1; default http://127.0.0.1:8090)\n" +
     "  --scenario  a JSON list of rules (default: the scenario.json beside the program)\n" +
+    "  --disconnect-timeout  seconds a client keeps reconnecting to a lost link (default 30, at least 6)\n" +
+    "  --quiet     do not print the calls received\n" +
     "The app's URL is then http://127.0.0.1:PORT/tunisservice; control endpoints are under /control/.";
 
   private static async Task<int> Main(string[] args)
@@ -44,6 +46,11 @@ internal static class Program
             break;
           case "--disconnect-timeout":
             disconnectTimeout = double.Parse(Next(), System.Globalization.CultureInfo.InvariantCulture);
+            if (disconnectTimeout < 6)
+            {
+              throw new ArgumentException("--disconnect-timeout must be at least 6 seconds (the client's heartbeat is 5 s).");
+            }
+
             break;
           case "--quiet":
             quiet = true;
