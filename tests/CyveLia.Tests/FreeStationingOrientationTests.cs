@@ -1,0 +1,95 @@
+using Microsoft.Maui;
+using Microsoft.Maui.Controls;
+using Newtonsoft.Json.Linq;
+using CyveLia.Extensions;
+using CyveLia.Host;
+using CyveLia.ViewModels.Pririzo;
+using CyveLia.ViewModels.Pririzo.FreeStationingWizard;
+using CyveLia.ViewModels.Pririzo.OrientationWizard;
+using GuidanceServer;
+
+namespace CyveLia.Tests;
+
+public class FreeStationingOrientationTests
+{
+    const string Fs = "FreeStationingWizard";
+
+    [Fact]
+    public async Task FreeStationing_FromToolsMenu_PageByPageToFinish()
+    {
+        await using var s = await OpenMenuAsync();
+        var h = s.Host;
+        await h.Run(() => Menu(h).LaunchFreeStationCommand.Execute(null));
+        var p1 = await PageAsync<FreeStationingWizardPage1VM>(h, "FreeStationingWizardPage1", v => v.FreeStationingWizardPage1Dto != null);
+        Assert.Contains("ST-07", await ShownAsync(h));
+        Assert.Equal(new[] { "BS1", "BS2", "BS3" }, await h.Run(() => p1.BacksightPrisms.Select(p => p.PointID)));
+        await h.Run(() =>
+        {
+            p1.MeasurementMode = MeasurementMode.NewStation;
+            p1.IsTwoFaces = false;
+            p1.NumberSets = "3";
+            p1.UseJoystick = true;
+            p1.BacksightPrisms[1].IsToBeMeasured = false;
+            p1.OtherSelectedPrism = p1.FreeStationingWizardPage1Dto.OtherPrisms[0];
+            p1.AddPrismCommand.Execute(null);
+        });
+        await s.Server.WaitForCommandAsync(Fs + "Page1AddBacksightPrism");
+        await h.WaitFor(() => p1.UseJoystick && p1.MeasurementMode == MeasurementMode.NewStation);
+        await h.Run(() => p1.NextCommand.Execute(null));
+        var j = await PageAsync<FreeStationingWizardJoystickPageVM>(h, "FreeStationingWizardJoystickPage1", v => v.IsJoystickEnabled);
+        await h.Run(() => { j.TurnToDirectionCommand.Execute("Up"); j.TurnToDirectionStopCommand.Execute(null); j.TurningSpeed = 2; });
+        await s.Server.WaitForCommandAsync(Fs + "JoystickPageSetTurningSpeed");
+        await h.Run(() => j.NextCommand.Execute(null));
+        var p2 = await PageAsync<FreeStationingWizardPage2VM>(h, "FreeStationingWizardPage2", v => !v.IsWaitingData);
+        Assert.Contains("Measurement finished", await ShownAsync(h));
+        await h.Run(() => p2.NextCommand.Execute(null));
+        await PageAsync<FreeStationingWizardJoystickPageVM>(h, "FreeStationingWizardJoystickPage2", v => v.IsJoystickEnabled);
+        await h.Run(() => j.NextCommand.Execute(null));
+        var p3 = await PageAsync<FreeStationingWizardPage3VM>(h, "FreeStationingWizardPage3", v => !v.IsWaitingData);
+        var shown = await ShownAsync(h);
+        Assert.Contains("1234.567", shown);
+        Assert.Contains("Free stationing calculated", shown);
+        await h.Run(() => { Assert.True(p3.CanChangeStationName); p3.NewStationName = "ST-09"; p3.PrismList[2].IsSelected = false; });
+        await s.Server.WaitForCommandAsync(Fs + "Page3SetPointWhetherCalculated");
+        await h.Run(() => p3.NextCommand.Execute(null));
+        await h.WaitFor(() => h.ViewProvider.CurrentViewKey == "TbmManagementMenu");
+
+        Assert.Equal(new[] { "SetMeasurementMode 1", "SetTwoFaces false", "SetNumberSets 3", "SetJoystickUsage true",
+                "SetPointWhetherMeasured {\"Key\":\"BS2\",\"Value\":false}", "AddBacksightPrism P10" },
+            Sent(s, Fs + "Page1").Where(c => !c.StartsWith("GetState")));
+        Assert.Equal(new[] { "GetState", "TurnToDirection Up", "TurnToDirectionStop", "SetTurningSpeed 2", "GetState" }, Sent(s, Fs + "JoystickPage"));
+        Assert.Equal(new[] { "GetState", "SetNewStationName ST-09", "SetPointWhetherCalculated {\"Key\":\"BS3\",\"Value\":false}" }, Sent(s, Fs + "Page3"));
+        Assert.Equal(new[] { "Next", "Next", "Next", "Next", "Finish" }, Sent(s, Fs).Where(c => c is "Next" or "Finish"));
+    }
+
+    static async Task<MachineSession> OpenMenuAsync()
+    {
+        var session = await MachineSession.StartAsync();
+        await session.OpenToolsMenuAsync();
+        await session.Host.WaitFor(() => Menu(session.Host) is { IsFreeStationingEnabled: true, IsOrientationEnabled: true });
+        return session;
+    }
+
+    static TbmManagementMenuViewModel Menu(AppHost host) => (TbmManagementMenuViewModel)host.ViewProvider.CurrentView.BindingContext;
+
+    static async Task<T> PageAsync<T>(AppHost host, string key, Func<T, bool> ready)
+    {
+        await host.WaitFor(() => host.ViewProvider.CurrentViewKey == key && host.ViewProvider.CurrentView.BindingContext is T vm && ready(vm));
+        return await host.Run(() => (T)host.ViewProvider.CurrentView.BindingContext);
+    }
+
+    /// <summary>The texts of the visible labels of the current view.</summary>
+    static Task<List<string>> ShownAsync(AppHost host) => host.Run(() =>
+        Below(host.ViewProvider.CurrentView).OfType<Label>().Where(l => Visible(l, host.ViewProvider.CurrentView)).Select(l => l.Text).ToList());
+
+    static IEnumerable<Element> Below(Element element) =>
+        new[] { element }.Concat(((IVisualTreeElement)element).GetVisualChildren().OfType<Element>().SelectMany(Below));
+
+    static bool Visible(Element element, Element top) =>
+        element is not VisualElement { IsVisible: false } && (element == top || element.Parent is null || Visible(element.Parent, top));
+
+    /// <summary>The commands received with the prefix, each without it and with its parameter.</summary>
+    static IEnumerable<string> Sent(MachineSession session, string prefix) => session.Server.Received
+        .Where(c => c.Command?.StartsWith(prefix) == true)
+        .Select(c => (c.Command[prefix.Length..] + " " + c.Parameter?.ToString(Newtonsoft.Json.Formatting.None).Trim('"')).Trim());
+}
