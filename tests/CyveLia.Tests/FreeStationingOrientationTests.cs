@@ -62,6 +62,63 @@ public class FreeStationingOrientationTests
         Assert.Equal(new[] { "Next", "Next", "Next", "Next", "Finish" }, Sent(s, Fs).Where(c => c is "Next" or "Finish"));
     }
 
+    [Fact]
+    public async Task NewBacksightPrism_GoesOnToPages4And5_AndMeasuresAnotherPrism()
+    {
+        await using var s = await OpenMenuAsync();
+        var h = s.Host;
+        await h.Run(() => Menu(h).LaunchNewBacksightPrismCommand.Execute(null));
+        var p1 = await PageAsync<FreeStationingWizardPage1VM>(h, "FreeStationingWizardPage1", v => v.FreeStationingWizardPage1Dto != null);
+        await h.Run(() => p1.NextCommand.Execute(null));
+        var p3 = await PageAsync<FreeStationingWizardPage3VM>(h, "FreeStationingWizardPage3", v => !v.IsWaitingData);
+        await h.Run(() => { Assert.False(p3.IsLastPage); p3.NextCommand.Execute(null); });
+        var p4 = await PageAsync<FreeStationingWizardPage4VM>(h, "FreeStationingWizardPage4", v => !v.IsWaitingData);
+        await h.Run(() =>
+        {
+            Assert.Equal("BS4", p4.NewBacksightPrismNameValue);
+            Assert.Equal("1250", p4.ChainageValue);
+            p4.SelectedPrismType = p4.FreeStationingWizardPage4Dto.AvailablePrismTypes[1];
+            p4.SelectedPrismUsageType = p4.FreeStationingWizardPage4Dto.AvailablePrismUsageTypes[1];
+            p4.NewBacksightPrismNameValue = "BS5";
+            p4.ChainageValue = "1260.5";
+            p4.AimManually = true;
+            p4.UseJoystick = true;
+        });
+        await h.WaitFor(() => p4.UseJoystick && p4.AimManually);
+        await h.Run(() => p4.NextCommand.Execute(null));
+        var j = await PageAsync<FreeStationingWizardJoystickPageVM>(h, "FreeStationingWizardJoystickPage3", v => v.IsJoystickEnabled);
+        await h.Run(() => j.NextCommand.Execute(null));
+        var p5 = await PageAsync<FreeStationingWizardPage5VM>(h, "FreeStationingWizardPage5", v => v.FreeStationingWizardPage5Dto != null);
+        Assert.Contains("BS4", await ShownAsync(h));
+        await h.Run(() => { Assert.False(p5.ShowMeasurementView); p5.PrismList[0].IsChecked = false; p5.MeasureAnotherPrismCommand.Execute(null); });
+        await PageAsync<FreeStationingWizardPage4VM>(h, "FreeStationingWizardPage4", v => !v.IsWaitingData);
+        await h.Run(() => Assert.Equal(("1", "1", "BS5", "1260.5"), (p4.SelectedPrismType.Key, p4.SelectedPrismUsageType.Key, p4.NewBacksightPrismNameValue, p4.ChainageValue)));
+        await h.Run(() => p4.NextCommand.Execute(null));
+        await h.Run(() => j.NextCommand.Execute(null));
+        await PageAsync<FreeStationingWizardPage5VM>(h, "FreeStationingWizardPage5", v => v.FreeStationingWizardPage5Dto != null);
+        await h.Run(() => p5.NextCommand.Execute(null));
+        await h.WaitFor(() => h.ViewProvider.CurrentViewKey == "TbmManagementMenu");
+
+        Assert.Subset(Sent(s, Fs + "Page4").ToHashSet(), new HashSet<string> { "SetSelectedPrismType 1", "SetPrismUsageType 1", "SetNewBacksightPrismName BS5", "SetChainage 1260.5", "SetAimManually true", "SetJoystickUsage true" });
+        Assert.Equal(new[] { "GetState", "SetPointWhetherChecked {\"Key\":\"BS1\",\"Value\":false}", "MeasureAnotherPrism", "GetState" }, Sent(s, Fs + "Page5"));
+        Assert.Equal("Finish", Sent(s, Fs).Last(c => c is "Next" or "Finish"));
+    }
+
+    [Fact]
+    public async Task PositionDetermination_StartsNavigation_AndFinishOpensThePositionView()
+    {
+        await using var s = await OpenMenuAsync();
+        var h = s.Host;
+        await h.Run(() => Menu(h).LaunchPositionDeterminationCommand.Execute(null));
+        var p1 = await PageAsync<FreeStationingWizardPage1VM>(h, "FreeStationingWizardPage1", v => v.FreeStationingWizardPage1Dto != null);
+        await s.Server.WaitForCommandAsync("TbmManagementMenuNavigationStart");
+        await h.Run(() => { Assert.True(p1.IsAutomaticFreeStationing); p1.NextCommand.Execute(null); });
+        var p3 = await PageAsync<FreeStationingWizardPage3VM>(h, "FreeStationingWizardPage3", v => !v.IsWaitingData);
+        await h.Run(() => { Assert.True(p3.IsLastPage); p3.NextCommand.Execute(null); });
+        await h.WaitFor(() => h.ViewProvider.CurrentViewKey == "PositionViewPage");
+        await s.Server.WaitForCommandAsync(Fs + "Finish");
+    }
+
     static async Task<MachineSession> OpenMenuAsync()
     {
         var session = await MachineSession.StartAsync();
