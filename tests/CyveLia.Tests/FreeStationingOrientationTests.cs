@@ -119,12 +119,80 @@ public class FreeStationingOrientationTests
         await s.Server.WaitForCommandAsync(Fs + "Finish");
     }
 
+    [Fact]
+    public async Task FreeStationingCancel_ShowsCancellingUntilTheServerConfirms_AndDisconnectedLeavesAtOnce()
+    {
+        await using var s = await OpenMenuAsync();
+        var h = s.Host;
+        s.Server.AddRule(new ScenarioRule { Command = Fs + "Cancel" }, first: true);
+        await h.Run(() => Menu(h).LaunchFreeStationCommand.Execute(null));
+        var p1 = await PageAsync<FreeStationingWizardPage1VM>(h, "FreeStationingWizardPage1", v => v.FreeStationingWizardPage1Dto != null);
+        await h.Run(() => p1.NextCommand.Execute(null));
+        var p3 = await PageAsync<FreeStationingWizardPage3VM>(h, "FreeStationingWizardPage3", v => !v.IsWaitingData);
+        await h.Run(() => p3.CancelCommand.Execute(null));
+        await s.Server.WaitForCommandAsync(Fs + "Cancel");
+        await h.Run(() => Assert.True(h.ViewProvider.IsCancelling));
+        Assert.Equal("FreeStationingWizardPage3", await h.Run(() => h.ViewProvider.CurrentViewKey));
+        await s.Server.PushBroadcast(Fs + "Page3GetState", Payload(s.Server, Fs + "Page3GetState"));
+        await h.WaitFor(() => h.ViewProvider.CurrentViewKey == "TbmManagementMenu" && !h.ViewProvider.IsCancelling);
+
+        await h.Run(() => Menu(h).LaunchFreeStationCommand.Execute(null));
+        await PageAsync<FreeStationingWizardPage1VM>(h, "FreeStationingWizardPage1", v => v.FreeStationingWizardPage1Dto != null);
+        await s.Server.StopAsync();
+        await h.WaitFor(() => p1.State != Models.ConnectionState.Connected, 40);
+        await h.Run(() => p1.CancelCommand.Execute(null));
+        Assert.Equal("TbmManagementMenu", await h.Run(() => h.ViewProvider.CurrentViewKey));
+    }
+
+    [Fact]
+    public async Task FreeStationingFailure_IsShownAsInfoText_AndInTheErrorDialog()
+    {
+        await using var s = await OpenMenuAsync();
+        var h = s.Host;
+        var invalid = Answer(s.Server, Fs + "Page1SetNumberSets", Fs + "Page1GetState", p => p["NumberSets"] = JObject.FromObject(new { Value = 0, IsValid = false, ValidationError = "Between 1 and 10 sets" }));
+        invalid.Parameter = 0;
+        var failed = Answer(s.Server, Fs + "Page3GetState", Fs + "Page3GetState", p => p.Merge(JObject.FromObject(new
+            { OrientationState = 2, OrientationText = "Calculation failed", IsFreeStationingFailureInfoVisible = true, FreeStationingFailureInfoText = "Too few prisms measured" })));
+        failed.When = new() { ["retried"] = "" };
+        s.Server.AddRules(new[] { invalid, failed, new ScenarioRule { Command = Fs + "Page3RetryFailedMeasurements", Set = new() { ["retried"] = "1" }, SameAs = new() { Fs + "Page3GetState" } } }, first: true);
+        await h.Run(() => Menu(h).LaunchFreeStationCommand.Execute(null));
+        var p1 = await PageAsync<FreeStationingWizardPage1VM>(h, "FreeStationingWizardPage1", v => v.FreeStationingWizardPage1Dto != null);
+        await h.Run(() => p1.NumberSets = "0");
+        await h.WaitFor(() => !p1.FreeStationingWizardPage1Dto.NumberSets.IsValid);
+        await h.Run(() =>
+        {
+            var tap = Below(h.ViewProvider.CurrentView).OfType<Image>().Where(i => Visible(i, h.ViewProvider.CurrentView))
+                .SelectMany(i => i.GestureRecognizers).OfType<TapGestureRecognizer>().Single();
+            tap.Command.Execute(tap.CommandParameter);
+        });
+        await h.WaitFor(() => AlertAnswerer.Shown.Contains("Failure: Between 1 and 10 sets"));
+
+        await h.Run(() => p1.NextCommand.Execute(null));
+        var p3 = await PageAsync<FreeStationingWizardPage3VM>(h, "FreeStationingWizardPage3", v => v.IsRetryButtonVisible);
+        Assert.Contains("Too few prisms measured", await ShownAsync(h));
+        Assert.Contains("Calculation failed", await ShownAsync(h));
+        await h.Run(() => p3.RetryCommand.Execute(null));
+        await h.WaitFor(() => !p3.IsRetryButtonVisible);
+        Assert.DoesNotContain("Too few prisms measured", await ShownAsync(h));
+    }
+
     static async Task<MachineSession> OpenMenuAsync()
     {
         var session = await MachineSession.StartAsync();
         await session.OpenToolsMenuAsync();
         await session.Host.WaitFor(() => Menu(session.Host) is { IsFreeStationingEnabled: true, IsOrientationEnabled: true });
         return session;
+    }
+
+    static JObject Payload(GuidanceServerHost server, string state) =>
+        (JObject)server.Rules.First(r => r.Command == state).Broadcasts[0]["Payload"].DeepClone();
+
+    /// <summary>A rule answering the command with the shipped state, changed.</summary>
+    static ScenarioRule Answer(GuidanceServerHost server, string command, string state, Action<JObject> change)
+    {
+        var payload = Payload(server, state);
+        change(payload);
+        return new ScenarioRule { Command = command, Broadcasts = new() { new JObject { ["MessageType"] = "Object", ["Context"] = state, ["Payload"] = payload } } };
     }
 
     static TbmManagementMenuViewModel Menu(AppHost host) => (TbmManagementMenuViewModel)host.ViewProvider.CurrentView.BindingContext;
