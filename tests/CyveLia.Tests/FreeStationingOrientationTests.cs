@@ -1,3 +1,4 @@
+using System.Windows.Input;
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;
 using Newtonsoft.Json.Linq;
@@ -174,6 +175,136 @@ public class FreeStationingOrientationTests
         await h.Run(() => p3.RetryCommand.Execute(null));
         await h.WaitFor(() => !p3.IsRetryButtonVisible);
         Assert.DoesNotContain("Too few prisms measured", await ShownAsync(h));
+    }
+
+    [Fact]
+    public async Task FreeStationingPrevious_StepsBackAsTheWizardSays()
+    {
+        await using var s = await OpenMenuAsync();
+        var h = s.Host;
+        await h.Run(() => Menu(h).LaunchNewBacksightPrismCommand.Execute(null));
+        var p1 = await PageAsync<FreeStationingWizardPage1VM>(h, "FreeStationingWizardPage1", v => v.FreeStationingWizardPage1Dto != null);
+        async Task Step(string key, Func<object, ICommand> command)
+        {
+            await h.WaitFor(() => h.ViewProvider.CurrentView.BindingContext is FreeStationingWizardPageBase { IsWaitingData: false });
+            await h.Run(() => command(h.ViewProvider.CurrentView.BindingContext).Execute(null));
+            await h.WaitFor(() => h.ViewProvider.CurrentViewKey == key);
+        }
+        ICommand Next(object vm) => ((FreeStationingWizardPageBase)vm).NextCommand;
+        ICommand Previous(object vm) => ((FreeStationingWizardPageBase)vm).PreviousCommand;
+        await Step("FreeStationingWizardPage3", Next);
+        await Step("FreeStationingWizardPage1", Previous);
+        await Step("FreeStationingWizardPage3", Next);
+        await Step("FreeStationingWizardPage4", Next);
+        await Step("FreeStationingWizardPage5", Next);
+        await Step("FreeStationingWizardPage4", Previous);
+        await Step("FreeStationingWizardPage1", Previous);
+        await h.Run(() => p1.MeasurementMode = MeasurementMode.NewStation);
+        await h.WaitFor(() => p1.FreeStationingWizardPage1Dto.MeasurementMode == 1);
+        await Step("FreeStationingWizardPage2", Next);
+        await Step("FreeStationingWizardPage1", Previous);
+        await h.WaitFor(() => Sent(s, Fs).Count(c => c == "Previous") == 4);
+    }
+
+    const string Or = "OrientationWizard";
+
+    [Fact]
+    public async Task Orientation_Page1_ShowsTheState_SendsTheSettings_AndNextGoesToTheJoystickPage()
+    {
+        await using var s = await OpenMenuAsync();
+        var h = s.Host;
+        var p1 = await OpenOrientationAsync(h);
+        var shown = await ShownAsync(h);
+        Assert.Subset(shown.ToHashSet(), new HashSet<string> { "ST-07", "BS1", "BS2" });
+        await h.Run(() =>
+        {
+            Below(h.ViewProvider.CurrentView).OfType<GroupedSwitch>().Single(g => g.BindingContext == p1.BacksightPrisms[1]).IsToggled = true;
+            Assert.False(p1.BacksightPrisms[0].IsMeasuredFirst);
+            p1.BacksightPrisms[0].IsToBeMeasured = false;
+            p1.OtherSelectedPrism = p1.OrientationWizardPage1Dto.OtherPrisms[0];
+            p1.AddPrismCommand.Execute(null);
+            p1.IsTwoFaces = false;
+            p1.NumberSets = "3";
+            p1.UseJoystick = true;
+        });
+        await h.WaitFor(() => p1.UseJoystick && p1.NumberSets == "3" && !p1.IsTwoFaces);
+        await h.Run(() => p1.NextCommand.Execute(null));
+        await PageAsync<OrientationWizardPage1bVM>(h, "OrientationWizardPage1b", v => v.IsJoystickEnabled);
+        Assert.Equal(new[] { "SetPointToIsMeasuredFirst BS2", "SetPointWhetherMeasured {\"Key\":\"BS1\",\"Value\":false}", "AddBacksightPrism P10",
+            "SetTwoFaces false", "SetNumberSets 3", "SetJoystickUsage true" }, Sent(s, Or + "Page1").Where(c => c != "GetState"));
+        Assert.Contains("Next", Sent(s, Or));
+    }
+
+    [Fact]
+    public async Task Orientation_Page1b_AimsWithTheJoystick()
+    {
+        await using var s = await OpenMenuAsync();
+        var h = s.Host;
+        var p1 = await OpenOrientationAsync(h);
+        await h.Run(() => p1.UseJoystick = true);
+        await s.Server.WaitForCommandAsync(Or + "Page1SetJoystickUsage");
+        await h.WaitFor(() => p1.UseJoystick);
+        await h.Run(() => p1.NextCommand.Execute(null));
+        var j = await PageAsync<OrientationWizardPage1bVM>(h, "OrientationWizardPage1b", v => v.IsJoystickEnabled);
+        await h.Run(() =>
+        {
+            Assert.Equal(1, j.TurningSpeed);
+            foreach (var direction in new[] { "Up", "Down", "Left", "Right" })
+            {
+                j.TurnToDirectionCommand.Execute(direction);
+            }
+            j.TurnToDirectionStopCommand.Execute(null);
+            j.TurningSpeed = 0;
+        });
+        await s.Server.WaitForCommandAsync(Or + "Page2SetTurningSpeed");
+        await h.Run(() => j.NextCommand.Execute(null));
+        await PageAsync<OrientationWizardPage2VM>(h, "OrientationWizardPage2", v => !v.IsWaitingData);
+        Assert.Equal(new[] { "GetState", "TurnToDirection Up", "TurnToDirection Down", "TurnToDirection Left", "TurnToDirection Right", "TurnToDirectionStop", "SetTurningSpeed 0" },
+            Sent(s, Or + "Page2"));
+        Assert.Equal(0, await h.Run(() => j.TurningSpeed));
+    }
+
+    [Fact]
+    public async Task Orientation_Page2_ShowsTheResult_SavesPoints_AndFinishReturnsToTheMenu()
+    {
+        await using var s = await OpenMenuAsync();
+        var h = s.Host;
+        var p1 = await OpenOrientationAsync(h);
+        await h.Run(() => p1.NextCommand.Execute(null));
+        var p2 = await PageAsync<OrientationWizardPage2VM>(h, "OrientationWizardPage2", v => !v.IsWaitingData);
+        var shown = await ShownAsync(h);
+        Assert.Subset(shown.ToHashSet(), new HashSet<string> { "Orientation calculated", "BS1", "0.4", "-0.2" });
+        Assert.Contains(shown, t => t.Contains("BS2 measured"));
+        Assert.Contains(shown, t => t.EndsWith(" [mm]"));
+        await h.Run(() => p2.PrismList[1].IsToBeSaved = false);
+        await s.Server.WaitForCommandAsync(Or + "Page3SetPointWhetherSaved");
+        await h.Run(() => p2.NextCommand.Execute(null));
+        await h.WaitFor(() => h.ViewProvider.CurrentViewKey == "TbmManagementMenu");
+        Assert.Equal(new[] { "GetState", "SetPointWhetherSaved {\"Key\":\"BS2\",\"Value\":false}" }, Sent(s, Or + "Page3").Distinct());
+        Assert.Equal(new[] { "Next", "Finish" }, Sent(s, Or).Where(c => c is "Next" or "Finish"));
+    }
+
+    [Fact]
+    public async Task Orientation_PreviousStepsBack_AndCancelWaitsForTheServer()
+    {
+        await using var s = await OpenMenuAsync();
+        var h = s.Host;
+        var p1 = await OpenOrientationAsync(h);
+        await h.Run(() => p1.NextCommand.Execute(null));
+        var p2 = await PageAsync<OrientationWizardPage2VM>(h, "OrientationWizardPage2", v => !v.IsWaitingData);
+        await h.Run(() => p2.PreviousCommand.Execute(null));
+        await h.WaitFor(() => h.ViewProvider.CurrentViewKey == "OrientationWizardPage1");
+        await h.Run(() => p1.NextCommand.Execute(null));
+        await PageAsync<OrientationWizardPage2VM>(h, "OrientationWizardPage2", v => !v.IsWaitingData);
+        Assert.Equal((true, "OrientationWizardPage2"), await h.Run(() => { p2.CancelCommand.Execute(null); return (h.ViewProvider.IsCancelling, h.ViewProvider.CurrentViewKey); }));
+        await h.WaitFor(() => h.ViewProvider.CurrentViewKey == "TbmManagementMenu" && !h.ViewProvider.IsCancelling);
+        Assert.Equal(new[] { "Next", "Previous", "Next", "Cancel" }, Sent(s, Or).Where(c => !c.StartsWith("Page")));
+    }
+
+    static async Task<OrientationWizardPage1VM> OpenOrientationAsync(AppHost host)
+    {
+        await host.Run(() => Menu(host).LaunchOrientationWizardCommand.Execute(null));
+        return await PageAsync<OrientationWizardPage1VM>(host, "OrientationWizardPage1", v => !v.IsWaitingData);
     }
 
     static async Task<MachineSession> OpenMenuAsync()
