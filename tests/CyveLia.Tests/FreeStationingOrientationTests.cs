@@ -8,56 +8,50 @@ using CyveLia.ViewModels.Pririzo;
 using CyveLia.ViewModels.Pririzo.FreeStationingWizard;
 using CyveLia.ViewModels.Pririzo.OrientationWizard;
 using GuidanceServer;
+using FsJoystick = CyveLia.ViewModels.Pririzo.FreeStationingWizard.FreeStationingWizardJoystickPageVM;
+using Fs1 = CyveLia.ViewModels.Pririzo.FreeStationingWizard.FreeStationingWizardPage1VM;
+using Fs3 = CyveLia.ViewModels.Pririzo.FreeStationingWizard.FreeStationingWizardPage3VM;
+using Fs4 = CyveLia.ViewModels.Pririzo.FreeStationingWizard.FreeStationingWizardPage4VM;
+using Fs5 = CyveLia.ViewModels.Pririzo.FreeStationingWizard.FreeStationingWizardPage5VM;
+using Or1 = CyveLia.ViewModels.Pririzo.OrientationWizard.OrientationWizardPage1VM;
+using Or1b = CyveLia.ViewModels.Pririzo.OrientationWizard.OrientationWizardPage1bVM;
+using Or2 = CyveLia.ViewModels.Pririzo.OrientationWizard.OrientationWizardPage2VM;
 
 namespace CyveLia.Tests;
 
 public class FreeStationingOrientationTests
 {
-    const string Fs = "FreeStationingWizard";
+    const string Fs = "FreeStationingWizard", Or = "OrientationWizard", Menu = "TbmManagementMenu";
 
     [Fact]
     public async Task FreeStationing_FromToolsMenu_PageByPageToFinish()
     {
         await using var s = await OpenMenuAsync();
         var h = s.Host;
-        await h.Run(() => Menu(h).LaunchFreeStationCommand.Execute(null));
-        var p1 = await PageAsync<FreeStationingWizardPage1VM>(h, "FreeStationingWizardPage1", v => v.FreeStationingWizardPage1Dto != null);
+        var p1 = await LaunchAsync<Fs1>(h, m => m.LaunchFreeStationCommand);
         Assert.Contains("ST-07", await ShownAsync(h));
-        Assert.Equal(new[] { "BS1", "BS2", "BS3" }, await h.Run(() => p1.BacksightPrisms.Select(p => p.PointID)));
         await h.Run(() =>
         {
+            Assert.Equal(new[] { "BS1", "BS2", "BS3" }, p1.BacksightPrisms.Select(p => p.PointID));
             p1.MeasurementMode = MeasurementMode.NewStation;
-            p1.IsTwoFaces = false;
-            p1.NumberSets = "3";
-            p1.UseJoystick = true;
-            p1.BacksightPrisms[1].IsToBeMeasured = false;
+            (p1.IsTwoFaces, p1.NumberSets, p1.UseJoystick, p1.BacksightPrisms[1].IsToBeMeasured) = (false, "3", true, false);
             p1.OtherSelectedPrism = p1.FreeStationingWizardPage1Dto.OtherPrisms[0];
             p1.AddPrismCommand.Execute(null);
         });
-        await s.Server.WaitForCommandAsync(Fs + "Page1AddBacksightPrism");
-        await h.WaitFor(() => p1.UseJoystick && p1.MeasurementMode == MeasurementMode.NewStation);
-        await h.Run(() => p1.NextCommand.Execute(null));
-        var j = await PageAsync<FreeStationingWizardJoystickPageVM>(h, "FreeStationingWizardJoystickPage1", v => v.IsJoystickEnabled);
+        await h.WaitFor(() => p1.FreeStationingWizardPage1Dto is { UseJoystick: true, MeasurementMode: 1 });
+        var j = await NextAsync<FsJoystick>(h, Fs + "JoystickPage1");
         await h.Run(() => { j.TurnToDirectionCommand.Execute("Up"); j.TurnToDirectionStopCommand.Execute(null); j.TurningSpeed = 2; });
         await s.Server.WaitForCommandAsync(Fs + "JoystickPageSetTurningSpeed");
-        await h.Run(() => j.NextCommand.Execute(null));
-        var p2 = await PageAsync<FreeStationingWizardPage2VM>(h, "FreeStationingWizardPage2", v => !v.IsWaitingData);
+        await NextAsync<object>(h, Fs + "Page2");
         Assert.Contains("Measurement finished", await ShownAsync(h));
-        await h.Run(() => p2.NextCommand.Execute(null));
-        await PageAsync<FreeStationingWizardJoystickPageVM>(h, "FreeStationingWizardJoystickPage2", v => v.IsJoystickEnabled);
-        await h.Run(() => j.NextCommand.Execute(null));
-        var p3 = await PageAsync<FreeStationingWizardPage3VM>(h, "FreeStationingWizardPage3", v => !v.IsWaitingData);
-        var shown = await ShownAsync(h);
-        Assert.Contains("1234.567", shown);
-        Assert.Contains("Free stationing calculated", shown);
+        await NextAsync<FsJoystick>(h, Fs + "JoystickPage2");
+        var p3 = await NextAsync<Fs3>(h, Fs + "Page3");
+        Assert.Subset((await ShownAsync(h)).ToHashSet(), new HashSet<string> { "1234.567", "Free stationing calculated" });
         await h.Run(() => { Assert.True(p3.CanChangeStationName); p3.NewStationName = "ST-09"; p3.PrismList[2].IsSelected = false; });
-        await s.Server.WaitForCommandAsync(Fs + "Page3SetPointWhetherCalculated");
-        await h.Run(() => p3.NextCommand.Execute(null));
-        await h.WaitFor(() => h.ViewProvider.CurrentViewKey == "TbmManagementMenu");
+        await NextAsync<object>(h, Menu);
 
         Assert.Equal(new[] { "SetMeasurementMode 1", "SetTwoFaces false", "SetNumberSets 3", "SetJoystickUsage true",
-                "SetPointWhetherMeasured {\"Key\":\"BS2\",\"Value\":false}", "AddBacksightPrism P10" },
-            Sent(s, Fs + "Page1").Where(c => !c.StartsWith("GetState")));
+            "SetPointWhetherMeasured {\"Key\":\"BS2\",\"Value\":false}", "AddBacksightPrism P10" }, Sent(s, Fs + "Page1").Where(c => c != "GetState"));
         Assert.Equal(new[] { "GetState", "TurnToDirection Up", "TurnToDirectionStop", "SetTurningSpeed 2", "GetState" }, Sent(s, Fs + "JoystickPage"));
         Assert.Equal(new[] { "GetState", "SetNewStationName ST-09", "SetPointWhetherCalculated {\"Key\":\"BS3\",\"Value\":false}" }, Sent(s, Fs + "Page3"));
         Assert.Equal(new[] { "Next", "Next", "Next", "Next", "Finish" }, Sent(s, Fs).Where(c => c is "Next" or "Finish"));
@@ -68,37 +62,26 @@ public class FreeStationingOrientationTests
     {
         await using var s = await OpenMenuAsync();
         var h = s.Host;
-        await h.Run(() => Menu(h).LaunchNewBacksightPrismCommand.Execute(null));
-        var p1 = await PageAsync<FreeStationingWizardPage1VM>(h, "FreeStationingWizardPage1", v => v.FreeStationingWizardPage1Dto != null);
-        await h.Run(() => p1.NextCommand.Execute(null));
-        var p3 = await PageAsync<FreeStationingWizardPage3VM>(h, "FreeStationingWizardPage3", v => !v.IsWaitingData);
-        await h.Run(() => { Assert.False(p3.IsLastPage); p3.NextCommand.Execute(null); });
-        var p4 = await PageAsync<FreeStationingWizardPage4VM>(h, "FreeStationingWizardPage4", v => !v.IsWaitingData);
-        await h.Run(() =>
-        {
-            Assert.Equal("BS4", p4.NewBacksightPrismNameValue);
-            Assert.Equal("1250", p4.ChainageValue);
-            p4.SelectedPrismType = p4.FreeStationingWizardPage4Dto.AvailablePrismTypes[1];
-            p4.SelectedPrismUsageType = p4.FreeStationingWizardPage4Dto.AvailablePrismUsageTypes[1];
-            p4.NewBacksightPrismNameValue = "BS5";
-            p4.ChainageValue = "1260.5";
-            p4.AimManually = true;
-            p4.UseJoystick = true;
-        });
-        await h.WaitFor(() => p4.UseJoystick && p4.AimManually);
-        await h.Run(() => p4.NextCommand.Execute(null));
-        var j = await PageAsync<FreeStationingWizardJoystickPageVM>(h, "FreeStationingWizardJoystickPage3", v => v.IsJoystickEnabled);
-        await h.Run(() => j.NextCommand.Execute(null));
-        var p5 = await PageAsync<FreeStationingWizardPage5VM>(h, "FreeStationingWizardPage5", v => v.FreeStationingWizardPage5Dto != null);
+        await LaunchAsync<Fs1>(h, m => m.LaunchNewBacksightPrismCommand);
+        Assert.False((await NextAsync<Fs3>(h, Fs + "Page3")).IsLastPage);
+        var p4 = await NextAsync<Fs4>(h, Fs + "Page4");
+        Assert.Equal(("BS4", "1250"), await h.Run(() => (p4.NewBacksightPrismNameValue, p4.ChainageValue)));
+        // One edit at a time, each until the server's state shows it: page 4 sends back what a state sets.
+        async Task Set(Action edit, Func<dynamic, bool> shown) { await h.Run(edit); await h.WaitFor(() => shown(p4.FreeStationingWizardPage4Dto)); }
+        await Set(() => p4.SelectedPrismType = p4.FreeStationingWizardPage4Dto.AvailablePrismTypes[1], d => d.SelectedPrismType.Key == "1");
+        await Set(() => p4.SelectedPrismUsageType = p4.FreeStationingWizardPage4Dto.AvailablePrismUsageTypes[1], d => d.SelectedPrismUsageType.Key == "1");
+        await Set(() => (p4.NewBacksightPrismNameValue, p4.ChainageValue) = ("BS5", "1260.5"), d => d.Chainage.Value == 1260.5);
+        await Set(() => p4.AimManually = true, d => d.AimManually);
+        await Set(() => p4.UseJoystick = true, d => d.UseJoystick);
+        await NextAsync<FsJoystick>(h, Fs + "JoystickPage3");
+        var p5 = await NextAsync<Fs5>(h, Fs + "Page5");
         Assert.Contains("BS4", await ShownAsync(h));
         await h.Run(() => { Assert.False(p5.ShowMeasurementView); p5.PrismList[0].IsChecked = false; p5.MeasureAnotherPrismCommand.Execute(null); });
-        await PageAsync<FreeStationingWizardPage4VM>(h, "FreeStationingWizardPage4", v => !v.IsWaitingData);
+        await h.WaitFor(() => h.ViewProvider.CurrentViewKey == Fs + "Page4" && !p4.IsWaitingData);
         await h.Run(() => Assert.Equal(("1", "1", "BS5", "1260.5"), (p4.SelectedPrismType.Key, p4.SelectedPrismUsageType.Key, p4.NewBacksightPrismNameValue, p4.ChainageValue)));
-        await h.Run(() => p4.NextCommand.Execute(null));
-        await h.Run(() => j.NextCommand.Execute(null));
-        await PageAsync<FreeStationingWizardPage5VM>(h, "FreeStationingWizardPage5", v => v.FreeStationingWizardPage5Dto != null);
-        await h.Run(() => p5.NextCommand.Execute(null));
-        await h.WaitFor(() => h.ViewProvider.CurrentViewKey == "TbmManagementMenu");
+        await NextAsync<FsJoystick>(h, Fs + "JoystickPage3");
+        await NextAsync<Fs5>(h, Fs + "Page5");
+        await NextAsync<object>(h, Menu);
 
         Assert.Subset(Sent(s, Fs + "Page4").ToHashSet(), new HashSet<string> { "SetSelectedPrismType 1", "SetPrismUsageType 1", "SetNewBacksightPrismName BS5", "SetChainage 1260.5", "SetAimManually true", "SetJoystickUsage true" });
         Assert.Equal(new[] { "GetState", "SetPointWhetherChecked {\"Key\":\"BS1\",\"Value\":false}", "MeasureAnotherPrism", "GetState" }, Sent(s, Fs + "Page5"));
@@ -110,13 +93,10 @@ public class FreeStationingOrientationTests
     {
         await using var s = await OpenMenuAsync();
         var h = s.Host;
-        await h.Run(() => Menu(h).LaunchPositionDeterminationCommand.Execute(null));
-        var p1 = await PageAsync<FreeStationingWizardPage1VM>(h, "FreeStationingWizardPage1", v => v.FreeStationingWizardPage1Dto != null);
+        Assert.True((await LaunchAsync<Fs1>(h, m => m.LaunchPositionDeterminationCommand)).IsAutomaticFreeStationing);
         await s.Server.WaitForCommandAsync("TbmManagementMenuNavigationStart");
-        await h.Run(() => { Assert.True(p1.IsAutomaticFreeStationing); p1.NextCommand.Execute(null); });
-        var p3 = await PageAsync<FreeStationingWizardPage3VM>(h, "FreeStationingWizardPage3", v => !v.IsWaitingData);
-        await h.Run(() => { Assert.True(p3.IsLastPage); p3.NextCommand.Execute(null); });
-        await h.WaitFor(() => h.ViewProvider.CurrentViewKey == "PositionViewPage");
+        Assert.True((await NextAsync<Fs3>(h, Fs + "Page3")).IsLastPage);
+        await NextAsync<object>(h, "PositionViewPage");
         await s.Server.WaitForCommandAsync(Fs + "Finish");
     }
 
@@ -126,23 +106,18 @@ public class FreeStationingOrientationTests
         await using var s = await OpenMenuAsync();
         var h = s.Host;
         s.Server.AddRule(new ScenarioRule { Command = Fs + "Cancel" }, first: true);
-        await h.Run(() => Menu(h).LaunchFreeStationCommand.Execute(null));
-        var p1 = await PageAsync<FreeStationingWizardPage1VM>(h, "FreeStationingWizardPage1", v => v.FreeStationingWizardPage1Dto != null);
-        await h.Run(() => p1.NextCommand.Execute(null));
-        var p3 = await PageAsync<FreeStationingWizardPage3VM>(h, "FreeStationingWizardPage3", v => !v.IsWaitingData);
+        var p1 = await LaunchAsync<Fs1>(h, m => m.LaunchFreeStationCommand);
+        var p3 = await NextAsync<Fs3>(h, Fs + "Page3");
         await h.Run(() => p3.CancelCommand.Execute(null));
         await s.Server.WaitForCommandAsync(Fs + "Cancel");
-        await h.Run(() => Assert.True(h.ViewProvider.IsCancelling));
-        Assert.Equal("FreeStationingWizardPage3", await h.Run(() => h.ViewProvider.CurrentViewKey));
+        Assert.Equal((true, Fs + "Page3"), await h.Run(() => (h.ViewProvider.IsCancelling, h.ViewProvider.CurrentViewKey)));
         await s.Server.PushBroadcast(Fs + "Page3GetState", Payload(s.Server, Fs + "Page3GetState"));
-        await h.WaitFor(() => h.ViewProvider.CurrentViewKey == "TbmManagementMenu" && !h.ViewProvider.IsCancelling);
+        await h.WaitFor(() => h.ViewProvider.CurrentViewKey == Menu && !h.ViewProvider.IsCancelling);
 
-        await h.Run(() => Menu(h).LaunchFreeStationCommand.Execute(null));
-        await PageAsync<FreeStationingWizardPage1VM>(h, "FreeStationingWizardPage1", v => v.FreeStationingWizardPage1Dto != null);
+        await LaunchAsync<Fs1>(h, m => m.LaunchFreeStationCommand);
         await s.Server.StopAsync();
         await h.WaitFor(() => p1.State != Models.ConnectionState.Connected, 40);
-        await h.Run(() => p1.CancelCommand.Execute(null));
-        Assert.Equal("TbmManagementMenu", await h.Run(() => h.ViewProvider.CurrentViewKey));
+        Assert.Equal(Menu, await h.Run(() => { p1.CancelCommand.Execute(null); return h.ViewProvider.CurrentViewKey; }));
     }
 
     [Fact]
@@ -156,8 +131,7 @@ public class FreeStationingOrientationTests
             { OrientationState = 2, OrientationText = "Calculation failed", IsFreeStationingFailureInfoVisible = true, FreeStationingFailureInfoText = "Too few prisms measured" })));
         failed.When = new() { ["retried"] = "" };
         s.Server.AddRules(new[] { invalid, failed, new ScenarioRule { Command = Fs + "Page3RetryFailedMeasurements", Set = new() { ["retried"] = "1" }, SameAs = new() { Fs + "Page3GetState" } } }, first: true);
-        await h.Run(() => Menu(h).LaunchFreeStationCommand.Execute(null));
-        var p1 = await PageAsync<FreeStationingWizardPage1VM>(h, "FreeStationingWizardPage1", v => v.FreeStationingWizardPage1Dto != null);
+        var p1 = await LaunchAsync<Fs1>(h, m => m.LaunchFreeStationCommand);
         await h.Run(() => p1.NumberSets = "0");
         await h.WaitFor(() => !p1.FreeStationingWizardPage1Dto.NumberSets.IsValid);
         await h.Run(() =>
@@ -168,10 +142,8 @@ public class FreeStationingOrientationTests
         });
         await h.WaitFor(() => AlertAnswerer.Shown.Contains("Failure: Between 1 and 10 sets"));
 
-        await h.Run(() => p1.NextCommand.Execute(null));
-        var p3 = await PageAsync<FreeStationingWizardPage3VM>(h, "FreeStationingWizardPage3", v => v.IsRetryButtonVisible);
-        Assert.Contains("Too few prisms measured", await ShownAsync(h));
-        Assert.Contains("Calculation failed", await ShownAsync(h));
+        var p3 = await NextAsync<Fs3>(h, Fs + "Page3");
+        Assert.Subset((await ShownAsync(h)).ToHashSet(), new HashSet<string> { "Too few prisms measured", "Calculation failed" });
         await h.Run(() => p3.RetryCommand.Execute(null));
         await h.WaitFor(() => !p3.IsRetryButtonVisible);
         Assert.DoesNotContain("Too few prisms measured", await ShownAsync(h));
@@ -182,40 +154,25 @@ public class FreeStationingOrientationTests
     {
         await using var s = await OpenMenuAsync();
         var h = s.Host;
-        await h.Run(() => Menu(h).LaunchNewBacksightPrismCommand.Execute(null));
-        var p1 = await PageAsync<FreeStationingWizardPage1VM>(h, "FreeStationingWizardPage1", v => v.FreeStationingWizardPage1Dto != null);
-        async Task Step(string key, Func<object, ICommand> command)
+        var p1 = await LaunchAsync<Fs1>(h, m => m.LaunchNewBacksightPrismCommand);
+        foreach (var (page, next) in new[] { ("Page3", true), ("Page1", false), ("Page3", true), ("Page4", true), ("Page5", true), ("Page4", false), ("Page1", false) })
         {
-            await h.WaitFor(() => h.ViewProvider.CurrentView.BindingContext is FreeStationingWizardPageBase { IsWaitingData: false });
-            await h.Run(() => command(h.ViewProvider.CurrentView.BindingContext).Execute(null));
-            await h.WaitFor(() => h.ViewProvider.CurrentViewKey == key);
+            await NextAsync<object>(h, Fs + page, next);
         }
-        ICommand Next(object vm) => ((FreeStationingWizardPageBase)vm).NextCommand;
-        ICommand Previous(object vm) => ((FreeStationingWizardPageBase)vm).PreviousCommand;
-        await Step("FreeStationingWizardPage3", Next);
-        await Step("FreeStationingWizardPage1", Previous);
-        await Step("FreeStationingWizardPage3", Next);
-        await Step("FreeStationingWizardPage4", Next);
-        await Step("FreeStationingWizardPage5", Next);
-        await Step("FreeStationingWizardPage4", Previous);
-        await Step("FreeStationingWizardPage1", Previous);
         await h.Run(() => p1.MeasurementMode = MeasurementMode.NewStation);
         await h.WaitFor(() => p1.FreeStationingWizardPage1Dto.MeasurementMode == 1);
-        await Step("FreeStationingWizardPage2", Next);
-        await Step("FreeStationingWizardPage1", Previous);
+        await NextAsync<object>(h, Fs + "Page2");
+        await NextAsync<object>(h, Fs + "Page1", false);
         await h.WaitFor(() => Sent(s, Fs).Count(c => c == "Previous") == 4);
     }
 
-    const string Or = "OrientationWizard";
-
     [Fact]
-    public async Task Orientation_Page1_ShowsTheState_SendsTheSettings_AndNextGoesToTheJoystickPage()
+    public async Task Orientation_Page1SendsTheSettings_AndPage1bAimsWithTheJoystick()
     {
         await using var s = await OpenMenuAsync();
         var h = s.Host;
-        var p1 = await OpenOrientationAsync(h);
-        var shown = await ShownAsync(h);
-        Assert.Subset(shown.ToHashSet(), new HashSet<string> { "ST-07", "BS1", "BS2" });
+        var p1 = await LaunchAsync<Or1>(h, m => m.LaunchOrientationWizardCommand);
+        Assert.Subset((await ShownAsync(h)).ToHashSet(), new HashSet<string> { "ST-07", "BS1", "BS2" });
         await h.Run(() =>
         {
             Below(h.ViewProvider.CurrentView).OfType<GroupedSwitch>().Single(g => g.BindingContext == p1.BacksightPrisms[1]).IsToggled = true;
@@ -223,45 +180,25 @@ public class FreeStationingOrientationTests
             p1.BacksightPrisms[0].IsToBeMeasured = false;
             p1.OtherSelectedPrism = p1.OrientationWizardPage1Dto.OtherPrisms[0];
             p1.AddPrismCommand.Execute(null);
-            p1.IsTwoFaces = false;
-            p1.NumberSets = "3";
-            p1.UseJoystick = true;
+            (p1.IsTwoFaces, p1.NumberSets, p1.UseJoystick) = (false, "3", true);
         });
-        await h.WaitFor(() => p1.UseJoystick && p1.NumberSets == "3" && !p1.IsTwoFaces);
-        await h.Run(() => p1.NextCommand.Execute(null));
-        await PageAsync<OrientationWizardPage1bVM>(h, "OrientationWizardPage1b", v => v.IsJoystickEnabled);
-        Assert.Equal(new[] { "SetPointToIsMeasuredFirst BS2", "SetPointWhetherMeasured {\"Key\":\"BS1\",\"Value\":false}", "AddBacksightPrism P10",
-            "SetTwoFaces false", "SetNumberSets 3", "SetJoystickUsage true" }, Sent(s, Or + "Page1").Where(c => c != "GetState"));
-        Assert.Contains("Next", Sent(s, Or));
-    }
-
-    [Fact]
-    public async Task Orientation_Page1b_AimsWithTheJoystick()
-    {
-        await using var s = await OpenMenuAsync();
-        var h = s.Host;
-        var p1 = await OpenOrientationAsync(h);
-        await h.Run(() => p1.UseJoystick = true);
-        await s.Server.WaitForCommandAsync(Or + "Page1SetJoystickUsage");
-        await h.WaitFor(() => p1.UseJoystick);
-        await h.Run(() => p1.NextCommand.Execute(null));
-        var j = await PageAsync<OrientationWizardPage1bVM>(h, "OrientationWizardPage1b", v => v.IsJoystickEnabled);
+        await h.WaitFor(() => p1.OrientationWizardPage1Dto is { UseJoystick: true, IsTwoFaces: false, NumberSets.Value: 3 });
+        var j = await NextAsync<Or1b>(h, Or + "Page1b");
         await h.Run(() =>
         {
             Assert.Equal(1, j.TurningSpeed);
-            foreach (var direction in new[] { "Up", "Down", "Left", "Right" })
-            {
-                j.TurnToDirectionCommand.Execute(direction);
-            }
+            new[] { "Up", "Down", "Left", "Right" }.ToList().ForEach(j.TurnToDirectionCommand.Execute);
             j.TurnToDirectionStopCommand.Execute(null);
             j.TurningSpeed = 0;
         });
         await s.Server.WaitForCommandAsync(Or + "Page2SetTurningSpeed");
-        await h.Run(() => j.NextCommand.Execute(null));
-        await PageAsync<OrientationWizardPage2VM>(h, "OrientationWizardPage2", v => !v.IsWaitingData);
+        await NextAsync<Or2>(h, Or + "Page2");
+        Assert.Equal(0, await h.Run(() => j.TurningSpeed));
+
+        Assert.Equal(new[] { "SetPointToIsMeasuredFirst BS2", "SetPointWhetherMeasured {\"Key\":\"BS1\",\"Value\":false}", "AddBacksightPrism P10",
+            "SetTwoFaces false", "SetNumberSets 3", "SetJoystickUsage true" }, Sent(s, Or + "Page1").Where(c => c != "GetState"));
         Assert.Equal(new[] { "GetState", "TurnToDirection Up", "TurnToDirection Down", "TurnToDirection Left", "TurnToDirection Right", "TurnToDirectionStop", "SetTurningSpeed 0" },
             Sent(s, Or + "Page2"));
-        Assert.Equal(0, await h.Run(() => j.TurningSpeed));
     }
 
     [Fact]
@@ -269,17 +206,15 @@ public class FreeStationingOrientationTests
     {
         await using var s = await OpenMenuAsync();
         var h = s.Host;
-        var p1 = await OpenOrientationAsync(h);
-        await h.Run(() => p1.NextCommand.Execute(null));
-        var p2 = await PageAsync<OrientationWizardPage2VM>(h, "OrientationWizardPage2", v => !v.IsWaitingData);
+        await LaunchAsync<Or1>(h, m => m.LaunchOrientationWizardCommand);
+        var p2 = await NextAsync<Or2>(h, Or + "Page2");
         var shown = await ShownAsync(h);
         Assert.Subset(shown.ToHashSet(), new HashSet<string> { "Orientation calculated", "BS1", "0.4", "-0.2" });
         Assert.Contains(shown, t => t.Contains("BS2 measured"));
         Assert.Contains(shown, t => t.EndsWith(" [mm]"));
         await h.Run(() => p2.PrismList[1].IsToBeSaved = false);
         await s.Server.WaitForCommandAsync(Or + "Page3SetPointWhetherSaved");
-        await h.Run(() => p2.NextCommand.Execute(null));
-        await h.WaitFor(() => h.ViewProvider.CurrentViewKey == "TbmManagementMenu");
+        await NextAsync<object>(h, Menu);
         Assert.Equal(new[] { "GetState", "SetPointWhetherSaved {\"Key\":\"BS2\",\"Value\":false}" }, Sent(s, Or + "Page3").Distinct());
         Assert.Equal(new[] { "Next", "Finish" }, Sent(s, Or).Where(c => c is "Next" or "Finish"));
     }
@@ -289,31 +224,52 @@ public class FreeStationingOrientationTests
     {
         await using var s = await OpenMenuAsync();
         var h = s.Host;
-        var p1 = await OpenOrientationAsync(h);
-        await h.Run(() => p1.NextCommand.Execute(null));
-        var p2 = await PageAsync<OrientationWizardPage2VM>(h, "OrientationWizardPage2", v => !v.IsWaitingData);
+        var p1 = await LaunchAsync<Or1>(h, m => m.LaunchOrientationWizardCommand);
+        var p2 = await NextAsync<Or2>(h, Or + "Page2");
         await h.Run(() => p2.PreviousCommand.Execute(null));
-        await h.WaitFor(() => h.ViewProvider.CurrentViewKey == "OrientationWizardPage1");
-        await h.Run(() => p1.NextCommand.Execute(null));
-        await PageAsync<OrientationWizardPage2VM>(h, "OrientationWizardPage2", v => !v.IsWaitingData);
-        Assert.Equal((true, "OrientationWizardPage2"), await h.Run(() => { p2.CancelCommand.Execute(null); return (h.ViewProvider.IsCancelling, h.ViewProvider.CurrentViewKey); }));
-        await h.WaitFor(() => h.ViewProvider.CurrentViewKey == "TbmManagementMenu" && !h.ViewProvider.IsCancelling);
+        await h.WaitFor(() => h.ViewProvider.CurrentViewKey == Or + "Page1");
+        await NextAsync<Or2>(h, Or + "Page2");
+        Assert.Equal((true, Or + "Page2"), await h.Run(() => { p2.CancelCommand.Execute(null); return (h.ViewProvider.IsCancelling, h.ViewProvider.CurrentViewKey); }));
+        await h.WaitFor(() => h.ViewProvider.CurrentViewKey == Menu && !h.ViewProvider.IsCancelling);
         Assert.Equal(new[] { "Next", "Previous", "Next", "Cancel" }, Sent(s, Or).Where(c => !c.StartsWith("Page")));
-    }
-
-    static async Task<OrientationWizardPage1VM> OpenOrientationAsync(AppHost host)
-    {
-        await host.Run(() => Menu(host).LaunchOrientationWizardCommand.Execute(null));
-        return await PageAsync<OrientationWizardPage1VM>(host, "OrientationWizardPage1", v => !v.IsWaitingData);
     }
 
     static async Task<MachineSession> OpenMenuAsync()
     {
         var session = await MachineSession.StartAsync();
         await session.OpenToolsMenuAsync();
-        await session.Host.WaitFor(() => Menu(session.Host) is { IsFreeStationingEnabled: true, IsOrientationEnabled: true });
+        await session.Host.WaitFor(() => session.Host.ViewProvider.CurrentView.BindingContext is TbmManagementMenuViewModel { IsFreeStationingEnabled: true, IsOrientationEnabled: true });
         return session;
     }
+
+    /// <summary>Taps a tools menu button and waits for the wizard's first page with its state.</summary>
+    static async Task<T> LaunchAsync<T>(AppHost host, Func<TbmManagementMenuViewModel, ICommand> button)
+    {
+        await host.Run(() => button((TbmManagementMenuViewModel)host.ViewProvider.CurrentView.BindingContext).Execute(null));
+        return await PageAsync<T>(host, (typeof(T) == typeof(Or1) ? Or : Fs) + "Page1");
+    }
+
+    /// <summary>Taps Next (Finish on the last page) or Previous and waits for the page of the key with its state.</summary>
+    static async Task<T> NextAsync<T>(AppHost host, string key, bool next = true)
+    {
+        await host.Run(() => { var vm = (dynamic)host.ViewProvider.CurrentView.BindingContext; ((ICommand)(next ? vm.NextCommand : vm.PreviousCommand)).Execute(null); });
+        return await PageAsync<T>(host, key);
+    }
+
+    static async Task<T> PageAsync<T>(AppHost host, string key, Func<T, bool> ready = null)
+    {
+        await host.WaitFor(() => host.ViewProvider.CurrentViewKey == key && host.ViewProvider.CurrentView.BindingContext is T vm && (ready ?? Ready)(vm));
+        return await host.Run(() => (T)host.ViewProvider.CurrentView.BindingContext);
+    }
+
+    static bool Ready<T>(T vm) => vm switch
+    {
+        FsJoystick j => j.IsJoystickEnabled,
+        Or1b j => j.IsJoystickEnabled,
+        FreeStationingWizardPageBase p => !p.IsWaitingData,
+        OrientationWizardPageBase p => !p.IsWaitingData,
+        _ => true
+    };
 
     static JObject Payload(GuidanceServerHost server, string state) =>
         (JObject)server.Rules.First(r => r.Command == state).Broadcasts[0]["Payload"].DeepClone();
@@ -324,14 +280,6 @@ public class FreeStationingOrientationTests
         var payload = Payload(server, state);
         change(payload);
         return new ScenarioRule { Command = command, Broadcasts = new() { new JObject { ["MessageType"] = "Object", ["Context"] = state, ["Payload"] = payload } } };
-    }
-
-    static TbmManagementMenuViewModel Menu(AppHost host) => (TbmManagementMenuViewModel)host.ViewProvider.CurrentView.BindingContext;
-
-    static async Task<T> PageAsync<T>(AppHost host, string key, Func<T, bool> ready)
-    {
-        await host.WaitFor(() => host.ViewProvider.CurrentViewKey == key && host.ViewProvider.CurrentView.BindingContext is T vm && ready(vm));
-        return await host.Run(() => (T)host.ViewProvider.CurrentView.BindingContext);
     }
 
     /// <summary>The texts of the visible labels of the current view.</summary>
