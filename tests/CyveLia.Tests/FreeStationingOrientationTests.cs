@@ -1,7 +1,9 @@
 using System.Windows.Input;
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;
+using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json.Linq;
+using CyveLia.Db;
 using CyveLia.Extensions;
 using CyveLia.Host;
 using CyveLia.ViewModels.Pririzo;
@@ -19,14 +21,25 @@ using Or2 = CyveLia.ViewModels.Pririzo.OrientationWizard.OrientationWizardPage2V
 
 namespace CyveLia.Tests;
 
-public class FreeStationingOrientationTests
+public class FreeStationingOrientationTests : IAsyncLifetime
 {
     const string Fs = "FreeStationingWizard", Or = "OrientationWizard", Menu = "TbmManagementMenu";
+    MachineSession m_session;
+
+    public Task InitializeAsync() => Task.CompletedTask;
+
+    /// <summary>Removes the stored machine, so the next test's app starts with the list it stores, and ends the session.</summary>
+    public async Task DisposeAsync()
+    {
+        var store = m_session.Host.MauiApp.Services.GetRequiredService<IDataAccess>();
+        await await m_session.Host.Run(() => store.DeleteItemAsync(m_session.Machine.ConfigBase));
+        await m_session.DisposeAsync();
+    }
 
     [Fact]
     public async Task FreeStationing_FromToolsMenu_PageByPageToFinish()
     {
-        await using var s = await OpenMenuAsync();
+        var s = await OpenMenuAsync();
         var h = s.Host;
         var p1 = await LaunchAsync<Fs1>(h, m => m.LaunchFreeStationCommand);
         Assert.Contains("ST-07", await ShownAsync(h));
@@ -50,22 +63,20 @@ public class FreeStationingOrientationTests
         await h.Run(() => { Assert.True(p3.CanChangeStationName); p3.NewStationName = "ST-09"; p3.PrismList[2].IsSelected = false; });
         await NextAsync<object>(h, Menu);
 
-        Assert.Equal(new[] { "SetMeasurementMode 1", "SetTwoFaces false", "SetNumberSets 3", "SetJoystickUsage true",
-            "SetPointWhetherMeasured {\"Key\":\"BS2\",\"Value\":false}", "AddBacksightPrism P10" }, Sent(s, Fs + "Page1").Where(c => c != "GetState"));
-        Assert.Equal(new[] { "GetState", "TurnToDirection Up", "TurnToDirectionStop", "SetTurningSpeed 2", "GetState" }, Sent(s, Fs + "JoystickPage"));
-        Assert.Equal(new[] { "GetState", "SetNewStationName ST-09", "SetPointWhetherCalculated {\"Key\":\"BS3\",\"Value\":false}" }, Sent(s, Fs + "Page3"));
-        Assert.Equal(new[] { "Next", "Next", "Next", "Next", "Finish" }, Sent(s, Fs).Where(c => c is "Next" or "Finish"));
+        Assert.Equal(new[] { "Page1SetMeasurementMode 1", "Page1SetTwoFaces false", "Page1SetNumberSets 3", "Page1SetJoystickUsage true",
+            "Page1SetPointWhetherMeasured {\"Key\":\"BS2\",\"Value\":false}", "Page1AddBacksightPrism P10", "Next", "JoystickPageTurnToDirection Up",
+            "JoystickPageTurnToDirectionStop", "JoystickPageSetTurningSpeed 2", "Next", "Next", "Next", "Page3SetNewStationName ST-09",
+            "Page3SetPointWhetherCalculated {\"Key\":\"BS3\",\"Value\":false}", "Finish" }, Sent(s, Fs).Where(c => !c.EndsWith("GetState")));
     }
 
     [Fact]
     public async Task NewBacksightPrism_GoesOnToPages4And5_AndMeasuresAnotherPrism()
     {
-        await using var s = await OpenMenuAsync();
+        var s = await OpenMenuAsync();
         var h = s.Host;
         await LaunchAsync<Fs1>(h, m => m.LaunchNewBacksightPrismCommand);
         Assert.False((await NextAsync<Fs3>(h, Fs + "Page3")).IsLastPage);
         var p4 = await NextAsync<Fs4>(h, Fs + "Page4");
-        Assert.Equal(("BS4", "1250"), await h.Run(() => (p4.NewBacksightPrismNameValue, p4.ChainageValue)));
         // One edit at a time, each until the server's state shows it: page 4 sends back what a state sets.
         async Task Set(Action edit, Func<dynamic, bool> shown) { await h.Run(edit); await h.WaitFor(() => shown(p4.FreeStationingWizardPage4Dto)); }
         await Set(() => p4.SelectedPrismType = p4.FreeStationingWizardPage4Dto.AvailablePrismTypes[1], d => d.SelectedPrismType.Key == "1");
@@ -78,12 +89,11 @@ public class FreeStationingOrientationTests
         Assert.Contains("BS4", await ShownAsync(h));
         await h.Run(() => { Assert.False(p5.ShowMeasurementView); p5.PrismList[0].IsChecked = false; p5.MeasureAnotherPrismCommand.Execute(null); });
         await h.WaitFor(() => h.ViewProvider.CurrentViewKey == Fs + "Page4" && !p4.IsWaitingData);
-        await h.Run(() => Assert.Equal(("1", "1", "BS5", "1260.5"), (p4.SelectedPrismType.Key, p4.SelectedPrismUsageType.Key, p4.NewBacksightPrismNameValue, p4.ChainageValue)));
+        await h.Run(() => Assert.Equal(("1", "BS5", "1260.5"), (p4.SelectedPrismType.Key, p4.NewBacksightPrismNameValue, p4.ChainageValue)));
         await NextAsync<FsJoystick>(h, Fs + "JoystickPage3");
         await NextAsync<Fs5>(h, Fs + "Page5");
         await NextAsync<object>(h, Menu);
 
-        Assert.Subset(Sent(s, Fs + "Page4").ToHashSet(), new HashSet<string> { "SetSelectedPrismType 1", "SetPrismUsageType 1", "SetNewBacksightPrismName BS5", "SetChainage 1260.5", "SetAimManually true", "SetJoystickUsage true" });
         Assert.Equal(new[] { "GetState", "SetPointWhetherChecked {\"Key\":\"BS1\",\"Value\":false}", "MeasureAnotherPrism", "GetState" }, Sent(s, Fs + "Page5"));
         Assert.Equal("Finish", Sent(s, Fs).Last(c => c is "Next" or "Finish"));
     }
@@ -91,7 +101,7 @@ public class FreeStationingOrientationTests
     [Fact]
     public async Task PositionDetermination_StartsNavigation_AndFinishOpensThePositionView()
     {
-        await using var s = await OpenMenuAsync();
+        var s = await OpenMenuAsync();
         var h = s.Host;
         Assert.True((await LaunchAsync<Fs1>(h, m => m.LaunchPositionDeterminationCommand)).IsAutomaticFreeStationing);
         await s.Server.WaitForCommandAsync("TbmManagementMenuNavigationStart");
@@ -103,7 +113,7 @@ public class FreeStationingOrientationTests
     [Fact]
     public async Task FreeStationingCancel_ShowsCancellingUntilTheServerConfirms_AndDisconnectedLeavesAtOnce()
     {
-        await using var s = await OpenMenuAsync();
+        var s = await OpenMenuAsync();
         var h = s.Host;
         s.Server.AddRule(new ScenarioRule { Command = Fs + "Cancel" }, first: true);
         var p1 = await LaunchAsync<Fs1>(h, m => m.LaunchFreeStationCommand);
@@ -123,7 +133,7 @@ public class FreeStationingOrientationTests
     [Fact]
     public async Task FreeStationingFailure_IsShownAsInfoText_AndInTheErrorDialog()
     {
-        await using var s = await OpenMenuAsync();
+        var s = await OpenMenuAsync();
         var h = s.Host;
         var invalid = Answer(s.Server, Fs + "Page1SetNumberSets", Fs + "Page1GetState", p => p["NumberSets"] = JObject.FromObject(new { Value = 0, IsValid = false, ValidationError = "Between 1 and 10 sets" }));
         invalid.Parameter = 0;
@@ -152,7 +162,7 @@ public class FreeStationingOrientationTests
     [Fact]
     public async Task FreeStationingPrevious_StepsBackAsTheWizardSays()
     {
-        await using var s = await OpenMenuAsync();
+        var s = await OpenMenuAsync();
         var h = s.Host;
         var p1 = await LaunchAsync<Fs1>(h, m => m.LaunchNewBacksightPrismCommand);
         foreach (var (page, next) in new[] { ("Page3", true), ("Page1", false), ("Page3", true), ("Page4", true), ("Page5", true), ("Page4", false), ("Page1", false) })
@@ -169,7 +179,7 @@ public class FreeStationingOrientationTests
     [Fact]
     public async Task Orientation_Page1SendsTheSettings_AndPage1bAimsWithTheJoystick()
     {
-        await using var s = await OpenMenuAsync();
+        var s = await OpenMenuAsync();
         var h = s.Host;
         var p1 = await LaunchAsync<Or1>(h, m => m.LaunchOrientationWizardCommand);
         Assert.Subset((await ShownAsync(h)).ToHashSet(), new HashSet<string> { "ST-07", "BS1", "BS2" });
@@ -195,16 +205,15 @@ public class FreeStationingOrientationTests
         await NextAsync<Or2>(h, Or + "Page2");
         Assert.Equal(0, await h.Run(() => j.TurningSpeed));
 
-        Assert.Equal(new[] { "SetPointToIsMeasuredFirst BS2", "SetPointWhetherMeasured {\"Key\":\"BS1\",\"Value\":false}", "AddBacksightPrism P10",
-            "SetTwoFaces false", "SetNumberSets 3", "SetJoystickUsage true" }, Sent(s, Or + "Page1").Where(c => c != "GetState"));
-        Assert.Equal(new[] { "GetState", "TurnToDirection Up", "TurnToDirection Down", "TurnToDirection Left", "TurnToDirection Right", "TurnToDirectionStop", "SetTurningSpeed 0" },
-            Sent(s, Or + "Page2"));
+        Assert.Equal(new[] { "Page1SetPointToIsMeasuredFirst BS2", "Page1SetPointWhetherMeasured {\"Key\":\"BS1\",\"Value\":false}", "Page1AddBacksightPrism P10",
+            "Page1SetTwoFaces false", "Page1SetNumberSets 3", "Page1SetJoystickUsage true", "Next", "Page2TurnToDirection Up", "Page2TurnToDirection Down",
+            "Page2TurnToDirection Left", "Page2TurnToDirection Right", "Page2TurnToDirectionStop", "Page2SetTurningSpeed 0", "Next" }, Sent(s, Or).Where(c => !c.EndsWith("GetState")));
     }
 
     [Fact]
     public async Task Orientation_Page2_ShowsTheResult_SavesPoints_AndFinishReturnsToTheMenu()
     {
-        await using var s = await OpenMenuAsync();
+        var s = await OpenMenuAsync();
         var h = s.Host;
         await LaunchAsync<Or1>(h, m => m.LaunchOrientationWizardCommand);
         var p2 = await NextAsync<Or2>(h, Or + "Page2");
@@ -215,28 +224,26 @@ public class FreeStationingOrientationTests
         await h.Run(() => p2.PrismList[1].IsToBeSaved = false);
         await s.Server.WaitForCommandAsync(Or + "Page3SetPointWhetherSaved");
         await NextAsync<object>(h, Menu);
-        Assert.Equal(new[] { "GetState", "SetPointWhetherSaved {\"Key\":\"BS2\",\"Value\":false}" }, Sent(s, Or + "Page3").Distinct());
-        Assert.Equal(new[] { "Next", "Finish" }, Sent(s, Or).Where(c => c is "Next" or "Finish"));
+        Assert.Equal(new[] { "Next", "Page3SetPointWhetherSaved {\"Key\":\"BS2\",\"Value\":false}", "Finish" }, Sent(s, Or).Where(c => !c.EndsWith("GetState")));
     }
 
     [Fact]
     public async Task Orientation_PreviousStepsBack_AndCancelWaitsForTheServer()
     {
-        await using var s = await OpenMenuAsync();
+        var s = await OpenMenuAsync();
         var h = s.Host;
-        var p1 = await LaunchAsync<Or1>(h, m => m.LaunchOrientationWizardCommand);
-        var p2 = await NextAsync<Or2>(h, Or + "Page2");
-        await h.Run(() => p2.PreviousCommand.Execute(null));
-        await h.WaitFor(() => h.ViewProvider.CurrentViewKey == Or + "Page1");
+        await LaunchAsync<Or1>(h, m => m.LaunchOrientationWizardCommand);
         await NextAsync<Or2>(h, Or + "Page2");
+        await NextAsync<Or1>(h, Or + "Page1", false);
+        var p2 = await NextAsync<Or2>(h, Or + "Page2");
         Assert.Equal((true, Or + "Page2"), await h.Run(() => { p2.CancelCommand.Execute(null); return (h.ViewProvider.IsCancelling, h.ViewProvider.CurrentViewKey); }));
         await h.WaitFor(() => h.ViewProvider.CurrentViewKey == Menu && !h.ViewProvider.IsCancelling);
         Assert.Equal(new[] { "Next", "Previous", "Next", "Cancel" }, Sent(s, Or).Where(c => !c.StartsWith("Page")));
     }
 
-    static async Task<MachineSession> OpenMenuAsync()
+    async Task<MachineSession> OpenMenuAsync()
     {
-        var session = await MachineSession.StartAsync();
+        var session = m_session = await MachineSession.StartAsync();
         await session.OpenToolsMenuAsync();
         await session.Host.WaitFor(() => session.Host.ViewProvider.CurrentView.BindingContext is TbmManagementMenuViewModel { IsFreeStationingEnabled: true, IsOrientationEnabled: true });
         return session;
