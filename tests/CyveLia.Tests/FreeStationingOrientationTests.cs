@@ -46,9 +46,9 @@ public class FreeStationingOrientationTests : IAsyncLifetime
         await h.Run(() =>
         {
             Assert.Equal(new[] { "BS1", "BS2", "BS3" }, p1.BacksightPrisms.Select(p => p.PointID));
-            p1.MeasurementMode = MeasurementMode.NewStation;
+            var pickers = Below(h.ViewProvider.CurrentView).OfType<Picker>().ToList();
+            (pickers[0].SelectedIndex, pickers[1].SelectedIndex) = (1, 0);
             (p1.IsTwoFaces, p1.NumberSets, p1.UseJoystick, p1.BacksightPrisms[1].IsToBeMeasured) = (false, "3", true, false);
-            p1.OtherSelectedPrism = p1.FreeStationingWizardPage1Dto.OtherPrisms[0];
             p1.AddPrismCommand.Execute(null);
         });
         await h.WaitFor(() => p1.FreeStationingWizardPage1Dto is { UseJoystick: true, MeasurementMode: 1 });
