@@ -32,6 +32,7 @@ namespace CyveLia.ViewModels.Pririzo.DirectionControlWizard
         /// </summary>
         private bool m_isRemoteSetted;
         private bool m_otherPrismsExist;
+        private PrismMeasurementListItemDto m_otherSelectedPrism;
 
         public override bool IsFirstPage => true;
 
@@ -85,7 +86,15 @@ namespace CyveLia.ViewModels.Pririzo.DirectionControlWizard
             }
         }
 
-        public PrismMeasurementListItemDto OtherSelectedPrism { get; set; }
+        public PrismMeasurementListItemDto OtherSelectedPrism
+        {
+            get => m_otherSelectedPrism;
+            set
+            {
+                m_otherSelectedPrism = value;
+                (AddPrismCommand as RelayCommand)?.NotifyCanExecuteChanged();
+            }
+        }
         
         public bool OtherPrismsExist
         {
@@ -100,8 +109,7 @@ namespace CyveLia.ViewModels.Pririzo.DirectionControlWizard
        
         public DirectionControlWizardPage1VM(IWebSocketService webSocketService, IViewProvider viewProvider) : base(webSocketService, viewProvider)
         {
-            // The command's enabled state is evaluated here, but nothing in this class calls
-            // NotifyCanExecuteChanged when OtherSelectedPrism changes.
+            // Enabled once a prism is picked: the OtherSelectedPrism setter re-evaluates it.
             AddPrismCommand = new RelayCommand(AddPrismMethod, () => OtherSelectedPrism != null);
             m_backsightPrisms = new ObservableCollectionExt<PrismMeasurementListItemDto>();
         }

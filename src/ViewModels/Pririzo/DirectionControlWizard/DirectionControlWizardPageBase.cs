@@ -119,6 +119,8 @@ namespace CyveLia.ViewModels.Pririzo.DirectionControlWizard
 
             if (IsTryingToCancel && !pageDto.IsCancelling)
             {
+                m_connectionTimeOut?.Stop();
+                m_connectionTimeOut?.Reset();
                 ViewProvider.GoBackTo(VersionManager.PagesMapper[VersionManager.TbmManagementMenuKey]);
                 IsTryingToCancel = false;
                 return true;

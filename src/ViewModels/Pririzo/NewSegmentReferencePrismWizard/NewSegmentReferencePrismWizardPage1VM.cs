@@ -224,11 +224,11 @@ public class NewSegmentReferencePrismWizardPage1VM : NewSegmentReferencePrismWiz
 
     public override async void InitializeOnGoBackViewModel()
     {
+        IsWaitingData = true;
+
         await GetPageState();
 
         base.InitializeOnGoBackViewModel();
-
-        IsWaitingData = true;
     }
 
     /// <summary>

@@ -125,7 +125,7 @@ namespace CyveLia.ViewModels.Pririzo.NewSegmentReferencePrismWizard
             // Si timeout dépassé ou pas de serveur connecté, on quitte le wizard
             if (m_connectionTimeOut.Elapsed.TotalSeconds > 15 || State != Models.ConnectionState.Connected)
             {
-                m_webSocketService.SendCommand(RemoteCommandPaths.DirectionControl.Cancel);
+                m_webSocketService.SendCommand(RemoteCommandPaths.NewSegmentReferencePrism.Cancel);
                 // Stop and Reset so that the next cancel starts a fresh 15 s window.
                 m_connectionTimeOut.Stop();
                 m_connectionTimeOut.Reset();
@@ -159,6 +159,8 @@ namespace CyveLia.ViewModels.Pririzo.NewSegmentReferencePrismWizard
             // must stop processing this DTO.
             if (IsTryingToCancel && !pageDto.IsCancelling)
             {
+                m_connectionTimeOut?.Stop();
+                m_connectionTimeOut?.Reset();
                 ViewProvider.GoBackTo(VersionManager.PagesMapper[VersionManager.TbmManagementMenuKey]);
                 IsTryingToCancel = false;
                 return true;

@@ -208,9 +208,9 @@ namespace CyveLia.ViewModels.Pririzo.NewTunnelTargetPrismWizard
 
         public override async void InitializeOnGoBackViewModel()
         {
+            IsWaitingData = true;
             await GetPageState();
             base.InitializeOnGoBackViewModel();
-            IsWaitingData = true;
         }
 
         public override bool CleanUpOnGoBack() => IsPreviousCommandEnabled();

@@ -108,9 +108,9 @@ public class NewTunnelTargetPrismWizardPageBase : ConnectedObservableObject, IWi
             return;
         }
 
-        // On a forced exit, DirectionControl.Cancel is sent and the timer is reset, so a later
+        // On a forced exit, Cancel is sent and the timer is reset, so a later
         // wizard starts a fresh 15 s window.
-        m_webSocketService.SendCommand(RemoteCommandPaths.DirectionControl.Cancel);
+        m_webSocketService.SendCommand(RemoteCommandPaths.NewTunnelTargetPrism.Cancel);
         m_connectionTimeOut.Stop();
         m_connectionTimeOut.Reset();
         IsTryingToCancel = false;
@@ -132,6 +132,8 @@ public class NewTunnelTargetPrismWizardPageBase : ConnectedObservableObject, IWi
         // it.
         if (IsTryingToCancel && !pageDto.IsCancelling)
         {
+            m_connectionTimeOut?.Stop();
+            m_connectionTimeOut?.Reset();
             ViewProvider.GoBackTo(VersionManager.PagesMapper[VersionManager.TbmManagementMenuKey]);
             IsTryingToCancel = false;
             return true;

@@ -1,0 +1,147 @@
+using System.Windows.Input;
+using Microsoft.Maui.Controls;
+using CyveLia.ViewModels.Pririzo;
+using CyveLia.ViewModels.Pririzo.DirectionControlWizard;
+using CyveLia.ViewModels.Pririzo.NewSegmentReferencePrismWizard;
+using CyveLia.ViewModels.Pririzo.NewTunnelTargetPrismWizard;
+
+namespace CyveLia.Tests;
+
+public class DirectionNewPrismTests
+{
+    [Fact]
+    public async Task DirectionControl_AddsAPrismMeasuresAndFinishesBackToTheMenu()
+    {
+        await using var s = await MachineSession.StartAsync();
+        await s.OpenToolsMenuAsync();
+        var page1 = await Launch<DirectionControlWizardPage1VM>(s, m => m.LaunchDirectionControlCommand, "DirectionControlWizardPage1");
+        await s.Host.WaitFor(() => page1.DirectionControlWizardPage1Dto?.StationID == "ST-07" && page1.OtherPrismsExist);
+        Assert.Contains("ST-07", await Texts(s));
+        Assert.Equal(new[] { "BS1", "BS2" }, await s.Host.Run(() => page1.BacksightPrisms.Select(p => p.PointID).ToArray()));
+
+        await s.Host.Run(() => page1.BacksightPrisms[1].IsToBeMeasured = false);
+        Assert.Equal("{\"Key\":\"BS2\",\"Value\":false}", Json(await s.Server.WaitForCommandAsync("DirectionControlWizardPage1SetPointWhetherMeasured")));
+        await s.Host.Run(() => page1.OtherSelectedPrism = page1.DirectionControlWizardPage1Dto.OtherPrisms[0]);
+        Assert.True(await s.Host.Run(() => Descendants<Button>(s).Single(b => b.Command == page1.AddPrismCommand).IsEnabled));
+        await Tap(s, page1.AddPrismCommand);
+        Assert.Equal("\"P10\"", Json(await s.Server.WaitForCommandAsync("DirectionControlWizardPage1AddBacksightPrism")));
+        await s.Host.Run(() => { page1.IsTwoFaces = false; page1.NumberSets = "x"; });
+        Assert.Equal("false", Json(await s.Server.WaitForCommandAsync("DirectionControlWizardPage1SetTwoFaces")));
+        Assert.Equal("0", Json(await s.Server.WaitForCommandAsync("DirectionControlWizardPage1SetNumberSets")));
+
+        await s.Host.WaitFor(() => page1.NextCommand.CanExecute(null));
+        await Tap(s, page1.NextCommand);
+        await s.Server.WaitForCommandAsync("DirectionControlWizardNext");
+        var page2 = await Shown<DirectionControlWizardPage2VM>(s, "DirectionControlWizardPage2");
+        await s.Host.WaitFor(() => !page2.IsWaitingData && page2.PrismList.Count == 2);
+        Assert.Contains("Direction checked", await Texts(s));
+        Assert.EndsWith(" [mm]", await s.Host.Run(() => page2.HCorrectionHeader));
+        Assert.Equal("-0.5", await s.Host.Run(() => page2.PrismList[0].HCorrection));
+
+        await Tap(s, page2.NextCommand);
+        await s.Server.WaitForCommandAsync("DirectionControlWizardFinish");
+        await s.Host.WaitFor(() => s.Host.ViewProvider.CurrentViewKey == "TbmManagementMenu");
+    }
+
+    [Fact]
+    public async Task NewSegmentReferencePrism_AimedByJoystick_ShowsTheMeasuredPositionAndFinishes()
+    {
+        await using var s = await MachineSession.StartAsync();
+        await s.OpenToolsMenuAsync();
+        var page1 = await Launch<NewSegmentReferencePrismWizardPage1VM>(s, m => m.LaunchNewSegmentReferencePrismCommand, "NewSegmentReferencePrismWizardPage1");
+        Assert.Equal("\"\"", Json(await s.Server.WaitForCommandAsync("NewSegmentReferencePrismWizardPage3SetPointId")));
+        await s.Host.WaitFor(() => page1.RingNumber == "1042" && !page1.IsWaitingData);
+        Assert.Contains("SR1", await Texts(s));
+
+        await s.Host.Run(() =>
+        {
+            page1.PointId = "SR7";
+            page1.RingNumber = "1043";
+            page1.SelectedPrismType = page1.NewSegmentReferencePrismWizardPage1Dto.AvailablePrismTypes[1];
+            page1.PosChainage = "1250.5";
+            page1.AimManually = true;
+        });
+        Assert.Equal("\"SR7\"", Json(await s.Server.WaitForCallAsync(c => c.Command == "NewSegmentReferencePrismWizardPage3SetPointId" && c.Parameter.ToString() != "")));
+        Assert.Equal("\"1043\"", Json(await s.Server.WaitForCommandAsync("NewSegmentReferencePrismWizardPage3SetRingNumber")));
+        Assert.Equal("\"1\"", Json(await s.Server.WaitForCommandAsync("NewSegmentReferencePrismWizardPage3SetPrismType")));
+        Assert.Equal("1250.5", Json(await s.Server.WaitForCommandAsync("NewSegmentReferencePrismWizardPage3SetPosChainage")));
+        Assert.Equal("true", Json(await s.Server.WaitForCommandAsync("NewSegmentReferencePrismWizardPage3SetAimManually")));
+        await s.Host.WaitFor(() => page1.NewSegmentReferencePrismWizardPage1Dto.AimManually && page1.UseJoystick && !page1.IsWaitingData);
+
+        await Tap(s, page1.NextCommand);
+        var joystick = await Shown<NewSegmentReferencePrismWizardJoystickPageVM>(s, "NewSegmentReferencePrismWizardJoystickPage");
+        await s.Host.WaitFor(() => joystick.IsJoystickEnabled);
+        await s.Host.Run(() => { joystick.TurningSpeed = 2; joystick.TurnToDirectionCommand.Execute("Up"); joystick.TurnToDirectionStopCommand.Execute(null); });
+        Assert.Equal("2", Json(await s.Server.WaitForCommandAsync("NewSegmentReferencePrismWizardPage5bSetTurningSpeed")));
+        Assert.Equal("\"Up\"", Json(await s.Server.WaitForCommandAsync("NewSegmentReferencePrismWizardPage5bTurnToDirection")));
+        await s.Server.WaitForCommandAsync("NewSegmentReferencePrismWizardPage5bTurnToDirectionStop");
+
+        await Tap(s, joystick.NextCommand);
+        var page2 = await Shown<NewSegmentReferencePrismWizardPage2VM>(s, "NewSegmentReferencePrismWizardPage2");
+        await s.Host.WaitFor(() => page2.NewSegmentReferencePrismWizardPage2Dto?.PointId == "SR7" && !page2.IsWaitingData);
+        Assert.Contains("Measurement finished", await Texts(s));
+        Assert.Equal(5440.2, await s.Host.Run(() => page2.NewSegmentReferencePrismWizardPage2Dto.GlobY.Value));
+        Assert.True(await s.Host.Run(() => page2.IsCreateSegmentReferencePrism));
+        await s.Host.Run(() => page2.IsCreateBackSightPrism = true);
+        Assert.Equal("true", Json(await s.Server.WaitForCommandAsync("NewSegmentReferencePrismWizardPage2SetCreateBackSightPrism")));
+
+        await Tap(s, page2.NextCommand);
+        await s.Server.WaitForCommandAsync("NewSegmentReferencePrismWizardFinish");
+        await s.Host.WaitFor(() => s.Host.ViewProvider.CurrentViewKey == "TbmManagementMenu");
+        Assert.Equal(2, s.Server.Received.Count(c => c.Command == "NewSegmentReferencePrismWizardNext"));
+    }
+
+    [Fact]
+    public async Task NewTunnelTargetPrism_AimedAtAPosition_GoesBackOnceAndFinishes()
+    {
+        await using var s = await MachineSession.StartAsync();
+        await s.OpenToolsMenuAsync();
+        var page1 = await Launch<NewTunnelTargetPrismWizardPage1VM>(s, m => m.LaunchNewTunnelTargetPrismCommand, "NewTunnelTargetPrismWizardPage1");
+        await s.Host.WaitFor(() => page1.Description == "Tunnel target" && !page1.IsWaitingData);
+        await s.Host.Run(() => { page1.Description = "TT north"; page1.PosHor = "-2.5"; });
+        Assert.Equal("\"TT north\"", Json(await s.Server.WaitForCallAsync(c => c.Command == "NewTunnelTargetPrismWizardPage3SetDescription" && c.Parameter.ToString() != "")));
+        Assert.Equal("-2.5", Json(await s.Server.WaitForCommandAsync("NewTunnelTargetPrismWizardPage3SetPosHor")));
+        await s.Host.WaitFor(() => page1.NewTunnelTargetPrismWizardPage1Dto.Description.Value == "TT north");
+
+        await Tap(s, page1.NextCommand);
+        var page2 = await Shown<NewTunnelTargetPrismWizardPage2VM>(s, "NewTunnelTargetPrismWizardPage2");
+        await s.Host.WaitFor(() => page2.IsCreateTunnelTargetPrism && !page2.IsWaitingData);
+        await Tap(s, page2.PreviousCommand);
+        await s.Server.WaitForCommandAsync("NewTunnelTargetPrismWizardPrevious");
+        await Shown<NewTunnelTargetPrismWizardPage1VM>(s, "NewTunnelTargetPrismWizardPage1");
+        await s.Host.WaitFor(() => !page1.IsWaitingData);
+
+        await Tap(s, page1.NextCommand);
+        await Shown<NewTunnelTargetPrismWizardPage2VM>(s, "NewTunnelTargetPrismWizardPage2");
+        await s.Host.WaitFor(() => !page2.IsWaitingData);
+        await s.Host.Run(() => page2.IsCreateTunnelTargetPrism = false);
+        Assert.Equal("false", Json(await s.Server.WaitForCommandAsync("NewTunnelTargetPrismWizardPage2SetCreateTunnelTargetPrism")));
+        await Tap(s, page2.NextCommand);
+        await s.Server.WaitForCommandAsync("NewTunnelTargetPrismWizardFinish");
+        await s.Host.WaitFor(() => s.Host.ViewProvider.CurrentViewKey == "TbmManagementMenu");
+    }
+
+    static async Task<T> Launch<T>(MachineSession s, Func<TbmManagementMenuViewModel, ICommand> command, string key)
+    {
+        var menu = await s.Host.Run(() => (TbmManagementMenuViewModel)s.Host.ViewProvider.CurrentView.BindingContext);
+        await s.Server.WaitForCommandAsync("TbmManagementMenuGetState");
+        await s.Host.WaitFor(() => menu.IsNewSegmentReferencePrismEnabled);
+        await Tap(s, command(menu));
+        return await Shown<T>(s, key);
+    }
+
+    static async Task<T> Shown<T>(MachineSession s, string key)
+    {
+        await s.Host.WaitFor(() => s.Host.ViewProvider.CurrentViewKey == key && s.Host.ViewProvider.CurrentView.BindingContext is T);
+        return await s.Host.Run(() => (T)s.Host.ViewProvider.CurrentView.BindingContext);
+    }
+
+    static Task Tap(MachineSession s, ICommand command) => s.Host.Run(() => command.Execute(null));
+
+    static IEnumerable<T> Descendants<T>(MachineSession s) => s.Host.ViewProvider.CurrentView.GetVisualTreeDescendants().OfType<T>();
+
+    static Task<string[]> Texts(MachineSession s) => s.Host.Run(() =>
+        Descendants<View>(s).Select(v => (v as Label)?.Text ?? (v as InputView)?.Text).ToArray());
+
+    static string Json(GuidanceServer.ReceivedCall call) => call.Parameter.ToString(Newtonsoft.Json.Formatting.None);
+}
