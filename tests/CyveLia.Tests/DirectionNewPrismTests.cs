@@ -106,10 +106,16 @@ public class DirectionNewPrismTests
         await Tap(s, page1.NextCommand);
         var page2 = await Shown<NewTunnelTargetPrismWizardPage2VM>(s, "NewTunnelTargetPrismWizardPage2");
         await s.Host.WaitFor(() => page2.IsCreateTunnelTargetPrism && !page2.IsWaitingData);
+        // The server's state for page 1 comes before the answer to the page's own request.
+        s.Server.AddRule(new GuidanceServer.ScenarioRule { Command = "NewTunnelTargetPrismWizardPrevious", SameAs = ["NewTunnelTargetPrismWizardPage3GetState"] }, first: true);
+        s.Server.OnInvoke = c => c.Command == "NewTunnelTargetPrismWizardPage3GetState" ? new() : null;
         await Tap(s, page2.PreviousCommand);
-        await s.Server.WaitForCommandAsync("NewTunnelTargetPrismWizardPrevious");
+        var previous = await s.Server.WaitForCommandAsync("NewTunnelTargetPrismWizardPrevious");
         await Shown<NewTunnelTargetPrismWizardPage1VM>(s, "NewTunnelTargetPrismWizardPage1");
-        await s.Host.WaitFor(() => !page1.IsWaitingData);
+        await s.Server.WaitForCallAsync(c => c.Command == "NewTunnelTargetPrismWizardPage3GetState" && c.Sequence > previous.Sequence);
+        await Task.Delay(300);
+        Assert.False(await s.Host.Run(() => page1.IsWaitingData));
+        s.Server.OnInvoke = null;
 
         await Tap(s, page1.NextCommand);
         await Shown<NewTunnelTargetPrismWizardPage2VM>(s, "NewTunnelTargetPrismWizardPage2");
@@ -119,6 +125,54 @@ public class DirectionNewPrismTests
         await Tap(s, page2.NextCommand);
         await s.Server.WaitForCommandAsync("NewTunnelTargetPrismWizardFinish");
         await s.Host.WaitFor(() => s.Host.ViewProvider.CurrentViewKey == "TbmManagementMenu");
+    }
+
+    [Fact]
+    public async Task DirectionControl_PreviousThenCancel_LeavesOnlyOnTheServersConfirmation()
+    {
+        await using var s = await MachineSession.StartAsync();
+        await s.OpenToolsMenuAsync();
+        var page1 = await Launch<DirectionControlWizardPage1VM>(s, m => m.LaunchDirectionControlCommand, "DirectionControlWizardPage1");
+        await s.Host.WaitFor(() => page1.NextCommand.CanExecute(null));
+        await Tap(s, page1.NextCommand);
+        var page2 = await Shown<DirectionControlWizardPage2VM>(s, "DirectionControlWizardPage2");
+        await s.Host.WaitFor(() => page2.PreviousCommand.CanExecute(null));
+        await Tap(s, page2.PreviousCommand);
+        await s.Server.WaitForCommandAsync("DirectionControlWizardPrevious");
+        await Shown<DirectionControlWizardPage1VM>(s, "DirectionControlWizardPage1");
+
+        s.Server.AddRule(GuidanceServer.ScenarioRule.For("Command", "DirectionControlWizardCancel"), first: true);
+        await Tap(s, page1.CancelCommand);
+        await s.Server.WaitForCommandAsync("DirectionControlWizardCancel");
+        await Task.Delay(300);
+        Assert.Equal("DirectionControlWizardPage1", await s.Host.Run(() => s.Host.ViewProvider.CurrentViewKey));
+        await s.Server.PushBroadcast("DirectionControlWizardPage1GetState", new { IsCancelling = false });
+        await s.Host.WaitFor(() => s.Host.ViewProvider.CurrentViewKey == "TbmManagementMenu");
+    }
+
+    [Fact]
+    public async Task NewTunnelTargetPrism_Cancel_WaitsFifteenSecondsPerAttemptThenLeavesWithItsOwnCancel()
+    {
+        await using var s = await MachineSession.StartAsync();
+        await s.OpenToolsMenuAsync();
+        var page1 = await Launch<NewTunnelTargetPrismWizardPage1VM>(s, m => m.LaunchNewTunnelTargetPrismCommand, "NewTunnelTargetPrismWizardPage1");
+        await s.Host.WaitFor(() => !page1.IsWaitingData);
+        await Tap(s, page1.CancelCommand);
+        await s.Host.WaitFor(() => s.Host.ViewProvider.CurrentViewKey == "TbmManagementMenu");
+        var confirmed = DateTime.UtcNow;
+
+        s.Server.AddRule(GuidanceServer.ScenarioRule.For("Command", "NewTunnelTargetPrismWizardCancel"), first: true);
+        await Launch<NewTunnelTargetPrismWizardPage1VM>(s, m => m.LaunchNewTunnelTargetPrismCommand, "NewTunnelTargetPrismWizardPage1");
+        await Task.Delay(confirmed.AddSeconds(15.5) - DateTime.UtcNow);
+        await Tap(s, page1.CancelCommand);
+        await Task.Delay(300);
+        Assert.Equal("NewTunnelTargetPrismWizardPage1", await s.Host.Run(() => s.Host.ViewProvider.CurrentViewKey));
+
+        await Task.Delay(15500);
+        await Tap(s, page1.CancelCommand);
+        await s.Host.WaitFor(() => s.Host.ViewProvider.CurrentViewKey == "TbmManagementMenu");
+        await s.Server.WaitForCallAsync(_ => s.Server.Received.Count(c => c.Command == "NewTunnelTargetPrismWizardCancel") == 3);
+        Assert.DoesNotContain(s.Server.Received, c => c.Command == "DirectionControlWizardCancel");
     }
 
     static async Task<T> Launch<T>(MachineSession s, Func<TbmManagementMenuViewModel, ICommand> command, string key)
