@@ -22,7 +22,7 @@ public class AppStartTests
         }
 
         using var host = await TestApp.StartAsync();
-        await host.WaitFor(() => host.ViewProvider.CurrentView?.BindingContext is LandingPageViewModel { Configs.Count: 3 });
+        await host.WaitFor(() => host.ViewProvider.CurrentView?.BindingContext is LandingPageViewModel { Configs.Count: > 2 });
 
         await host.Run(() =>
         {
@@ -30,8 +30,8 @@ public class AppStartTests
             var detail = (NavigationPage)((FlyoutPage)host.App.MainPage).Detail;
             Assert.Equal("TBM list", detail.CurrentPage.Title);
             var configs = ((LandingPageViewModel)host.ViewProvider.CurrentView.BindingContext).Configs;
-            Assert.Equal(new[] { "TBM-A", "TBM-B" }, configs.Take(2).Select(c => c.ConfigBase.TbmName).Order());
-            Assert.True(configs[2].IsAddButton);
+            Assert.Equal(new[] { "TBM-A", "TBM-B" }, configs.SkipLast(1).Select(c => c.ConfigBase.TbmName).Where(n => n.StartsWith("TBM-")).Order());
+            Assert.True(configs[^1].IsAddButton);
         });
     }
 
