@@ -6,6 +6,7 @@ using CyveLia.ViewModels.Pririzo.RingViewer;
 using CyveLia.Views.Pririzo.RingViewer;
 using CyveLia.Views.Pririzo.RingViewer.Ring;
 using GuidanceServer;
+using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.Shapes;
 using Newtonsoft.Json.Linq;
@@ -54,17 +55,177 @@ public class RingViewerTests
         Assert.Contains(PririzoBrushesProvider.ColorElvinexLogoOrange, picture.Pixels);
     }
 
+    [Fact]
+    public async Task NextRingBuildAndSlump_SendTheCommandWaitAndShowTheNextState()
+    {
+        await using var session = await MachineSession.StartAsync();
+        var (host, _, vm) = await OpenAsync(session);
+        await host.Run(() => vm.SelectedNextRing = "L");
+        Assert.Equal("L", (string)(await session.Server.WaitForCommandAsync("RingViewerSetSelectedNextRing")).Parameter);
+
+        // After the build the server has chosen "U" and moved the TSC values on.
+        var built = StatePayload(session);
+        built["TscPrevNextDto"]["TscHzNextToShow"] = "9";
+        built["RingUcDto"]["NextRingsDto"]["NextRings"][0]["Selected2"] = false;
+        built["RingUcDto"]["NextRingsDto"]["NextRings"][1]["Selected1"] = true;
+        session.Server.AddRule(new ScenarioRule { Command = "RingViewerBuildRing", Broadcasts = new() { GuidanceServerHost.MakeBroadcast(State, built) } }, first: true);
+        Assert.True(await host.Run(() => { vm.BuildRingCommand.Execute(null); return vm.IsWaitingData; }));
+        await session.Server.WaitForCommandAsync("RingViewerBuildRing");
+        await host.WaitFor(() => !vm.IsWaitingData && vm.SelectedNextRing == "U");
+        Assert.Equal("9", await host.Run(() => vm.TscPrevNextVM.TscHzNextToShow));
+
+        Assert.True(await host.Run(() => { vm.SlumMeasurementCommand.Execute(null); return vm.IsWaitingData; }));
+        await session.Server.WaitForCommandAsync("RingViewerTriggerSlumMeasurement");
+        await host.WaitFor(() => !vm.IsWaitingData);
+        // A selection the server sets is not sent back.
+        Assert.Single(session.Server.Received, c => c.Command == "RingViewerSetSelectedNextRing");
+    }
+
+    [Fact]
+    public async Task BuildAndSlump_FollowTheServersPermission()
+    {
+        await using var session = await MachineSession.StartAsync();
+        var (host, _, vm) = await OpenAsync(session);
+        var state = StatePayload(session);
+        state["CanBuildRing"] = false;
+        state["CanExecuteSlumMeasurement"] = false;
+        await session.Server.PushBroadcast(State, state);
+        await host.WaitFor(() => !vm.BuildRingCommand.CanExecute(null) && !vm.SlumMeasurementCommand.CanExecute(null));
+    }
+
+    [Fact]
+    public async Task TscReferenceRing_SendsTheFourValuesAndCalculates()
+    {
+        await using var session = await MachineSession.StartAsync();
+        var (host, view, vm) = await OpenAsync(session);
+        var (tsc, boxes) = await host.Run(() =>
+        {
+            var part = view.GetVisualTreeDescendants().OfType<TscReferenceRing>().Single();
+            return ((TscReferenceRingVM)part.BindingContext, part.Children.OfType<ExtendedEntryBox>().ToArray());
+        });
+        string[] sides = { "Top", "Right", "Bottom", "Left" };
+        Assert.Equal("mm", await host.Run(() => tsc.TscUnitText));
+        await host.Run(() => { for (var i = 0; i < 3; i++) boxes[i].EntryText = (12 + i).ToString(); });
+        Assert.False(await host.Run(() => tsc.CalculateCommand.CanExecute(null)));
+        await host.Run(() => boxes[3].EntryText = "15");
+        Assert.True(await host.Run(() => tsc.CalculateCommand.CanExecute(null)));
+        for (var i = 0; i < 4; i++)
+        {
+            Assert.Equal(12 + i, (double)(await session.Server.WaitForCommandAsync("RingViewerTscReferenceRingSetTsc" + sides[i])).Parameter);
+        }
+
+        await host.Run(() => boxes[0].EntryText = "");
+        await session.Server.WaitForCallAsync(c => c.Command == "RingViewerTscReferenceRingSetTscTop" && (c.Parameter?.Type ?? JTokenType.Null) == JTokenType.Null);
+        Assert.False(await host.Run(() => tsc.CalculateCommand.CanExecute(null)));
+
+        await host.Run(() => boxes[0].EntryText = "12");
+        await session.Server.WaitForCallAsync(c => c.Command == "RingViewerTscReferenceRingSetTscTop" && c.Parameter?.Type == JTokenType.Float);
+        var asked = TscStates(session);
+        Assert.True(await host.Run(() => { tsc.CalculateCommand.Execute(null); return vm.IsWaitingData; }));
+        await session.Server.WaitForCommandAsync("RingViewerTscReferenceRingCalculate");
+        await host.WaitFor(() => !vm.IsWaitingData && TscStates(session) > asked + 1);
+        await host.WaitFor(() => tsc.TscReferenceRingDto.TscLeft.Value == 15);
+        Assert.Equal(new double?[] { 12, 13, 14, 15 }, await host.Run(() => new[] { tsc.TscTop, tsc.TscRight, tsc.TscBottom, tsc.TscLeft }));
+    }
+
+    [Fact]
+    public async Task Calculate_InvalidAnswerEndsTheWaitAndAsksTheTscStateAgain()
+    {
+        await using var session = await MachineSession.StartAsync();
+        var (host, _, vm) = await OpenAsync(session);
+        session.Server.AddRule(new ScenarioRule { Command = "RingViewerTscReferenceRingCalculate", Broadcasts = new() { GuidanceServerHost.MakeBroadcast("RingViewerTscReferenceRingSendValidity", false, "BasicString") } }, first: true);
+        var asked = TscStates(session);
+        var tsc = host.MauiApp.Services.GetRequiredService<TscReferenceRingVM>();
+        Assert.True(await host.Run(() => { tsc.CalculateCommand.Execute(null); return vm.IsWaitingData; }));
+        await host.WaitFor(() => !vm.IsWaitingData && TscStates(session) > asked);
+    }
+
+    [Fact]
+    public async Task RingList_ShowsARowPerRingWithItsColourAndArrow()
+    {
+        await using var session = await MachineSession.StartAsync();
+        var (host, view, vm) = await OpenAsync(session);
+        var list = await host.Run(() => view.GetVisualTreeDescendants().OfType<RingList>().Single());
+        List<Layout> Rows() => ((Layout)list.Children[0]).Children.Cast<Layout>().ToList();
+        SKBitmap arrow = null;
+        await host.Run(() =>
+        {
+            var rows = Rows();
+            Assert.True(list.Parent is Frame { IsVisible: true });
+            Assert.Equal(new[] { "1040 L 01.05. 09:10", "1041 R 01.05. 10:00\nTSC near its limit", "1042 R " }, rows.Select(Texts));
+            Assert.Equal(new[] { PririzoBrushesProvider.RingBuildListReferenceRingBackgroundColor, PririzoBrushesProvider.RingBuildListReferenceRingBackgroundColor, PririzoBrushesProvider.ColorElvinexLogoOrange }, rows.Select(Dot));
+            var canvas = (SKCanvasView)rows[0].Children[3];
+            canvas.PaintSurface += (_, e) => arrow = SKBitmap.FromImage(e.Surface.Snapshot());
+            ((IView)canvas).Arrange(new Rect(0, 0, 200, 200));
+        });
+        Assert.Equal(SKColors.Black, arrow.GetPixel(90, 118));
+
+        // Not built and not next: grey for a TSC warning or a ring built inside the machine, else white.
+        var rings = new JArray(new[] { (false, true), (true, false), (false, false) }.Select(r => new JObject
+        {
+            ["Number"] = "1043", ["Name"] = "L", ["Timestamp"] = "", ["Infos"] = new JArray(), ["IsAlreadyBuilt"] = false, ["IsFirstNextRing"] = false,
+            ["HasTscWarning"] = r.Item1, ["WillBeBuiltInsideMachine"] = r.Item2
+        }));
+        session.Server.AddRule(ScenarioRule.ObjectState("RingViewerGetRingListState", new JObject { ["RingItems"] = rings }), first: true);
+        var hidden = StatePayload(session);
+        hidden["ShowRingList"] = false;
+        await session.Server.PushBroadcast(State, hidden);
+        await host.WaitFor(() => list.Parent is Frame { IsVisible: false } && Rows()[0].Children[1] is Label { Text: "1043" });
+        var grey = PririzoBrushesProvider.RingBuildListInsideMachineBackgroundColor;
+        Assert.Equal(new[] { grey, grey, SKColors.White }, await host.Run(() => Rows().Select(Dot).ToArray()));
+    }
+
+    [Fact]
+    public async Task MessageBoxDuringSlump_IsShownAndAnswered()
+    {
+        await using var session = await MachineSession.StartAsync();
+        var (host, _, vm) = await OpenAsync(session);
+        var box = new JObject { ["Text"] = "Slump measured", ["Caption"] = "Slump", ["OkButtonText"] = "OK", ["CancelButtonText"] = "Cancel" };
+        session.Server.AddRule(new ScenarioRule { Command = "RingViewerTriggerSlumMeasurement", Broadcasts = new() { GuidanceServerHost.MakeBroadcast("CommonUserNotificationMessageBox", box) } }, first: true);
+        var shown = AlertAnswerer.Shown.Count;
+        try
+        {
+            foreach (var (accept, answer) in new[] { (true, "CommonUserNotificationMessageBoxOk"), (false, "CommonUserNotificationMessageBoxCancel") })
+            {
+                AlertAnswerer.Accept = accept;
+                await host.Run(() => vm.SlumMeasurementCommand.Execute(null));
+                await session.Server.WaitForCommandAsync(answer);
+                Assert.True(await host.Run(() => vm.IsWaitingData));
+            }
+        }
+        finally
+        {
+            AlertAnswerer.Accept = true;
+        }
+        Assert.Equal(new[] { "Slump: Slump measured", "Slump: Slump measured" }, AlertAnswerer.Shown.Skip(shown));
+    }
+
+    static string Texts(Layout row) => string.Join(" ", row.Children.OfType<Label>().Select(l => l.Text));
+
+    static SKColor Dot(Layout row) => ((SolidColorBrush)((Ellipse)row.Children[0]).Fill).Color.ToSKColor();
+
+    static int TscStates(MachineSession session) => session.Server.Received.Count(c => c.Command == "RingViewerTscReferenceRingGetState");
+
+    static JObject StatePayload(MachineSession session) =>
+        (JObject)session.Server.Rules.First(r => r.Command == State).Broadcasts[0]["Payload"].DeepClone();
+
     static async Task<(AppHost, View, RingViewerVM)> OpenAsync(MachineSession session)
     {
         await session.OpenToolsMenuAsync();
         var host = session.Host;
         var menu = await host.Run(() => (TbmManagementMenuViewModel)host.ViewProvider.CurrentView.BindingContext);
         await host.WaitFor(() => menu.IsRingViewerEnabled);
+        // The list and the TSC part each take two states: the one asked on opening and the one after the ring state.
+        var tsc = host.MauiApp.Services.GetRequiredService<TscReferenceRingVM>();
+        var list = host.MauiApp.Services.GetRequiredService<RingListVM>();
+        int tscStates = 0, listStates = 0;
+        tsc.PropertyChanged += (_, e) => tscStates += e.PropertyName == "" ? 1 : 0;
+        list.PropertyChanged += (_, e) => listStates += e.PropertyName == "" ? 1 : 0;
         await host.Run(() => menu.LaunchRingViewerCommand.Execute(null));
         await host.WaitFor(() => host.ViewProvider.CurrentViewKey == "RingViewerPage");
         var view = await host.Run(() => host.ViewProvider.CurrentView);
         var vm = await host.Run(() => (RingViewerVM)view.BindingContext);
-        await host.WaitFor(() => vm.AvailableNextRings?.Count > 0);
+        await host.WaitFor(() => vm.AvailableNextRings?.Count > 0 && tscStates == 2 && listStates == 2);
         return (host, view, vm);
     }
 }
