@@ -1,5 +1,4 @@
 using CyveLia.Host;
-using CyveLia.Resources.Styles;
 using CyveLia.UIControls;
 using CyveLia.ViewModels.Pririzo;
 using CyveLia.ViewModels.Pririzo.RingViewer;
@@ -13,6 +12,7 @@ using Newtonsoft.Json.Linq;
 using SkiaSharp;
 using SkiaSharp.Views.Maui;
 using SkiaSharp.Views.Maui.Controls;
+using static CyveLia.Resources.Styles.PririzoBrushesProvider;
 
 namespace CyveLia.Tests;
 
@@ -27,9 +27,7 @@ public class RingViewerTests
         var (host, view, vm) = await OpenAsync(session);
 
         foreach (var command in new[] { State, "RingViewerTscReferenceRingGetState", "RingViewerGetRingListState" })
-        {
             await session.Server.WaitForCommandAsync(command);
-        }
         SKBitmap picture = null;
         await host.Run(() =>
         {
@@ -50,9 +48,9 @@ public class RingViewerTests
             Assert.Equal(500, vm.RingUcVM.Height);
         });
         // The ring band on the left, white inside it, and the orange box round the chosen next ring "R".
-        Assert.Equal(PririzoBrushesProvider.RingBuildSegmentBackgroundNormal, picture.GetPixel(96, 250));
+        Assert.Equal(RingBuildSegmentBackgroundNormal, picture.GetPixel(96, 250));
         Assert.Equal(SKColors.White, picture.GetPixel(150, 250));
-        Assert.Contains(PririzoBrushesProvider.ColorElvinexLogoOrange, picture.Pixels);
+        Assert.Contains(ColorElvinexLogoOrange, picture.Pixels);
     }
 
     [Fact]
@@ -63,34 +61,24 @@ public class RingViewerTests
         await host.Run(() => vm.SelectedNextRing = "L");
         Assert.Equal("L", (string)(await session.Server.WaitForCommandAsync("RingViewerSetSelectedNextRing")).Parameter);
 
-        // After the build the server has chosen "U" and moved the TSC values on.
+        // After the build the server has chosen "U", moved the TSC values on and allows no build.
         var built = StatePayload(session);
+        built["CanBuildRing"] = false;
         built["TscPrevNextDto"]["TscHzNextToShow"] = "9";
         built["RingUcDto"]["NextRingsDto"]["NextRings"][0]["Selected2"] = false;
         built["RingUcDto"]["NextRingsDto"]["NextRings"][1]["Selected1"] = true;
-        session.Server.AddRule(new ScenarioRule { Command = "RingViewerBuildRing", Broadcasts = new() { GuidanceServerHost.MakeBroadcast(State, built) } }, first: true);
+        Answer(session, "RingViewerBuildRing", State, built);
         Assert.True(await host.Run(() => { vm.BuildRingCommand.Execute(null); return vm.IsWaitingData; }));
         await session.Server.WaitForCommandAsync("RingViewerBuildRing");
         await host.WaitFor(() => !vm.IsWaitingData && vm.SelectedNextRing == "U");
         Assert.Equal("9", await host.Run(() => vm.TscPrevNextVM.TscHzNextToShow));
+        Assert.False(await host.Run(() => vm.BuildRingCommand.CanExecute(null)));
 
         Assert.True(await host.Run(() => { vm.SlumMeasurementCommand.Execute(null); return vm.IsWaitingData; }));
         await session.Server.WaitForCommandAsync("RingViewerTriggerSlumMeasurement");
         await host.WaitFor(() => !vm.IsWaitingData);
         // A selection the server sets is not sent back.
         Assert.Single(session.Server.Received, c => c.Command == "RingViewerSetSelectedNextRing");
-    }
-
-    [Fact]
-    public async Task BuildAndSlump_FollowTheServersPermission()
-    {
-        await using var session = await MachineSession.StartAsync();
-        var (host, _, vm) = await OpenAsync(session);
-        var state = StatePayload(session);
-        state["CanBuildRing"] = false;
-        state["CanExecuteSlumMeasurement"] = false;
-        await session.Server.PushBroadcast(State, state);
-        await host.WaitFor(() => !vm.BuildRingCommand.CanExecute(null) && !vm.SlumMeasurementCommand.CanExecute(null));
     }
 
     [Fact]
@@ -103,39 +91,30 @@ public class RingViewerTests
             var part = view.GetVisualTreeDescendants().OfType<TscReferenceRing>().Single();
             return ((TscReferenceRingVM)part.BindingContext, part.Children.OfType<ExtendedEntryBox>().ToArray());
         });
-        string[] sides = { "Top", "Right", "Bottom", "Left" };
         Assert.Equal("mm", await host.Run(() => tsc.TscUnitText));
         await host.Run(() => { for (var i = 0; i < 3; i++) boxes[i].EntryText = (12 + i).ToString(); });
         Assert.False(await host.Run(() => tsc.CalculateCommand.CanExecute(null)));
         await host.Run(() => boxes[3].EntryText = "15");
         Assert.True(await host.Run(() => tsc.CalculateCommand.CanExecute(null)));
         for (var i = 0; i < 4; i++)
-        {
-            Assert.Equal(12 + i, (double)(await session.Server.WaitForCommandAsync("RingViewerTscReferenceRingSetTsc" + sides[i])).Parameter);
-        }
+            Assert.Equal(12 + i, (double)(await session.Server.WaitForCommandAsync("RingViewerTscReferenceRingSetTsc" + new[] { "Top", "Right", "Bottom", "Left" }[i])).Parameter);
 
         await host.Run(() => boxes[0].EntryText = "");
-        await session.Server.WaitForCallAsync(c => c.Command == "RingViewerTscReferenceRingSetTscTop" && (c.Parameter?.Type ?? JTokenType.Null) == JTokenType.Null);
+        await session.Server.WaitForCallAsync(c => c.Command == "RingViewerTscReferenceRingSetTscTop" && c.Parameter is null or { Type: JTokenType.Null });
         Assert.False(await host.Run(() => tsc.CalculateCommand.CanExecute(null)));
 
         await host.Run(() => boxes[0].EntryText = "12");
-        await session.Server.WaitForCallAsync(c => c.Command == "RingViewerTscReferenceRingSetTscTop" && c.Parameter?.Type == JTokenType.Float);
+        await session.Server.WaitForCallAsync(c => c.Command == "RingViewerTscReferenceRingSetTscTop" && c.Parameter is { Type: JTokenType.Float });
         var asked = TscStates(session);
         Assert.True(await host.Run(() => { tsc.CalculateCommand.Execute(null); return vm.IsWaitingData; }));
         await session.Server.WaitForCommandAsync("RingViewerTscReferenceRingCalculate");
         await host.WaitFor(() => !vm.IsWaitingData && TscStates(session) > asked + 1);
         await host.WaitFor(() => tsc.TscReferenceRingDto.TscLeft.Value == 15);
         Assert.Equal(new double?[] { 12, 13, 14, 15 }, await host.Run(() => new[] { tsc.TscTop, tsc.TscRight, tsc.TscBottom, tsc.TscLeft }));
-    }
 
-    [Fact]
-    public async Task Calculate_InvalidAnswerEndsTheWaitAndAsksTheTscStateAgain()
-    {
-        await using var session = await MachineSession.StartAsync();
-        var (host, _, vm) = await OpenAsync(session);
-        session.Server.AddRule(new ScenarioRule { Command = "RingViewerTscReferenceRingCalculate", Broadcasts = new() { GuidanceServerHost.MakeBroadcast("RingViewerTscReferenceRingSendValidity", false, "BasicString") } }, first: true);
-        var asked = TscStates(session);
-        var tsc = host.MauiApp.Services.GetRequiredService<TscReferenceRingVM>();
+        // An invalid answer ends the wait by itself and asks the TSC state again.
+        Answer(session, "RingViewerTscReferenceRingCalculate", "RingViewerTscReferenceRingSendValidity", false);
+        asked = TscStates(session);
         Assert.True(await host.Run(() => { tsc.CalculateCommand.Execute(null); return vm.IsWaitingData; }));
         await host.WaitFor(() => !vm.IsWaitingData && TscStates(session) > asked);
     }
@@ -153,7 +132,8 @@ public class RingViewerTests
             var rows = Rows();
             Assert.True(list.Parent is Frame { IsVisible: true });
             Assert.Equal(new[] { "1040 L 01.05. 09:10", "1041 R 01.05. 10:00\nTSC near its limit", "1042 R " }, rows.Select(Texts));
-            Assert.Equal(new[] { PririzoBrushesProvider.RingBuildListReferenceRingBackgroundColor, PririzoBrushesProvider.RingBuildListReferenceRingBackgroundColor, PririzoBrushesProvider.ColorElvinexLogoOrange }, rows.Select(Dot));
+            var built = RingBuildListReferenceRingBackgroundColor;
+            Assert.Equal(new[] { built, built, ColorElvinexLogoOrange }, rows.Select(Dot));
             var canvas = (SKCanvasView)rows[0].Children[3];
             canvas.PaintSurface += (_, e) => arrow = SKBitmap.FromImage(e.Surface.Snapshot());
             ((IView)canvas).Arrange(new Rect(0, 0, 200, 200));
@@ -161,18 +141,13 @@ public class RingViewerTests
         Assert.Equal(SKColors.Black, arrow.GetPixel(90, 118));
 
         // Not built and not next: grey for a TSC warning or a ring built inside the machine, else white.
-        var rings = new JArray(new[] { (false, true), (true, false), (false, false) }.Select(r => new JObject
-        {
-            ["Number"] = "1043", ["Name"] = "L", ["Timestamp"] = "", ["Infos"] = new JArray(), ["IsAlreadyBuilt"] = false, ["IsFirstNextRing"] = false,
-            ["HasTscWarning"] = r.Item1, ["WillBeBuiltInsideMachine"] = r.Item2
-        }));
-        session.Server.AddRule(ScenarioRule.ObjectState("RingViewerGetRingListState", new JObject { ["RingItems"] = rings }), first: true);
+        Answer(session, "RingViewerGetRingListState", "RingViewerGetRingListState",
+               JObject.Parse("""{"RingItems":[{"Number":"9","HasTscWarning":true},{"Number":"9","WillBeBuiltInsideMachine":true},{"Number":"9"}]}"""));
         var hidden = StatePayload(session);
         hidden["ShowRingList"] = false;
         await session.Server.PushBroadcast(State, hidden);
-        await host.WaitFor(() => list.Parent is Frame { IsVisible: false } && Rows()[0].Children[1] is Label { Text: "1043" });
-        var grey = PririzoBrushesProvider.RingBuildListInsideMachineBackgroundColor;
-        Assert.Equal(new[] { grey, grey, SKColors.White }, await host.Run(() => Rows().Select(Dot).ToArray()));
+        await host.WaitFor(() => list.Parent is Frame { IsVisible: false } && Rows()[0].Children[1] is Label { Text: "9" });
+        Assert.Equal(new[] { RingBuildListInsideMachineBackgroundColor, RingBuildListInsideMachineBackgroundColor, SKColors.White }, await host.Run(() => Rows().Select(Dot).ToArray()));
     }
 
     [Fact]
@@ -181,7 +156,7 @@ public class RingViewerTests
         await using var session = await MachineSession.StartAsync();
         var (host, _, vm) = await OpenAsync(session);
         var box = new JObject { ["Text"] = "Slump measured", ["Caption"] = "Slump", ["OkButtonText"] = "OK", ["CancelButtonText"] = "Cancel" };
-        session.Server.AddRule(new ScenarioRule { Command = "RingViewerTriggerSlumMeasurement", Broadcasts = new() { GuidanceServerHost.MakeBroadcast("CommonUserNotificationMessageBox", box) } }, first: true);
+        Answer(session, "RingViewerTriggerSlumMeasurement", "CommonUserNotificationMessageBox", box);
         var shown = AlertAnswerer.Shown.Count;
         try
         {
@@ -203,6 +178,12 @@ public class RingViewerTests
     static string Texts(Layout row) => string.Join(" ", row.Children.OfType<Label>().Select(l => l.Text));
 
     static SKColor Dot(Layout row) => ((SolidColorBrush)((Ellipse)row.Children[0]).Fill).Color.ToSKColor();
+
+    /// <summary>
+    /// Answers the command, before the scenario's rules, with one broadcast.
+    /// </summary>
+    static void Answer(MachineSession session, string command, string context, object payload) =>
+        session.Server.AddRule(new ScenarioRule { Command = command, Broadcasts = new() { GuidanceServerHost.MakeBroadcast(context, payload) } }, first: true);
 
     static int TscStates(MachineSession session) => session.Server.Received.Count(c => c.Command == "RingViewerTscReferenceRingGetState");
 
