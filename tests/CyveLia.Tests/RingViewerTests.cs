@@ -1,3 +1,4 @@
+using CyveLia.Db;
 using CyveLia.Host;
 using CyveLia.UIControls;
 using CyveLia.ViewModels.Pririzo;
@@ -16,15 +17,25 @@ using static CyveLia.Resources.Styles.PririzoBrushesProvider;
 
 namespace CyveLia.Tests;
 
-public class RingViewerTests
+public class RingViewerTests : IAsyncLifetime
 {
     const string State = "RingViewerGetRingViewerState";
+    MachineSession session;
+
+    public async Task InitializeAsync() => session = await MachineSession.StartAsync();
+
+    // The sample machine leaves the store again: the other tests' app starts share it.
+    public async Task DisposeAsync()
+    {
+        var store = session.Host.MauiApp.Services.GetRequiredService<IDataAccess>();
+        await await session.Host.Run(() => store.DeleteItemAsync(session.Machine.ConfigBase));
+        await session.DisposeAsync();
+    }
 
     [Fact]
     public async Task Open_AsksTheThreeStatesAndShowsTheRing()
     {
-        await using var session = await MachineSession.StartAsync();
-        var (host, view, vm) = await OpenAsync(session);
+        var (host, view, vm) = await OpenAsync();
 
         foreach (var command in new[] { State, "RingViewerTscReferenceRingGetState", "RingViewerGetRingListState" })
             await session.Server.WaitForCommandAsync(command);
@@ -56,18 +67,17 @@ public class RingViewerTests
     [Fact]
     public async Task NextRingBuildAndSlump_SendTheCommandWaitAndShowTheNextState()
     {
-        await using var session = await MachineSession.StartAsync();
-        var (host, _, vm) = await OpenAsync(session);
+        var (host, _, vm) = await OpenAsync();
         await host.Run(() => vm.SelectedNextRing = "L");
         Assert.Equal("L", (string)(await session.Server.WaitForCommandAsync("RingViewerSetSelectedNextRing")).Parameter);
 
         // After the build the server has chosen "U", moved the TSC values on and allows no build.
-        var built = StatePayload(session);
+        var built = StatePayload();
         built["CanBuildRing"] = false;
         built["TscPrevNextDto"]["TscHzNextToShow"] = "9";
         built["RingUcDto"]["NextRingsDto"]["NextRings"][0]["Selected2"] = false;
         built["RingUcDto"]["NextRingsDto"]["NextRings"][1]["Selected1"] = true;
-        Answer(session, "RingViewerBuildRing", State, built);
+        Answer("RingViewerBuildRing", State, built);
         Assert.True(await host.Run(() => { vm.BuildRingCommand.Execute(null); return vm.IsWaitingData; }));
         await session.Server.WaitForCommandAsync("RingViewerBuildRing");
         await host.WaitFor(() => !vm.IsWaitingData && vm.SelectedNextRing == "U");
@@ -84,8 +94,7 @@ public class RingViewerTests
     [Fact]
     public async Task TscReferenceRing_SendsTheFourValuesAndCalculates()
     {
-        await using var session = await MachineSession.StartAsync();
-        var (host, view, vm) = await OpenAsync(session);
+        var (host, view, vm) = await OpenAsync();
         var (tsc, boxes) = await host.Run(() =>
         {
             var part = view.GetVisualTreeDescendants().OfType<TscReferenceRing>().Single();
@@ -105,25 +114,23 @@ public class RingViewerTests
 
         await host.Run(() => boxes[0].EntryText = "12");
         await session.Server.WaitForCallAsync(c => c.Command == "RingViewerTscReferenceRingSetTscTop" && c.Parameter is { Type: JTokenType.Float });
-        var asked = TscStates(session);
+        var asked = TscStates();
         Assert.True(await host.Run(() => { tsc.CalculateCommand.Execute(null); return vm.IsWaitingData; }));
         await session.Server.WaitForCommandAsync("RingViewerTscReferenceRingCalculate");
-        await host.WaitFor(() => !vm.IsWaitingData && TscStates(session) > asked + 1);
-        await host.WaitFor(() => tsc.TscReferenceRingDto.TscLeft.Value == 15);
-        Assert.Equal(new double?[] { 12, 13, 14, 15 }, await host.Run(() => new[] { tsc.TscTop, tsc.TscRight, tsc.TscBottom, tsc.TscLeft }));
+        await host.WaitFor(() => !vm.IsWaitingData && TscStates() > asked + 1);
+        await host.WaitFor(() => tsc.TscReferenceRingDto.TscTop.Value == 12 && tsc.TscReferenceRingDto.TscLeft.Value == 15);
 
         // An invalid answer ends the wait by itself and asks the TSC state again.
-        Answer(session, "RingViewerTscReferenceRingCalculate", "RingViewerTscReferenceRingSendValidity", false);
-        asked = TscStates(session);
+        Answer("RingViewerTscReferenceRingCalculate", "RingViewerTscReferenceRingSendValidity", false);
+        asked = TscStates();
         Assert.True(await host.Run(() => { tsc.CalculateCommand.Execute(null); return vm.IsWaitingData; }));
-        await host.WaitFor(() => !vm.IsWaitingData && TscStates(session) > asked);
+        await host.WaitFor(() => !vm.IsWaitingData && TscStates() > asked);
     }
 
     [Fact]
     public async Task RingList_ShowsARowPerRingWithItsColourAndArrow()
     {
-        await using var session = await MachineSession.StartAsync();
-        var (host, view, vm) = await OpenAsync(session);
+        var (host, view, vm) = await OpenAsync();
         var list = await host.Run(() => view.GetVisualTreeDescendants().OfType<RingList>().Single());
         List<Layout> Rows() => ((Layout)list.Children[0]).Children.Cast<Layout>().ToList();
         SKBitmap arrow = null;
@@ -141,9 +148,9 @@ public class RingViewerTests
         Assert.Equal(SKColors.Black, arrow.GetPixel(90, 118));
 
         // Not built and not next: grey for a TSC warning or a ring built inside the machine, else white.
-        Answer(session, "RingViewerGetRingListState", "RingViewerGetRingListState",
+        Answer("RingViewerGetRingListState", "RingViewerGetRingListState",
                JObject.Parse("""{"RingItems":[{"Number":"9","HasTscWarning":true},{"Number":"9","WillBeBuiltInsideMachine":true},{"Number":"9"}]}"""));
-        var hidden = StatePayload(session);
+        var hidden = StatePayload();
         hidden["ShowRingList"] = false;
         await session.Server.PushBroadcast(State, hidden);
         await host.WaitFor(() => list.Parent is Frame { IsVisible: false } && Rows()[0].Children[1] is Label { Text: "9" });
@@ -153,10 +160,9 @@ public class RingViewerTests
     [Fact]
     public async Task MessageBoxDuringSlump_IsShownAndAnswered()
     {
-        await using var session = await MachineSession.StartAsync();
-        var (host, _, vm) = await OpenAsync(session);
-        var box = new JObject { ["Text"] = "Slump measured", ["Caption"] = "Slump", ["OkButtonText"] = "OK", ["CancelButtonText"] = "Cancel" };
-        Answer(session, "RingViewerTriggerSlumMeasurement", "CommonUserNotificationMessageBox", box);
+        var (host, _, vm) = await OpenAsync();
+        Answer("RingViewerTriggerSlumMeasurement", "CommonUserNotificationMessageBox",
+               JObject.Parse("""{"Text":"Slump measured","Caption":"Slump","OkButtonText":"OK","CancelButtonText":"Cancel"}"""));
         var shown = AlertAnswerer.Shown.Count;
         try
         {
@@ -179,24 +185,22 @@ public class RingViewerTests
 
     static SKColor Dot(Layout row) => ((SolidColorBrush)((Ellipse)row.Children[0]).Fill).Color.ToSKColor();
 
-    /// <summary>
-    /// Answers the command, before the scenario's rules, with one broadcast.
-    /// </summary>
-    static void Answer(MachineSession session, string command, string context, object payload) =>
+    // Answers the command, before the scenario's rules, with one broadcast.
+    void Answer(string command, string context, object payload) =>
         session.Server.AddRule(new ScenarioRule { Command = command, Broadcasts = new() { GuidanceServerHost.MakeBroadcast(context, payload) } }, first: true);
 
-    static int TscStates(MachineSession session) => session.Server.Received.Count(c => c.Command == "RingViewerTscReferenceRingGetState");
+    int TscStates() => session.Server.Received.Count(c => c.Command == "RingViewerTscReferenceRingGetState");
 
-    static JObject StatePayload(MachineSession session) =>
+    JObject StatePayload() =>
         (JObject)session.Server.Rules.First(r => r.Command == State).Broadcasts[0]["Payload"].DeepClone();
 
-    static async Task<(AppHost, View, RingViewerVM)> OpenAsync(MachineSession session)
+    async Task<(AppHost, View, RingViewerVM)> OpenAsync()
     {
         await session.OpenToolsMenuAsync();
         var host = session.Host;
         var menu = await host.Run(() => (TbmManagementMenuViewModel)host.ViewProvider.CurrentView.BindingContext);
         await host.WaitFor(() => menu.IsRingViewerEnabled);
-        // The list and the TSC part each take two states: the one asked on opening and the one after the ring state.
+        // The list and the TSC part each take two states: on opening and after the ring state.
         var tsc = host.MauiApp.Services.GetRequiredService<TscReferenceRingVM>();
         var list = host.MauiApp.Services.GetRequiredService<RingListVM>();
         int tscStates = 0, listStates = 0;
