@@ -137,7 +137,7 @@ public class RingViewerTests : IAsyncLifetime
         await host.Run(() =>
         {
             var rows = Rows();
-            Assert.True(list.Parent is Frame { IsVisible: true });
+            Assert.True(list.Parent is VisualElement { IsVisible: true });
             Assert.Equal(new[] { "1040 L 01.05. 09:10", "1041 R 01.05. 10:00\nTSC near its limit", "1042 R " }, rows.Select(Texts));
             var built = RingBuildListReferenceRingBackgroundColor;
             Assert.Equal(new[] { built, built, ColorElvinexLogoOrange }, rows.Select(Dot));
@@ -153,7 +153,7 @@ public class RingViewerTests : IAsyncLifetime
         var hidden = StatePayload();
         hidden["ShowRingList"] = false;
         await session.Server.PushBroadcast(State, hidden);
-        await host.WaitFor(() => list.Parent is Frame { IsVisible: false } && Rows()[0].Children[1] is Label { Text: "9" });
+        await host.WaitFor(() => list.Parent is VisualElement { IsVisible: false } && Rows()[0].Children[1] is Label { Text: "9" });
         Assert.Equal(new[] { RingBuildListInsideMachineBackgroundColor, RingBuildListInsideMachineBackgroundColor, SKColors.White }, await host.Run(() => Rows().Select(Dot).ToArray()));
     }
 
