@@ -24,13 +24,7 @@ public class RingViewerTests : IAsyncLifetime
 
     public async Task InitializeAsync() => session = await MachineSession.StartAsync();
 
-    // The sample machine leaves the store again: the other tests' app starts share it.
-    public async Task DisposeAsync()
-    {
-        var store = session.Host.MauiApp.Services.GetRequiredService<IDataAccess>();
-        await await session.Host.Run(() => store.DeleteItemAsync(session.Machine.ConfigBase));
-        await session.DisposeAsync();
-    }
+    public async Task DisposeAsync() => await session.DisposeAsync();
 
     [Fact]
     public async Task Open_AsksTheThreeStatesAndShowsTheRing()
