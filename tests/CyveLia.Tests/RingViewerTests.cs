@@ -1,4 +1,3 @@
-using CyveLia.Db;
 using CyveLia.Host;
 using CyveLia.UIControls;
 using CyveLia.ViewModels.Pririzo;
