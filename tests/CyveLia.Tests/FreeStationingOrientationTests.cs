@@ -1,9 +1,7 @@
 using System.Windows.Input;
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;
-using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json.Linq;
-using CyveLia.Db;
 using CyveLia.Extensions;
 using CyveLia.Host;
 using CyveLia.ViewModels.Pririzo;
@@ -26,21 +24,20 @@ public class FreeStationingOrientationTests : IAsyncLifetime
     const string Fs = "FreeStationingWizard", Or = "OrientationWizard", Menu = "TbmManagementMenu";
     MachineSession m_session;
 
-    public Task InitializeAsync() => Task.CompletedTask;
-
-    /// <summary>Removes the stored machine, so the next test's app starts with the list it stores, and ends the session.</summary>
-    public async Task DisposeAsync()
+    /// <summary>The stand-in and the app with the tools menu of the sample machine shown, its wizards enabled.</summary>
+    public async Task InitializeAsync()
     {
-        var store = m_session.Host.MauiApp.Services.GetRequiredService<IDataAccess>();
-        await await m_session.Host.Run(() => store.DeleteItemAsync(m_session.Machine.ConfigBase));
-        await m_session.DisposeAsync();
+        m_session = await MachineSession.StartAsync();
+        await m_session.OpenToolsMenuAsync();
+        await m_session.Host.WaitFor(() => m_session.Host.ViewProvider.CurrentView.BindingContext is TbmManagementMenuViewModel { IsFreeStationingEnabled: true, IsOrientationEnabled: true });
     }
+
+    public async Task DisposeAsync() => await m_session.DisposeAsync();
 
     [Fact]
     public async Task FreeStationing_FromToolsMenu_PageByPageToFinish()
     {
-        var s = await OpenMenuAsync();
-        var h = s.Host;
+        var (s, h) = (m_session, m_session.Host);
         var p1 = await LaunchAsync<Fs1>(h, m => m.LaunchFreeStationCommand);
         Assert.Contains("ST-07", await ShownAsync(h));
         await h.Run(() =>
@@ -72,8 +69,7 @@ public class FreeStationingOrientationTests : IAsyncLifetime
     [Fact]
     public async Task NewBacksightPrism_GoesOnToPages4And5_AndMeasuresAnotherPrism()
     {
-        var s = await OpenMenuAsync();
-        var h = s.Host;
+        var (s, h) = (m_session, m_session.Host);
         await LaunchAsync<Fs1>(h, m => m.LaunchNewBacksightPrismCommand);
         Assert.False((await NextAsync<Fs3>(h, Fs + "Page3")).IsLastPage);
         var p4 = await NextAsync<Fs4>(h, Fs + "Page4");
@@ -101,8 +97,7 @@ public class FreeStationingOrientationTests : IAsyncLifetime
     [Fact]
     public async Task PositionDetermination_StartsNavigation_AndFinishOpensThePositionView()
     {
-        var s = await OpenMenuAsync();
-        var h = s.Host;
+        var (s, h) = (m_session, m_session.Host);
         Assert.True((await LaunchAsync<Fs1>(h, m => m.LaunchPositionDeterminationCommand)).IsAutomaticFreeStationing);
         await s.Server.WaitForCommandAsync("TbmManagementMenuNavigationStart");
         Assert.True((await NextAsync<Fs3>(h, Fs + "Page3")).IsLastPage);
@@ -113,8 +108,7 @@ public class FreeStationingOrientationTests : IAsyncLifetime
     [Fact]
     public async Task FreeStationingCancel_ShowsCancellingUntilTheServerConfirms_AndDisconnectedLeavesAtOnce()
     {
-        var s = await OpenMenuAsync();
-        var h = s.Host;
+        var (s, h) = (m_session, m_session.Host);
         s.Server.AddRule(new ScenarioRule { Command = Fs + "Cancel" }, first: true);
         var p1 = await LaunchAsync<Fs1>(h, m => m.LaunchFreeStationCommand);
         var p3 = await NextAsync<Fs3>(h, Fs + "Page3");
@@ -133,8 +127,7 @@ public class FreeStationingOrientationTests : IAsyncLifetime
     [Fact]
     public async Task FreeStationingFailure_IsShownAsInfoText_AndInTheErrorDialog()
     {
-        var s = await OpenMenuAsync();
-        var h = s.Host;
+        var (s, h) = (m_session, m_session.Host);
         var invalid = Answer(s.Server, Fs + "Page1SetNumberSets", Fs + "Page1GetState", p => p["NumberSets"] = JObject.FromObject(new { Value = 0, IsValid = false, ValidationError = "Between 1 and 10 sets" }));
         invalid.Parameter = 0;
         var failed = Answer(s.Server, Fs + "Page3GetState", Fs + "Page3GetState", p => p.Merge(JObject.FromObject(new
@@ -162,8 +155,7 @@ public class FreeStationingOrientationTests : IAsyncLifetime
     [Fact]
     public async Task FreeStationingPrevious_StepsBackAsTheWizardSays()
     {
-        var s = await OpenMenuAsync();
-        var h = s.Host;
+        var (s, h) = (m_session, m_session.Host);
         var p1 = await LaunchAsync<Fs1>(h, m => m.LaunchNewBacksightPrismCommand);
         foreach (var (page, next) in new[] { ("Page3", true), ("Page1", false), ("Page3", true), ("Page4", true), ("Page5", true), ("Page4", false), ("Page1", false) })
         {
@@ -179,8 +171,7 @@ public class FreeStationingOrientationTests : IAsyncLifetime
     [Fact]
     public async Task Orientation_Page1SendsTheSettings_AndPage1bAimsWithTheJoystick()
     {
-        var s = await OpenMenuAsync();
-        var h = s.Host;
+        var (s, h) = (m_session, m_session.Host);
         var p1 = await LaunchAsync<Or1>(h, m => m.LaunchOrientationWizardCommand);
         Assert.Subset((await ShownAsync(h)).ToHashSet(), new HashSet<string> { "ST-07", "BS1", "BS2" });
         await h.Run(() =>
@@ -213,8 +204,7 @@ public class FreeStationingOrientationTests : IAsyncLifetime
     [Fact]
     public async Task Orientation_Page2_ShowsTheResult_SavesPoints_AndFinishReturnsToTheMenu()
     {
-        var s = await OpenMenuAsync();
-        var h = s.Host;
+        var (s, h) = (m_session, m_session.Host);
         await LaunchAsync<Or1>(h, m => m.LaunchOrientationWizardCommand);
         var p2 = await NextAsync<Or2>(h, Or + "Page2");
         var shown = await ShownAsync(h);
@@ -230,8 +220,7 @@ public class FreeStationingOrientationTests : IAsyncLifetime
     [Fact]
     public async Task Orientation_PreviousStepsBack_AndCancelWaitsForTheServer()
     {
-        var s = await OpenMenuAsync();
-        var h = s.Host;
+        var (s, h) = (m_session, m_session.Host);
         await LaunchAsync<Or1>(h, m => m.LaunchOrientationWizardCommand);
         await NextAsync<Or2>(h, Or + "Page2");
         await NextAsync<Or1>(h, Or + "Page1", false);
@@ -239,14 +228,6 @@ public class FreeStationingOrientationTests : IAsyncLifetime
         Assert.Equal((true, Or + "Page2"), await h.Run(() => { p2.CancelCommand.Execute(null); return (h.ViewProvider.IsCancelling, h.ViewProvider.CurrentViewKey); }));
         await h.WaitFor(() => h.ViewProvider.CurrentViewKey == Menu && !h.ViewProvider.IsCancelling);
         Assert.Equal(new[] { "Next", "Previous", "Next", "Cancel" }, Sent(s, Or).Where(c => !c.StartsWith("Page")));
-    }
-
-    async Task<MachineSession> OpenMenuAsync()
-    {
-        var session = m_session = await MachineSession.StartAsync();
-        await session.OpenToolsMenuAsync();
-        await session.Host.WaitFor(() => session.Host.ViewProvider.CurrentView.BindingContext is TbmManagementMenuViewModel { IsFreeStationingEnabled: true, IsOrientationEnabled: true });
-        return session;
     }
 
     /// <summary>Taps a tools menu button and waits for the wizard's first page with its state.</summary>
