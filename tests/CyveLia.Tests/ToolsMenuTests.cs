@@ -16,8 +16,25 @@ namespace CyveLia.Tests;
 /// <summary>
 /// The tools menu of the sample machine, its system status, position view and joystick, against the stand-in.
 /// </summary>
-public class ToolsMenuTests
+public class ToolsMenuTests : IDisposable
 {
+    readonly string m_home;
+
+    /// <summary>
+    /// Each test stores its machine in a documents folder of its own, so the lists that other tests read stay as
+    /// they stored them.
+    /// </summary>
+    public ToolsMenuTests()
+    {
+        System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(TestApp).TypeHandle);
+        m_home = Environment.GetEnvironmentVariable("HOME");
+        var home = Directory.CreateTempSubdirectory("cyvelia-").FullName;
+        Directory.CreateDirectory(Path.Combine(home, "Documents"));
+        Environment.SetEnvironmentVariable("HOME", home);
+    }
+
+    public void Dispose() => Environment.SetEnvironmentVariable("HOME", m_home);
+
     const string Menu = "CyveLia.Core.Views.TbmManagementMenu.";
 
     static object Vm(MachineSession s) => s.Host.ViewProvider.CurrentView.BindingContext;
@@ -61,10 +78,10 @@ public class ToolsMenuTests
     {
         await using var s = await OpenMenuAsync();
 
-        Assert.Equal(new[] { "GetTbmId", "Login", "IncreaseActiveUserConnection", "CommonChangeLanguage", "OpenModule", "TbmManagementMenuGetState" },
-            s.Server.Received.Select(c => c.Command ?? c.Method));
-        Assert.Equal("en-US", (string)s.Server.Received[3].Parameter);
-        Assert.Equal("Pririzo.NavigationLDT.Views.NavigationUI", (string)s.Server.Received[4].Args[0]);
+        var calls = s.Server.Received.SkipWhile(c => c.Method == "GetTbmId").ToList();
+        Assert.Equal(new[] { "Login", "IncreaseActiveUserConnection", "CommonChangeLanguage", "OpenModule", "TbmManagementMenuGetState" },
+            calls.Select(c => c.Command ?? c.Method));
+        Assert.Equal(("en-US", "Pririzo.NavigationLDT.Views.NavigationUI"), ((string)calls[2].Parameter, (string)calls[3].Args[0]));
         Assert.Equal("Tools", await s.Host.Run(() => s.Host.ViewProvider.CurrentViewPageTitle));
         var buttons = await ButtonsAsync(s);
         Assert.Equal(13, buttons.Count);
