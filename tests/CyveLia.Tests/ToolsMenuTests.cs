@@ -44,6 +44,8 @@ public class ToolsMenuTests : IDisposable
 
     static bool IsShown(Element e) => e is not VisualElement { IsVisible: false } && (e.Parent is not Element p || IsShown(p));
 
+    static Task ShownAsync(MachineSession s, string viewKey) => s.Host.WaitFor(() => s.Host.ViewProvider.CurrentViewKey == viewKey);
+
     static Task<Dictionary<string, bool>> ButtonsAsync(MachineSession s) =>
         s.Host.Run(() => Shown<Button>(s).ToDictionary(b => b.Text, b => b.IsEnabled));
 
@@ -148,7 +150,7 @@ public class ToolsMenuTests : IDisposable
             (string)s.Server.Received.First(c => c.Method == "OpenModule").Args[0]);
 
         await TapAsync(s, text.StartsWith("Assistants.") ? "CyveLia.Core.Modules.Navigation." + text : Menu + text);
-        await s.Host.WaitFor(() => s.Host.ViewProvider.CurrentViewKey == firstPage);
+        await ShownAsync(s, firstPage);
         Assert.Contains(s.Server.Received, c => c.Command == launch || c.Method == "OpenModule" && (string)c.Args[0] == launch);
     }
 
@@ -164,7 +166,7 @@ public class ToolsMenuTests : IDisposable
 
         await TapAsync(s, Menu + "Relocation");
         await s.Server.WaitForCommandAsync("TbmManagementMenuOkResponseForDialog");
-        await s.Host.WaitFor(() => s.Host.ViewProvider.CurrentViewKey == "TbmManagementMenu");
+        await ShownAsync(s, "TbmManagementMenu");
         Assert.Contains("Failure: No station set up", AlertAnswerer.Shown);
         await s.Host.WaitFor(() => s.Server.Received.SkipWhile(c => c.Command != "TbmManagementMenuOkResponseForDialog").Any(c => c.Command == "TbmManagementMenuGetState"));
     }
@@ -176,7 +178,7 @@ public class ToolsMenuTests : IDisposable
         await s.Server.PushBroadcast("TbmManagementMenuGetState", MenuState(s, st => { st["IsRelocationStarted"] = true; st["IsAnyWizardActive"] = true; }));
 
         await s.Server.WaitForCommandAsync("CommonCurrentPage");
-        await s.Host.WaitFor(() => s.Host.ViewProvider.CurrentViewKey == "RelocationWizardPage2");
+        await ShownAsync(s, "RelocationWizardPage2");
         await s.Server.WaitForCommandAsync("RelocationWizardPage2GetState");
     }
 
@@ -188,7 +190,7 @@ public class ToolsMenuTests : IDisposable
         await s.Server.PushBroadcast("CommonTerminateRemoteConnection", "Shift ended", "BasicString");
 
         await s.Server.WaitForCommandAsync("CommonCloseOverlayWindow");
-        await s.Host.WaitFor(() => s.Host.ViewProvider.CurrentViewKey == "LandingPage");
+        await ShownAsync(s, "LandingPage");
         Assert.Contains("Connection: Shift ended", AlertAnswerer.Shown);
         await s.Host.WaitFor(() => s.Server.Links.All(l => l.ConnectionId != menuLink));
     }
@@ -207,7 +209,7 @@ public class ToolsMenuTests : IDisposable
 
         await BackAsync(s);
         await s.Server.WaitForCommandAsync("NavigationSystemStatusLeaving");
-        Assert.Equal("TbmManagementMenu", await s.Host.Run(() => s.Host.ViewProvider.CurrentViewKey));
+        await ShownAsync(s, "TbmManagementMenu");
     }
 
     static SKColor[] Pixels(SKImage image) => SKBitmap.FromImage(image).Pixels;
@@ -277,6 +279,6 @@ public class ToolsMenuTests : IDisposable
 
         await BackAsync(s);
         await s.Server.WaitForCommandAsync("JoystickDialogJoystickDialogClose");
-        await s.Host.WaitFor(() => s.Host.ViewProvider.CurrentViewKey == "TbmManagementMenu");
+        await ShownAsync(s, "TbmManagementMenu");
     }
 }
