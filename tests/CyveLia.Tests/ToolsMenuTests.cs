@@ -16,25 +16,8 @@ namespace CyveLia.Tests;
 /// <summary>
 /// The tools menu of the sample machine, its system status, position view and joystick, against the stand-in.
 /// </summary>
-public class ToolsMenuTests : IDisposable
+public class ToolsMenuTests
 {
-    readonly string m_home;
-
-    /// <summary>
-    /// Each test stores its machine in a documents folder of its own, so the lists that other tests read stay as
-    /// they stored them.
-    /// </summary>
-    public ToolsMenuTests()
-    {
-        System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(TestApp).TypeHandle);
-        m_home = Environment.GetEnvironmentVariable("HOME");
-        var home = Directory.CreateTempSubdirectory("cyvelia-").FullName;
-        Directory.CreateDirectory(Path.Combine(home, "Documents"));
-        Environment.SetEnvironmentVariable("HOME", home);
-    }
-
-    public void Dispose() => Environment.SetEnvironmentVariable("HOME", m_home);
-
     const string Menu = "CyveLia.Core.Views.TbmManagementMenu.";
 
     static object Vm(MachineSession s) => s.Host.ViewProvider.CurrentView.BindingContext;
