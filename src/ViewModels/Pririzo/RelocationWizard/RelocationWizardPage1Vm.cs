@@ -27,6 +27,7 @@ public class RelocationWizardPage1VM : RelocationWizardPageBase
     private string m_numberSets;
     private bool m_isTwoFaces;
     private bool m_isCheckTpActive;
+    private PrismMeasurementListItemDto m_otherSelectedPrism;
     /// <summary>
     /// True while server state is being copied into the properties. The setters check it so values
     /// that came from the server are not sent back to it.
@@ -98,7 +99,15 @@ public class RelocationWizardPage1VM : RelocationWizardPageBase
         }
     }
 
-    public PrismMeasurementListItemDto OtherSelectedPrism { get; set; }
+    public PrismMeasurementListItemDto OtherSelectedPrism
+    {
+        get => m_otherSelectedPrism;
+        set
+        {
+            m_otherSelectedPrism = value;
+            ((RelayCommand)AddPrismCommand).NotifyCanExecuteChanged();
+        }
+    }
 
     public RelocationWizardPage1VM(IWebSocketService webSocketService, IViewProvider viewProvider)
         : base(webSocketService, viewProvider)

@@ -42,6 +42,7 @@ namespace CyveLia.ViewModels.Pririzo.RelocationWizard
         private string m_numberSets;
         private bool m_isTwoFaces;
         private bool m_useJoystick;
+        private PrismMeasurementListItemDto m_otherSelectedPrism;
         /// <summary>
         /// True only while Handle copies server state in, so setters skip sending commands.
         /// </summary>
@@ -135,8 +136,12 @@ namespace CyveLia.ViewModels.Pririzo.RelocationWizard
 
         public PrismMeasurementListItemDto OtherSelectedPrism
         {
-            get;
-            set;
+            get => m_otherSelectedPrism;
+            set
+            {
+                m_otherSelectedPrism = value;
+                ((RelayCommand)AddPrismCommand).NotifyCanExecuteChanged();
+            }
         }
 
         #endregion
