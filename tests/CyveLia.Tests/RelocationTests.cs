@@ -1,0 +1,221 @@
+using System.Windows.Input;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Maui.Controls;
+using Microsoft.Maui.Dispatching;
+using CyveLia.ViewModels.Pririzo;
+using CyveLia.ViewModels.Pririzo.RelocationWizard;
+using GuidanceServer;
+
+namespace CyveLia.Tests;
+
+public class RelocationTests
+{
+    [Fact]
+    public async Task Relocation_RunsFromTheToolsMenuThroughEveryPageToFinish()
+    {
+        await using var session = await OpenPage1Async();
+        var host = session.Host;
+
+        var page1 = await host.Run(() => (RelocationWizardPage1VM)host.ViewProvider.CurrentView.BindingContext);
+        await host.Run(() =>
+        {
+            Assert.Equal("Relocation", host.ViewProvider.CurrentViewDto.DialogTitle);
+            var screen = Texts(host.ViewProvider.CurrentView);
+            Assert.Contains("ST-07", screen);
+            Assert.Contains("TP1 (2024-05-01 10:00)", screen);
+            Assert.Equal(new[] { "BS1", "BS2" }, page1.BacksightPrisms.Select(p => p.PointID));
+            Assert.Equal("P10", page1.RelocationWizardPage1Dto.OtherPrisms.Single().PointID);
+            page1.IsTwoFaces = false;
+            page1.NumberSets = "3";
+            page1.BacksightPrisms[1].IsToBeMeasured = false;
+        });
+        Assert.False(await Sent<bool>(session, "RelocationWizardPage1SetTwoFaces"));
+        Assert.Equal(3, await Sent<int>(session, "RelocationWizardPage1SetNumberSets"));
+        Assert.Equal("BS2", (await Sent<KeyValuePair<string, bool>>(session, "RelocationWizardPage1SetPointWhetherMeasured")).Key);
+
+        var page2 = await NextAsync<RelocationWizardPage2VM>(host, page1, "RelocationWizardPage2");
+        await host.WaitFor(() => !page2.IsWaitingData && page2.PrismList.Count == 2);
+        await host.Run(() => Assert.Contains("[mm]", page2.QCorrectionHeader));
+
+        var page3 = await NextAsync<RelocationWizardPage3VM>(host, page2, "RelocationWizardPage3");
+        await host.WaitFor(() => page3.PointId == "ST-08" && !page3.IsWaitingData);
+        Assert.Equal("", await Sent<string>(session, "RelocationWizardPage3SetPointId"));
+        await host.Run(() =>
+        {
+            Assert.Equal("Circular prism", page3.SelectedPrismType.Value);
+            Assert.Equal("1240", page3.PosChainage);
+            page3.PosHor = "2.5";
+            page3.AimManually = true;
+        });
+        Assert.Equal(2.5, await Sent<double>(session, "RelocationWizardPage3SetPosHor"));
+        Assert.True(await Sent<bool>(session, "RelocationWizardPage3SetAimManually"));
+        await host.WaitFor(() => page3.UseJoystick && page3.NextCommand.CanExecute(null));
+
+        var page3b = await NextAsync<RelocationWizardPage3bVM>(host, page3, "RelocationWizardPage3b");
+        await host.WaitFor(() => page3b.IsJoystickEnabled && page3b.TurningSpeed == 1);
+        await host.Run(() =>
+        {
+            page3b.TurnToDirectionCommand.Execute("Left");
+            page3b.TurnToDirectionStopCommand.Execute(null);
+            page3b.TurningSpeed = 2;
+        });
+        Assert.Equal("Left", await Sent<string>(session, "RelocationWizardPage3bTurnToDirection"));
+        await session.Server.WaitForCommandAsync("RelocationWizardPage3bTurnToDirectionStop");
+        Assert.Equal(2, await Sent<int>(session, "RelocationWizardPage3bSetTurningSpeed"));
+
+        var page4 = await NextAsync<RelocationWizardPage4VM>(host, page3b, "RelocationWizardPage4");
+        await host.WaitFor(() => !page4.IsWaitingData);
+        await host.Run(() =>
+        {
+            Assert.Equal("ST-08", page4.RelocationWizardPage4Dto.PointId);
+            Assert.Contains("5432.101", Texts(host.ViewProvider.CurrentView));
+        });
+
+        var page5 = await NextAsync<RelocationWizardPage5VM>(host, page4, "RelocationWizardPage5");
+        await host.WaitFor(() => !page5.IsWaitingData && page5.BacksightPrisms.Count == 2);
+        await host.Run(() => page5.UseJoystick = true);
+        Assert.True(await Sent<bool>(session, "RelocationWizardPage5SetJoystickUsage"));
+
+        var page5b = await NextAsync<RelocationWizardPage5bVM>(host, page5, "RelocationWizardPage5b");
+        await host.WaitFor(() => page5b.IsJoystickEnabled);
+
+        var page6 = await NextAsync<RelocationWizardPage6VM>(host, page5b, "RelocationWizardPage6");
+        await host.WaitFor(() => !page6.IsWaitingData && page6.PrismList.Count == 2);
+        await host.Run(() => page6.PrismList[0].IsToBeSaved = false);
+        Assert.Equal("BS1", (await Sent<KeyValuePair<string, bool>>(session, "RelocationWizardPage6SetPointWhetherSaved")).Key);
+
+        var page7 = await NextAsync<RelocationWizardPage7VM>(host, page6, "RelocationWizardPage7");
+        await host.WaitFor(() => !page7.IsWaitingData);
+        await host.Run(() => Assert.Contains("Deviation [m]\n5432.101\n5432.103\n0.002", Texts(host.ViewProvider.CurrentView)));
+        await host.Run(() => page7.RepeatCommand.Execute(null));
+        await session.Server.WaitForCommandAsync("RelocationWizardPage7Repeat");
+
+        await host.Run(() => page7.NextCommand.Execute(null));
+        await session.Server.WaitForCommandAsync("RelocationWizardFinish");
+        await host.WaitFor(() => host.ViewProvider.CurrentViewKey == "TbmManagementMenu");
+    }
+
+    [Fact]
+    public async Task AddPrism_OnPages1And5_IsUsableOncePickedAndSendsThePrism()
+    {
+        await using var session = await OpenPage1Async();
+        var host = session.Host;
+        RelocationWizardPageBase page = await host.Run(() => (RelocationWizardPage1VM)host.ViewProvider.CurrentView.BindingContext);
+        foreach (var (key, command) in new[] { ("RelocationWizardPage1", "RelocationWizardPage1AddBacksightPrism"), ("RelocationWizardPage5", "RelocationWizardPage5AddBacksightPrism") })
+        {
+            page = await WalkToAsync(host, page, key);
+            var add = await host.Run(() => host.ViewProvider.CurrentView.GetVisualTreeDescendants().OfType<Button>()
+                .Single(b => b.Command == page.GetType().GetProperty("AddPrismCommand")!.GetValue(page)));
+            var picker = await host.Run(() => host.ViewProvider.CurrentView.GetVisualTreeDescendants().OfType<Picker>().Single(p => p.ItemsSource?.Count > 0));
+            await host.Run(() => Assert.False(add.IsEnabled));
+            await host.Run(() => page.GetType().GetProperty("OtherSelectedPrism")!.SetValue(page, picker.ItemsSource[0]));
+            await host.Run(() => Assert.True(add.IsEnabled));
+            await host.Run(() => add.Command.Execute(null));
+            Assert.Equal("P10", await Sent<string>(session, command));
+        }
+    }
+
+    [Fact]
+    public async Task PreviousGoesBackAndCancel_LeavesOnlyWhenTheServerConfirms()
+    {
+        await using var session = await OpenPage1Async();
+        var host = session.Host;
+        var page1 = await host.Run(() => (RelocationWizardPage1VM)host.ViewProvider.CurrentView.BindingContext);
+        var page2 = await NextAsync<RelocationWizardPage2VM>(host, page1, "RelocationWizardPage2");
+        await host.WaitFor(() => page2.PreviousCommand.CanExecute(null));
+        await host.Run(() => page2.PreviousCommand.Execute(null));
+        await session.Server.WaitForCommandAsync("RelocationWizardPrevious");
+        await host.WaitFor(() => host.ViewProvider.CurrentViewKey == "RelocationWizardPage1");
+
+        session.Server.AddRules("""[{"command":"RelocationWizardCancel","sameAs":["RelocationWizardPage2GetState"],"delayMs":1000}]""", first: true);
+        page2 = await NextAsync<RelocationWizardPage2VM>(host, page1, "RelocationWizardPage2");
+        await host.Run(() => page2.CancelCommand.Execute(null));
+        await session.Server.WaitForCommandAsync("RelocationWizardCancel");
+        await host.Run(() => Assert.Equal((true, "RelocationWizardPage2"), (host.ViewProvider.IsCancelling, host.ViewProvider.CurrentViewKey)));
+        await host.WaitFor(() => host.ViewProvider.CurrentViewKey == "TbmManagementMenu");
+    }
+
+    [Fact]
+    public async Task Cancel_WhileDisconnected_LeavesAtOnce()
+    {
+        await using var session = await OpenPage1Async();
+        var host = session.Host;
+        var page1 = await host.Run(() => (RelocationWizardPage1VM)host.ViewProvider.CurrentView.BindingContext);
+        await session.Server.StopAsync();
+        await host.WaitFor(() => page1.State != CyveLia.Models.ConnectionState.Connected);
+        await host.Run(() => page1.CancelCommand.Execute(null));
+        await host.Run(() => Assert.Equal("TbmManagementMenu", host.ViewProvider.CurrentViewKey));
+    }
+
+    [Fact]
+    public async Task Cancel_UnconfirmedFor15Seconds_LeavesOnTheNextTapAndSendsTheRelocationCancel()
+    {
+        await using var session = await OpenPage1Async();
+        var host = session.Host;
+        var page1 = await host.Run(() => (RelocationWizardPage1VM)host.ViewProvider.CurrentView.BindingContext);
+        session.Server.OnInvoke = call => call.Command == "RelocationWizardCancel" ? ScenarioRule.For("Command") : null;
+        await host.Run(() => page1.CancelCommand.Execute(null));
+        await session.Server.WaitForCommandAsync("RelocationWizardCancel");
+        await Task.Delay(15500);
+        session.Server.ClearReceived();
+        await host.Run(() => page1.CancelCommand.Execute(null));
+        await host.Run(() => Assert.Equal("TbmManagementMenu", host.ViewProvider.CurrentViewKey));
+        await session.Server.WaitForCommandAsync("RelocationWizardCancel");
+    }
+
+    /// <summary>
+    /// Opens the tools menu and taps Relocation; returns once page 1 shows its state.
+    /// </summary>
+    private static async Task<MachineSession> OpenPage1Async()
+    {
+        var session = await MachineSession.StartAsync();
+        await session.OpenToolsMenuAsync();
+        var host = session.Host;
+        var menu = await host.Run(() => (TbmManagementMenuViewModel)host.ViewProvider.CurrentView.BindingContext);
+        await host.WaitFor(() => menu.IsRelocationEnabled && menu.HasPermissionForRelocation);
+        await host.Run(() => menu.LaunchRelocationCommand.Execute(null));
+        await session.Server.WaitForCommandAsync("TbmManagementMenuLaunchRelocationWizard");
+        await host.WaitFor(() => host.ViewProvider.CurrentView?.BindingContext is RelocationWizardPage1VM { RelocationWizardPage1Dto: not null });
+        return session;
+    }
+
+    /// <summary>
+    /// Taps Next once it is enabled and returns the view model of the page shown next.
+    /// </summary>
+    private static async Task<T> NextAsync<T>(CyveLia.Host.AppHost host, RelocationWizardPageBase page, string key) where T : RelocationWizardPageBase
+    {
+        await host.WaitFor(() => page.NextCommand.CanExecute(null));
+        await host.Run(() => page.NextCommand.Execute(null));
+        await host.WaitFor(() => host.ViewProvider.CurrentViewKey == key);
+        return await host.Run(() => (T)host.ViewProvider.CurrentView.BindingContext);
+    }
+
+    /// <summary>
+    /// Taps Next from page to page until the page of the key is shown; returns its view model.
+    /// </summary>
+    private static async Task<RelocationWizardPageBase> WalkToAsync(CyveLia.Host.AppHost host, RelocationWizardPageBase page, string key)
+    {
+        while (await host.Run(() => host.ViewProvider.CurrentViewKey) != key)
+        {
+            var from = page;
+            await host.WaitFor(() => from.NextCommand.CanExecute(null));
+            await host.Run(() => from.NextCommand.Execute(null));
+            await host.WaitFor(() => host.ViewProvider.CurrentView.BindingContext != from);
+            page = await host.Run(() => (RelocationWizardPageBase)host.ViewProvider.CurrentView.BindingContext);
+        }
+        return page;
+    }
+
+    /// <summary>
+    /// Waits for the command at the stand-in and returns its parameter.
+    /// </summary>
+    private static async Task<T> Sent<T>(MachineSession session, string command) =>
+        (await session.Server.WaitForCommandAsync(command)).Parameter!.ToObject<T>();
+
+    /// <summary>
+    /// The texts of the shown labels and entries, in the order of the visual tree.
+    /// </summary>
+    private static string Texts(IVisualTreeElement element) => element is VisualElement { IsVisible: false } ? "" :
+        string.Join("\n", new[] { (element as Label)?.Text ?? (element as InputView)?.Text }
+            .Concat(element.GetVisualChildren().Select(Texts)).Where(t => !string.IsNullOrEmpty(t)));
+}
