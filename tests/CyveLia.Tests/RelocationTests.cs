@@ -1,22 +1,38 @@
-using System.Windows.Input;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui.Controls;
-using Microsoft.Maui.Dispatching;
+using CyveLia.Db;
 using CyveLia.ViewModels.Pririzo;
 using CyveLia.ViewModels.Pririzo.RelocationWizard;
 using GuidanceServer;
 
 namespace CyveLia.Tests;
 
-public class RelocationTests
+public class RelocationTests : IAsyncLifetime
 {
+    private MachineSession m_session;
+
+    private CyveLia.Host.AppHost Host => m_session.Host;
+
+    public Task InitializeAsync() => Task.CompletedTask;
+
+    /// <summary>
+    /// Removes the stored machine, so that later tests find the machine list as they left it, and
+    /// stops the app and the stand-in.
+    /// </summary>
+    public async Task DisposeAsync()
+    {
+        var store = Host.MauiApp.Services.GetRequiredService<IDataAccess>();
+        await await Host.Run(() => store.DeleteItemAsync(m_session.Machine.ConfigBase));
+        await m_session.DisposeAsync();
+    }
+
     [Fact]
     public async Task Relocation_RunsFromTheToolsMenuThroughEveryPageToFinish()
     {
-        await using var session = await OpenPage1Async();
-        var host = session.Host;
+        var session = await OpenPage1Async();
+        var host = Host;
 
-        var page1 = await host.Run(() => (RelocationWizardPage1VM)host.ViewProvider.CurrentView.BindingContext);
+        var page1 = await Current<RelocationWizardPage1VM>();
         await host.Run(() =>
         {
             Assert.Equal("Relocation", host.ViewProvider.CurrentViewDto.DialogTitle);
@@ -33,11 +49,11 @@ public class RelocationTests
         Assert.Equal(3, await Sent<int>(session, "RelocationWizardPage1SetNumberSets"));
         Assert.Equal("BS2", (await Sent<KeyValuePair<string, bool>>(session, "RelocationWizardPage1SetPointWhetherMeasured")).Key);
 
-        var page2 = await NextAsync<RelocationWizardPage2VM>(host, page1, "RelocationWizardPage2");
+        var page2 = await NextAsync<RelocationWizardPage2VM>(page1, "RelocationWizardPage2");
         await host.WaitFor(() => !page2.IsWaitingData && page2.PrismList.Count == 2);
         await host.Run(() => Assert.Contains("[mm]", page2.QCorrectionHeader));
 
-        var page3 = await NextAsync<RelocationWizardPage3VM>(host, page2, "RelocationWizardPage3");
+        var page3 = await NextAsync<RelocationWizardPage3VM>(page2, "RelocationWizardPage3");
         await host.WaitFor(() => page3.PointId == "ST-08" && !page3.IsWaitingData);
         Assert.Equal("", await Sent<string>(session, "RelocationWizardPage3SetPointId"));
         await host.Run(() =>
@@ -51,7 +67,7 @@ public class RelocationTests
         Assert.True(await Sent<bool>(session, "RelocationWizardPage3SetAimManually"));
         await host.WaitFor(() => page3.UseJoystick && page3.NextCommand.CanExecute(null));
 
-        var page3b = await NextAsync<RelocationWizardPage3bVM>(host, page3, "RelocationWizardPage3b");
+        var page3b = await NextAsync<RelocationWizardPage3bVM>(page3, "RelocationWizardPage3b");
         await host.WaitFor(() => page3b.IsJoystickEnabled && page3b.TurningSpeed == 1);
         await host.Run(() =>
         {
@@ -63,7 +79,7 @@ public class RelocationTests
         await session.Server.WaitForCommandAsync("RelocationWizardPage3bTurnToDirectionStop");
         Assert.Equal(2, await Sent<int>(session, "RelocationWizardPage3bSetTurningSpeed"));
 
-        var page4 = await NextAsync<RelocationWizardPage4VM>(host, page3b, "RelocationWizardPage4");
+        var page4 = await NextAsync<RelocationWizardPage4VM>(page3b, "RelocationWizardPage4");
         await host.WaitFor(() => !page4.IsWaitingData);
         await host.Run(() =>
         {
@@ -71,20 +87,20 @@ public class RelocationTests
             Assert.Contains("5432.101", Texts(host.ViewProvider.CurrentView));
         });
 
-        var page5 = await NextAsync<RelocationWizardPage5VM>(host, page4, "RelocationWizardPage5");
+        var page5 = await NextAsync<RelocationWizardPage5VM>(page4, "RelocationWizardPage5");
         await host.WaitFor(() => !page5.IsWaitingData && page5.BacksightPrisms.Count == 2);
         await host.Run(() => page5.UseJoystick = true);
         Assert.True(await Sent<bool>(session, "RelocationWizardPage5SetJoystickUsage"));
 
-        var page5b = await NextAsync<RelocationWizardPage5bVM>(host, page5, "RelocationWizardPage5b");
+        var page5b = await NextAsync<RelocationWizardPage5bVM>(page5, "RelocationWizardPage5b");
         await host.WaitFor(() => page5b.IsJoystickEnabled);
 
-        var page6 = await NextAsync<RelocationWizardPage6VM>(host, page5b, "RelocationWizardPage6");
+        var page6 = await NextAsync<RelocationWizardPage6VM>(page5b, "RelocationWizardPage6");
         await host.WaitFor(() => !page6.IsWaitingData && page6.PrismList.Count == 2);
         await host.Run(() => page6.PrismList[0].IsToBeSaved = false);
         Assert.Equal("BS1", (await Sent<KeyValuePair<string, bool>>(session, "RelocationWizardPage6SetPointWhetherSaved")).Key);
 
-        var page7 = await NextAsync<RelocationWizardPage7VM>(host, page6, "RelocationWizardPage7");
+        var page7 = await NextAsync<RelocationWizardPage7VM>(page6, "RelocationWizardPage7");
         await host.WaitFor(() => !page7.IsWaitingData);
         await host.Run(() => Assert.Contains("Deviation [m]\n5432.101\n5432.103\n0.002", Texts(host.ViewProvider.CurrentView)));
         await host.Run(() => page7.RepeatCommand.Execute(null));
@@ -98,37 +114,37 @@ public class RelocationTests
     [Fact]
     public async Task AddPrism_OnPages1And5_IsUsableOncePickedAndSendsThePrism()
     {
-        await using var session = await OpenPage1Async();
-        var host = session.Host;
-        RelocationWizardPageBase page = await host.Run(() => (RelocationWizardPage1VM)host.ViewProvider.CurrentView.BindingContext);
-        foreach (var (key, command) in new[] { ("RelocationWizardPage1", "RelocationWizardPage1AddBacksightPrism"), ("RelocationWizardPage5", "RelocationWizardPage5AddBacksightPrism") })
+        var session = await OpenPage1Async();
+        var host = Host;
+        RelocationWizardPageBase page = await Current<RelocationWizardPage1VM>();
+        foreach (var key in new[] { "RelocationWizardPage1", "RelocationWizardPage5" })
         {
-            page = await WalkToAsync(host, page, key);
+            page = await NextAsync<RelocationWizardPageBase>(page, key);
             var add = await host.Run(() => host.ViewProvider.CurrentView.GetVisualTreeDescendants().OfType<Button>()
-                .Single(b => b.Command == page.GetType().GetProperty("AddPrismCommand")!.GetValue(page)));
+                .Single(b => b.Command == ((dynamic)page).AddPrismCommand));
             var picker = await host.Run(() => host.ViewProvider.CurrentView.GetVisualTreeDescendants().OfType<Picker>().Single(p => p.ItemsSource?.Count > 0));
             await host.Run(() => Assert.False(add.IsEnabled));
-            await host.Run(() => page.GetType().GetProperty("OtherSelectedPrism")!.SetValue(page, picker.ItemsSource[0]));
+            await host.Run(() => picker.SelectedItem = picker.ItemsSource[0]);
             await host.Run(() => Assert.True(add.IsEnabled));
             await host.Run(() => add.Command.Execute(null));
-            Assert.Equal("P10", await Sent<string>(session, command));
+            Assert.Equal("P10", await Sent<string>(session, key + "AddBacksightPrism"));
         }
     }
 
     [Fact]
     public async Task PreviousGoesBackAndCancel_LeavesOnlyWhenTheServerConfirms()
     {
-        await using var session = await OpenPage1Async();
-        var host = session.Host;
-        var page1 = await host.Run(() => (RelocationWizardPage1VM)host.ViewProvider.CurrentView.BindingContext);
-        var page2 = await NextAsync<RelocationWizardPage2VM>(host, page1, "RelocationWizardPage2");
+        var session = await OpenPage1Async();
+        var host = Host;
+        var page1 = await Current<RelocationWizardPage1VM>();
+        var page2 = await NextAsync<RelocationWizardPage2VM>(page1, "RelocationWizardPage2");
         await host.WaitFor(() => page2.PreviousCommand.CanExecute(null));
         await host.Run(() => page2.PreviousCommand.Execute(null));
         await session.Server.WaitForCommandAsync("RelocationWizardPrevious");
         await host.WaitFor(() => host.ViewProvider.CurrentViewKey == "RelocationWizardPage1");
 
         session.Server.AddRules("""[{"command":"RelocationWizardCancel","sameAs":["RelocationWizardPage2GetState"],"delayMs":1000}]""", first: true);
-        page2 = await NextAsync<RelocationWizardPage2VM>(host, page1, "RelocationWizardPage2");
+        page2 = await NextAsync<RelocationWizardPage2VM>(page1, "RelocationWizardPage2");
         await host.Run(() => page2.CancelCommand.Execute(null));
         await session.Server.WaitForCommandAsync("RelocationWizardCancel");
         await host.Run(() => Assert.Equal((true, "RelocationWizardPage2"), (host.ViewProvider.IsCancelling, host.ViewProvider.CurrentViewKey)));
@@ -138,9 +154,9 @@ public class RelocationTests
     [Fact]
     public async Task Cancel_WhileDisconnected_LeavesAtOnce()
     {
-        await using var session = await OpenPage1Async();
-        var host = session.Host;
-        var page1 = await host.Run(() => (RelocationWizardPage1VM)host.ViewProvider.CurrentView.BindingContext);
+        var session = await OpenPage1Async();
+        var host = Host;
+        var page1 = await Current<RelocationWizardPage1VM>();
         await session.Server.StopAsync();
         await host.WaitFor(() => page1.State != CyveLia.Models.ConnectionState.Connected);
         await host.Run(() => page1.CancelCommand.Execute(null));
@@ -150,9 +166,9 @@ public class RelocationTests
     [Fact]
     public async Task Cancel_UnconfirmedFor15Seconds_LeavesOnTheNextTapAndSendsTheRelocationCancel()
     {
-        await using var session = await OpenPage1Async();
-        var host = session.Host;
-        var page1 = await host.Run(() => (RelocationWizardPage1VM)host.ViewProvider.CurrentView.BindingContext);
+        var session = await OpenPage1Async();
+        var host = Host;
+        var page1 = await Current<RelocationWizardPage1VM>();
         session.Server.OnInvoke = call => call.Command == "RelocationWizardCancel" ? ScenarioRule.For("Command") : null;
         await host.Run(() => page1.CancelCommand.Execute(null));
         await session.Server.WaitForCommandAsync("RelocationWizardCancel");
@@ -166,9 +182,9 @@ public class RelocationTests
     /// <summary>
     /// Opens the tools menu and taps Relocation; returns once page 1 shows its state.
     /// </summary>
-    private static async Task<MachineSession> OpenPage1Async()
+    private async Task<MachineSession> OpenPage1Async()
     {
-        var session = await MachineSession.StartAsync();
+        var session = m_session = await MachineSession.StartAsync();
         await session.OpenToolsMenuAsync();
         var host = session.Host;
         var menu = await host.Run(() => (TbmManagementMenuViewModel)host.ViewProvider.CurrentView.BindingContext);
@@ -180,31 +196,22 @@ public class RelocationTests
     }
 
     /// <summary>
-    /// Taps Next once it is enabled and returns the view model of the page shown next.
+    /// Taps Next, page after page, until the page of the key is shown; returns its view model.
     /// </summary>
-    private static async Task<T> NextAsync<T>(CyveLia.Host.AppHost host, RelocationWizardPageBase page, string key) where T : RelocationWizardPageBase
+    private async Task<T> NextAsync<T>(RelocationWizardPageBase page, string key) where T : RelocationWizardPageBase
     {
-        await host.WaitFor(() => page.NextCommand.CanExecute(null));
-        await host.Run(() => page.NextCommand.Execute(null));
-        await host.WaitFor(() => host.ViewProvider.CurrentViewKey == key);
-        return await host.Run(() => (T)host.ViewProvider.CurrentView.BindingContext);
-    }
-
-    /// <summary>
-    /// Taps Next from page to page until the page of the key is shown; returns its view model.
-    /// </summary>
-    private static async Task<RelocationWizardPageBase> WalkToAsync(CyveLia.Host.AppHost host, RelocationWizardPageBase page, string key)
-    {
-        while (await host.Run(() => host.ViewProvider.CurrentViewKey) != key)
+        while (await Host.Run(() => Host.ViewProvider.CurrentViewKey) != key)
         {
             var from = page;
-            await host.WaitFor(() => from.NextCommand.CanExecute(null));
-            await host.Run(() => from.NextCommand.Execute(null));
-            await host.WaitFor(() => host.ViewProvider.CurrentView.BindingContext != from);
-            page = await host.Run(() => (RelocationWizardPageBase)host.ViewProvider.CurrentView.BindingContext);
+            await Host.WaitFor(() => from.NextCommand.CanExecute(null));
+            await Host.Run(() => from.NextCommand.Execute(null));
+            await Host.WaitFor(() => Host.ViewProvider.CurrentView.BindingContext != from);
+            page = await Current<RelocationWizardPageBase>();
         }
-        return page;
+        return (T)page;
     }
+
+    private Task<T> Current<T>() => Host.Run(() => (T)Host.ViewProvider.CurrentView.BindingContext);
 
     /// <summary>
     /// Waits for the command at the stand-in and returns its parameter.
