@@ -145,6 +145,7 @@ public class RelocationTests : IAsyncLifetime
 
         session.Server.AddRules("""[{"command":"RelocationWizardCancel","sameAs":["RelocationWizardPage2GetState"],"delayMs":1000}]""", first: true);
         page2 = await NextAsync<RelocationWizardPage2VM>(page1, "RelocationWizardPage2");
+        await host.WaitFor(() => !page2.IsWaitingData);
         await host.Run(() => page2.CancelCommand.Execute(null));
         await session.Server.WaitForCommandAsync("RelocationWizardCancel");
         await host.Run(() => Assert.Equal((true, "RelocationWizardPage2"), (host.ViewProvider.IsCancelling, host.ViewProvider.CurrentViewKey)));
@@ -152,19 +153,7 @@ public class RelocationTests : IAsyncLifetime
     }
 
     [Fact]
-    public async Task Cancel_WhileDisconnected_LeavesAtOnce()
-    {
-        var session = await OpenPage1Async();
-        var host = Host;
-        var page1 = await Current<RelocationWizardPage1VM>();
-        await session.Server.StopAsync();
-        await host.WaitFor(() => page1.State != CyveLia.Models.ConnectionState.Connected);
-        await host.Run(() => page1.CancelCommand.Execute(null));
-        await host.Run(() => Assert.Equal("TbmManagementMenu", host.ViewProvider.CurrentViewKey));
-    }
-
-    [Fact]
-    public async Task Cancel_UnconfirmedFor15Seconds_LeavesOnTheNextTapAndSendsTheRelocationCancel()
+    public async Task Cancel_AfterTheWaitRunsOutOrWhileDisconnected_LeavesAtOnce()
     {
         var session = await OpenPage1Async();
         var host = Host;
@@ -177,22 +166,36 @@ public class RelocationTests : IAsyncLifetime
         await host.Run(() => page1.CancelCommand.Execute(null));
         await host.Run(() => Assert.Equal("TbmManagementMenu", host.ViewProvider.CurrentViewKey));
         await session.Server.WaitForCommandAsync("RelocationWizardCancel");
+
+        await LaunchAsync();
+        await session.Server.StopAsync();
+        await host.WaitFor(() => page1.State != CyveLia.Models.ConnectionState.Connected);
+        await host.Run(() => page1.CancelCommand.Execute(null));
+        await host.Run(() => Assert.Equal("TbmManagementMenu", host.ViewProvider.CurrentViewKey));
     }
 
     /// <summary>
-    /// Opens the tools menu and taps Relocation; returns once page 1 shows its state.
+    /// Starts the stand-in and the app, opens the tools menu and starts the relocation wizard.
     /// </summary>
     private async Task<MachineSession> OpenPage1Async()
     {
-        var session = m_session = await MachineSession.StartAsync();
-        await session.OpenToolsMenuAsync();
-        var host = session.Host;
+        m_session = await MachineSession.StartAsync();
+        await m_session.OpenToolsMenuAsync();
+        await LaunchAsync();
+        return m_session;
+    }
+
+    /// <summary>
+    /// Taps Relocation in the tools menu once it is usable; returns once page 1 shows its state.
+    /// </summary>
+    private async Task LaunchAsync()
+    {
+        var host = Host;
         var menu = await host.Run(() => (TbmManagementMenuViewModel)host.ViewProvider.CurrentView.BindingContext);
         await host.WaitFor(() => menu.IsRelocationEnabled && menu.HasPermissionForRelocation);
         await host.Run(() => menu.LaunchRelocationCommand.Execute(null));
-        await session.Server.WaitForCommandAsync("TbmManagementMenuLaunchRelocationWizard");
+        await m_session.Server.WaitForCommandAsync("TbmManagementMenuLaunchRelocationWizard");
         await host.WaitFor(() => host.ViewProvider.CurrentView?.BindingContext is RelocationWizardPage1VM { RelocationWizardPage1Dto: not null });
-        return session;
     }
 
     /// <summary>
