@@ -122,7 +122,8 @@ public class RelocationTests : IAsyncLifetime
             page = await NextAsync<RelocationWizardPageBase>(page, key);
             var add = await host.Run(() => host.ViewProvider.CurrentView.GetVisualTreeDescendants().OfType<Button>()
                 .Single(b => b.Command == ((dynamic)page).AddPrismCommand));
-            var picker = await host.Run(() => host.ViewProvider.CurrentView.GetVisualTreeDescendants().OfType<Picker>().Single(p => p.ItemsSource?.Count > 0));
+            Picker picker = null;
+            await host.WaitFor(() => (picker = host.ViewProvider.CurrentView.GetVisualTreeDescendants().OfType<Picker>().SingleOrDefault(p => p.ItemsSource?.Count > 0)) != null);
             await host.Run(() => Assert.False(add.IsEnabled));
             await host.Run(() => picker.SelectedItem = picker.ItemsSource[0]);
             await host.Run(() => Assert.True(add.IsEnabled));
