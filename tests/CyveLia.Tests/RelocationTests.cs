@@ -13,6 +13,8 @@ public class RelocationTests : IAsyncLifetime
 
     private CyveLia.Host.AppHost Host => m_session.Host;
 
+    private GuidanceServerHost Server => m_session.Server;
+
     public Task InitializeAsync() => Task.CompletedTask;
 
     /// <summary>
@@ -29,10 +31,8 @@ public class RelocationTests : IAsyncLifetime
     [Fact]
     public async Task Relocation_RunsFromTheToolsMenuThroughEveryPageToFinish()
     {
-        var session = await OpenPage1Async();
+        var page1 = await OpenPage1Async();
         var host = Host;
-
-        var page1 = await Current<RelocationWizardPage1VM>();
         await host.Run(() =>
         {
             Assert.Equal("Relocation", host.ViewProvider.CurrentViewDto.DialogTitle);
@@ -45,9 +45,9 @@ public class RelocationTests : IAsyncLifetime
             page1.NumberSets = "3";
             page1.BacksightPrisms[1].IsToBeMeasured = false;
         });
-        Assert.False(await Sent<bool>(session, "RelocationWizardPage1SetTwoFaces"));
-        Assert.Equal(3, await Sent<int>(session, "RelocationWizardPage1SetNumberSets"));
-        Assert.Equal("BS2", (await Sent<KeyValuePair<string, bool>>(session, "RelocationWizardPage1SetPointWhetherMeasured")).Key);
+        Assert.False(await Sent<bool>("RelocationWizardPage1SetTwoFaces"));
+        Assert.Equal(3, await Sent<int>("RelocationWizardPage1SetNumberSets"));
+        Assert.Equal("BS2", (await Sent<KeyValuePair<string, bool>>("RelocationWizardPage1SetPointWhetherMeasured")).Key);
 
         var page2 = await NextAsync<RelocationWizardPage2VM>(page1, "RelocationWizardPage2");
         await host.WaitFor(() => !page2.IsWaitingData && page2.PrismList.Count == 2);
@@ -55,7 +55,7 @@ public class RelocationTests : IAsyncLifetime
 
         var page3 = await NextAsync<RelocationWizardPage3VM>(page2, "RelocationWizardPage3");
         await host.WaitFor(() => page3.PointId == "ST-08" && !page3.IsWaitingData);
-        Assert.Equal("", await Sent<string>(session, "RelocationWizardPage3SetPointId"));
+        Assert.Equal("", await Sent<string>("RelocationWizardPage3SetPointId"));
         await host.Run(() =>
         {
             Assert.Equal("Circular prism", page3.SelectedPrismType.Value);
@@ -63,8 +63,8 @@ public class RelocationTests : IAsyncLifetime
             page3.PosHor = "2.5";
             page3.AimManually = true;
         });
-        Assert.Equal(2.5, await Sent<double>(session, "RelocationWizardPage3SetPosHor"));
-        Assert.True(await Sent<bool>(session, "RelocationWizardPage3SetAimManually"));
+        Assert.Equal(2.5, await Sent<double>("RelocationWizardPage3SetPosHor"));
+        Assert.True(await Sent<bool>("RelocationWizardPage3SetAimManually"));
         await host.WaitFor(() => page3.UseJoystick && page3.NextCommand.CanExecute(null));
 
         var page3b = await NextAsync<RelocationWizardPage3bVM>(page3, "RelocationWizardPage3b");
@@ -75,9 +75,9 @@ public class RelocationTests : IAsyncLifetime
             page3b.TurnToDirectionStopCommand.Execute(null);
             page3b.TurningSpeed = 2;
         });
-        Assert.Equal("Left", await Sent<string>(session, "RelocationWizardPage3bTurnToDirection"));
-        await session.Server.WaitForCommandAsync("RelocationWizardPage3bTurnToDirectionStop");
-        Assert.Equal(2, await Sent<int>(session, "RelocationWizardPage3bSetTurningSpeed"));
+        Assert.Equal("Left", await Sent<string>("RelocationWizardPage3bTurnToDirection"));
+        await Server.WaitForCommandAsync("RelocationWizardPage3bTurnToDirectionStop");
+        Assert.Equal(2, await Sent<int>("RelocationWizardPage3bSetTurningSpeed"));
 
         var page4 = await NextAsync<RelocationWizardPage4VM>(page3b, "RelocationWizardPage4");
         await host.WaitFor(() => !page4.IsWaitingData);
@@ -90,7 +90,7 @@ public class RelocationTests : IAsyncLifetime
         var page5 = await NextAsync<RelocationWizardPage5VM>(page4, "RelocationWizardPage5");
         await host.WaitFor(() => !page5.IsWaitingData && page5.BacksightPrisms.Count == 2);
         await host.Run(() => page5.UseJoystick = true);
-        Assert.True(await Sent<bool>(session, "RelocationWizardPage5SetJoystickUsage"));
+        Assert.True(await Sent<bool>("RelocationWizardPage5SetJoystickUsage"));
 
         var page5b = await NextAsync<RelocationWizardPage5bVM>(page5, "RelocationWizardPage5b");
         await host.WaitFor(() => page5b.IsJoystickEnabled);
@@ -98,25 +98,24 @@ public class RelocationTests : IAsyncLifetime
         var page6 = await NextAsync<RelocationWizardPage6VM>(page5b, "RelocationWizardPage6");
         await host.WaitFor(() => !page6.IsWaitingData && page6.PrismList.Count == 2);
         await host.Run(() => page6.PrismList[0].IsToBeSaved = false);
-        Assert.Equal("BS1", (await Sent<KeyValuePair<string, bool>>(session, "RelocationWizardPage6SetPointWhetherSaved")).Key);
+        Assert.Equal("BS1", (await Sent<KeyValuePair<string, bool>>("RelocationWizardPage6SetPointWhetherSaved")).Key);
 
         var page7 = await NextAsync<RelocationWizardPage7VM>(page6, "RelocationWizardPage7");
         await host.WaitFor(() => !page7.IsWaitingData);
         await host.Run(() => Assert.Contains("Deviation [m]\n5432.101\n5432.103\n0.002", Texts(host.ViewProvider.CurrentView)));
         await host.Run(() => page7.RepeatCommand.Execute(null));
-        await session.Server.WaitForCommandAsync("RelocationWizardPage7Repeat");
+        await Server.WaitForCommandAsync("RelocationWizardPage7Repeat");
 
         await host.Run(() => page7.NextCommand.Execute(null));
-        await session.Server.WaitForCommandAsync("RelocationWizardFinish");
+        await Server.WaitForCommandAsync("RelocationWizardFinish");
         await host.WaitFor(() => host.ViewProvider.CurrentViewKey == "TbmManagementMenu");
     }
 
     [Fact]
     public async Task AddPrism_OnPages1And5_IsUsableOncePickedAndSendsThePrism()
     {
-        var session = await OpenPage1Async();
+        RelocationWizardPageBase page = await OpenPage1Async();
         var host = Host;
-        RelocationWizardPageBase page = await Current<RelocationWizardPage1VM>();
         foreach (var key in new[] { "RelocationWizardPage1", "RelocationWizardPage5" })
         {
             page = await NextAsync<RelocationWizardPageBase>(page, key);
@@ -128,27 +127,26 @@ public class RelocationTests : IAsyncLifetime
             await host.Run(() => picker.SelectedItem = picker.ItemsSource[0]);
             await host.Run(() => Assert.True(add.IsEnabled));
             await host.Run(() => add.Command.Execute(null));
-            Assert.Equal("P10", await Sent<string>(session, key + "AddBacksightPrism"));
+            Assert.Equal("P10", await Sent<string>(key + "AddBacksightPrism"));
         }
     }
 
     [Fact]
     public async Task PreviousGoesBackAndCancel_LeavesOnlyWhenTheServerConfirms()
     {
-        var session = await OpenPage1Async();
+        var page1 = await OpenPage1Async();
         var host = Host;
-        var page1 = await Current<RelocationWizardPage1VM>();
         var page2 = await NextAsync<RelocationWizardPage2VM>(page1, "RelocationWizardPage2");
         await host.WaitFor(() => page2.PreviousCommand.CanExecute(null));
         await host.Run(() => page2.PreviousCommand.Execute(null));
-        await session.Server.WaitForCommandAsync("RelocationWizardPrevious");
+        await Server.WaitForCommandAsync("RelocationWizardPrevious");
         await host.WaitFor(() => host.ViewProvider.CurrentViewKey == "RelocationWizardPage1");
 
-        session.Server.AddRules("""[{"command":"RelocationWizardCancel","sameAs":["RelocationWizardPage2GetState"],"delayMs":1000}]""", first: true);
+        Server.AddRules("""[{"command":"RelocationWizardCancel","sameAs":["RelocationWizardPage2GetState"],"delayMs":1000}]""", first: true);
         page2 = await NextAsync<RelocationWizardPage2VM>(page1, "RelocationWizardPage2");
         await host.WaitFor(() => !page2.IsWaitingData);
         await host.Run(() => page2.CancelCommand.Execute(null));
-        await session.Server.WaitForCommandAsync("RelocationWizardCancel");
+        await Server.WaitForCommandAsync("RelocationWizardCancel");
         await host.Run(() => Assert.Equal((true, "RelocationWizardPage2"), (host.ViewProvider.IsCancelling, host.ViewProvider.CurrentViewKey)));
         await host.WaitFor(() => host.ViewProvider.CurrentViewKey == "TbmManagementMenu");
     }
@@ -156,34 +154,34 @@ public class RelocationTests : IAsyncLifetime
     [Fact]
     public async Task Cancel_AfterTheWaitRunsOutOrWhileDisconnected_LeavesAtOnce()
     {
-        var session = await OpenPage1Async();
+        var page1 = await OpenPage1Async();
         var host = Host;
-        var page1 = await Current<RelocationWizardPage1VM>();
-        session.Server.OnInvoke = call => call.Command == "RelocationWizardCancel" ? ScenarioRule.For("Command") : null;
+        Server.OnInvoke = call => call.Command == "RelocationWizardCancel" ? ScenarioRule.For("Command") : null;
         await host.Run(() => page1.CancelCommand.Execute(null));
-        await session.Server.WaitForCommandAsync("RelocationWizardCancel");
+        await Server.WaitForCommandAsync("RelocationWizardCancel");
         await Task.Delay(15500);
-        session.Server.ClearReceived();
+        Server.ClearReceived();
         await host.Run(() => page1.CancelCommand.Execute(null));
         await host.Run(() => Assert.Equal("TbmManagementMenu", host.ViewProvider.CurrentViewKey));
-        await session.Server.WaitForCommandAsync("RelocationWizardCancel");
+        await Server.WaitForCommandAsync("RelocationWizardCancel");
 
         await LaunchAsync();
-        await session.Server.StopAsync();
+        await Server.StopAsync();
         await host.WaitFor(() => page1.State != CyveLia.Models.ConnectionState.Connected);
         await host.Run(() => page1.CancelCommand.Execute(null));
         await host.Run(() => Assert.Equal("TbmManagementMenu", host.ViewProvider.CurrentViewKey));
     }
 
     /// <summary>
-    /// Starts the stand-in and the app, opens the tools menu and starts the relocation wizard.
+    /// Starts the stand-in and the app, opens the tools menu and starts the relocation wizard;
+    /// returns page 1's view model.
     /// </summary>
-    private async Task<MachineSession> OpenPage1Async()
+    private async Task<RelocationWizardPage1VM> OpenPage1Async()
     {
         m_session = await MachineSession.StartAsync();
         await m_session.OpenToolsMenuAsync();
         await LaunchAsync();
-        return m_session;
+        return await Current<RelocationWizardPage1VM>();
     }
 
     /// <summary>
@@ -195,7 +193,7 @@ public class RelocationTests : IAsyncLifetime
         var menu = await host.Run(() => (TbmManagementMenuViewModel)host.ViewProvider.CurrentView.BindingContext);
         await host.WaitFor(() => menu.IsRelocationEnabled && menu.HasPermissionForRelocation);
         await host.Run(() => menu.LaunchRelocationCommand.Execute(null));
-        await m_session.Server.WaitForCommandAsync("TbmManagementMenuLaunchRelocationWizard");
+        await Server.WaitForCommandAsync("TbmManagementMenuLaunchRelocationWizard");
         await host.WaitFor(() => host.ViewProvider.CurrentView?.BindingContext is RelocationWizardPage1VM { RelocationWizardPage1Dto: not null });
     }
 
@@ -220,8 +218,8 @@ public class RelocationTests : IAsyncLifetime
     /// <summary>
     /// Waits for the command at the stand-in and returns its parameter.
     /// </summary>
-    private static async Task<T> Sent<T>(MachineSession session, string command) =>
-        (await session.Server.WaitForCommandAsync(command)).Parameter!.ToObject<T>();
+    private async Task<T> Sent<T>(string command) =>
+        (await Server.WaitForCommandAsync(command)).Parameter!.ToObject<T>();
 
     /// <summary>
     /// The texts of the shown labels and entries, in the order of the visual tree.
