@@ -152,13 +152,20 @@ public class RelocationTests : IAsyncLifetime
     }
 
     [Fact]
-    public async Task Cancel_AfterTheWaitRunsOutOrWhileDisconnected_LeavesAtOnce()
+    public async Task Cancel_WaitsAgainAfterAConfirmedCancel_AndLeavesAtOnceAfterTheWaitRunsOutOrWhileDisconnected()
     {
         var page1 = await OpenPage1Async();
         var host = Host;
+        await host.Run(() => page1.CancelCommand.Execute(null));
+        await host.WaitFor(() => host.ViewProvider.CurrentViewKey == "TbmManagementMenu");
+        await Task.Delay(15500);
+        await LaunchAsync();
         Server.OnInvoke = call => call.Command == "RelocationWizardCancel" ? ScenarioRule.For("Command") : null;
+        Server.ClearReceived();
         await host.Run(() => page1.CancelCommand.Execute(null));
         await Server.WaitForCommandAsync("RelocationWizardCancel");
+        await host.Run(() => Assert.Equal("RelocationWizardPage1", host.ViewProvider.CurrentViewKey));
+
         await Task.Delay(15500);
         Server.ClearReceived();
         await host.Run(() => page1.CancelCommand.Execute(null));
