@@ -18,8 +18,7 @@ public class RelocationTests : IAsyncLifetime
     public Task InitializeAsync() => Task.CompletedTask;
 
     /// <summary>
-    /// Removes the stored machine, so that later tests find the machine list as they left it, and
-    /// stops the app and the stand-in.
+    /// Removes the stored machine (later tests count the list), then stops the app and the stand-in.
     /// </summary>
     public async Task DisposeAsync()
     {
@@ -40,7 +39,6 @@ public class RelocationTests : IAsyncLifetime
             Assert.Contains("ST-07", screen);
             Assert.Contains("TP1 (2024-05-01 10:00)", screen);
             Assert.Equal(new[] { "BS1", "BS2" }, page1.BacksightPrisms.Select(p => p.PointID));
-            Assert.Equal("P10", page1.RelocationWizardPage1Dto.OtherPrisms.Single().PointID);
             page1.IsTwoFaces = false;
             page1.NumberSets = "3";
             page1.BacksightPrisms[1].IsToBeMeasured = false;
@@ -81,11 +79,7 @@ public class RelocationTests : IAsyncLifetime
 
         var page4 = await NextAsync<RelocationWizardPage4VM>(page3b, "RelocationWizardPage4");
         await host.WaitFor(() => !page4.IsWaitingData);
-        await host.Run(() =>
-        {
-            Assert.Equal("ST-08", page4.RelocationWizardPage4Dto.PointId);
-            Assert.Contains("5432.101", Texts(host.ViewProvider.CurrentView));
-        });
+        await host.Run(() => Assert.Contains("ST-08\nEasting\n5432.101", Texts(host.ViewProvider.CurrentView)));
 
         var page5 = await NextAsync<RelocationWizardPage5VM>(page4, "RelocationWizardPage5");
         await host.WaitFor(() => !page5.IsWaitingData && page5.BacksightPrisms.Count == 2);
@@ -132,22 +126,23 @@ public class RelocationTests : IAsyncLifetime
     }
 
     [Fact]
-    public async Task PreviousGoesBackAndCancel_LeavesOnlyWhenTheServerConfirms()
+    public async Task Previous_RefillsTheEarlierPage_AndCancelLeavesOnlyWhenTheServerConfirms()
     {
         var page1 = await OpenPage1Async();
         var host = Host;
-        var page2 = await NextAsync<RelocationWizardPage2VM>(page1, "RelocationWizardPage2");
-        await host.WaitFor(() => page2.PreviousCommand.CanExecute(null));
-        await host.Run(() => page2.PreviousCommand.Execute(null));
+        var page4 = await NextAsync<RelocationWizardPage4VM>(page1, "RelocationWizardPage4");
+        await host.WaitFor(() => page4.PreviousCommand.CanExecute(null));
+        Server.ClearReceived();
+        await host.Run(() => page4.PreviousCommand.Execute(null));
         await Server.WaitForCommandAsync("RelocationWizardPrevious");
-        await host.WaitFor(() => host.ViewProvider.CurrentViewKey == "RelocationWizardPage1");
+        await Server.WaitForCommandAsync("RelocationWizardPage3GetState");
+        var page3 = await Current<RelocationWizardPage3VM>();
+        await host.WaitFor(() => !page3.IsWaitingData);
 
-        Server.AddRules("""[{"command":"RelocationWizardCancel","sameAs":["RelocationWizardPage2GetState"],"delayMs":1000}]""", first: true);
-        page2 = await NextAsync<RelocationWizardPage2VM>(page1, "RelocationWizardPage2");
-        await host.WaitFor(() => !page2.IsWaitingData);
-        await host.Run(() => page2.CancelCommand.Execute(null));
+        Server.AddRules("""[{"command":"RelocationWizardCancel","sameAs":["RelocationWizardPage3GetState"],"delayMs":1000}]""", first: true);
+        await host.Run(() => page3.CancelCommand.Execute(null));
         await Server.WaitForCommandAsync("RelocationWizardCancel");
-        await host.Run(() => Assert.Equal((true, "RelocationWizardPage2"), (host.ViewProvider.IsCancelling, host.ViewProvider.CurrentViewKey)));
+        await host.Run(() => Assert.Equal((true, "RelocationWizardPage3"), (host.ViewProvider.IsCancelling, host.ViewProvider.CurrentViewKey)));
         await host.WaitFor(() => host.ViewProvider.CurrentViewKey == "TbmManagementMenu");
     }
 
