@@ -1,6 +1,4 @@
-using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui.Controls;
-using CyveLia.Db;
 using CyveLia.ViewModels.Pririzo;
 using CyveLia.ViewModels.Pririzo.RelocationWizard;
 using GuidanceServer;
@@ -17,15 +15,7 @@ public class RelocationTests : IAsyncLifetime
 
     public Task InitializeAsync() => Task.CompletedTask;
 
-    /// <summary>
-    /// Removes the stored machine (later tests count the list), then stops the app and the stand-in.
-    /// </summary>
-    public async Task DisposeAsync()
-    {
-        var store = Host.MauiApp.Services.GetRequiredService<IDataAccess>();
-        await await Host.Run(() => store.DeleteItemAsync(m_session.Machine.ConfigBase));
-        await m_session.DisposeAsync();
-    }
+    public async Task DisposeAsync() => await m_session.DisposeAsync();
 
     [Fact]
     public async Task Relocation_RunsFromTheToolsMenuThroughEveryPageToFinish()
