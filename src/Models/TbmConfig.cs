@@ -56,12 +56,12 @@ namespace CyveLia.Models
             EndPoints = new ObservableCollectionExt<EndPoint>();
             IpNumbers?.ForEach(x => EndPoints.Add(new EndPoint() { url = "http://" + x + ":" + ConfigBase.Port + "/tunisservice", ConnectionState = ConnectionState.Unknown, IsDefault = !string.IsNullOrWhiteSpace(ConfigBase.DefaultIp) && x == ConfigBase.DefaultIp }));
 
-            // IsAvailable is raised only when endpoints are added or removed, not when an existing
-            // endpoint changes state.
+            // IsAvailable is raised when endpoints are added or removed and when an endpoint changes state.
             EndPoints.CollectionChanged += (sender, args) =>
             {
                 OnPropertyChanged(nameof(IsAvailable));
             };
+            EndPoints.OnItemModified += (s, e) => OnPropertyChanged(nameof(IsAvailable));
         }
     }
 

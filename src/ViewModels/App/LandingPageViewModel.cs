@@ -119,12 +119,8 @@ public class LandingPageViewModel : ConnectedObservableObject
         await ListTmbConfigurations();
         IsBusy = false;
         CheckTbms();
-        MessagingCenter.Subscribe<TbmConfigDetailViewModel, TbmConfigBase>(this, Events.AddUpdateConfiguration, OnTbmConfigurationAddUpdate);
-    }
-
-    public override void Cleanup()
-    {
         MessagingCenter.Unsubscribe<TbmConfigDetailViewModel, TbmConfigBase>(this, Events.AddUpdateConfiguration);
+        MessagingCenter.Subscribe<TbmConfigDetailViewModel, TbmConfigBase>(this, Events.AddUpdateConfiguration, OnTbmConfigurationAddUpdate);
     }
 
     public override void InitializeOnGoBackViewModel()
