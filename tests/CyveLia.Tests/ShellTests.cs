@@ -1,0 +1,256 @@
+using System.Runtime.InteropServices;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Maui.Controls;
+using Microsoft.Maui.Storage;
+using SkiaSharp;
+using ZXing;
+using ZXing.Common;
+using ZXing.Net.Maui.Controls;
+using CyveLia.Db;
+using CyveLia.Extensions;
+using CyveLia.Host;
+using CyveLia.Models;
+using CyveLia.ViewModels.App;
+using CyveLia.ViewModels.Pririzo;
+
+namespace CyveLia.Tests;
+
+/// <summary>
+/// The jobs of the machine list, the side menu, QR scan, details, language, about and back.
+/// </summary>
+public class ShellTests
+{
+    [Fact]
+    public async Task Start_AnsweringMachineTurnsOnAndIsStored_SilentOneStaysOff()
+    {
+        await using var s = await MachineSession.StartAsync();
+        var store = s.Host.MauiApp.Services.GetRequiredService<IDataAccess>();
+        await await s.Host.Run(() => store.AddItemAsync(new TbmConfigBase { TbmId = "TBM-9", TbmName = "Silent", IpNumbers = "127.0.0.1", Port = 9 }));
+        var turnedOn = false;
+        await await s.Host.Run(async () =>
+        {
+            await s.Landing.Initialize();
+            var machine = s.Machine;
+            machine.PropertyChanged += (_, e) => turnedOn |= e.PropertyName == nameof(TbmConfig.IsAvailable) && machine.IsAvailable;
+        });
+
+        var silent = await s.Host.Run(() => s.Landing.Configs.First(c => c.ConfigBase?.TbmId == "TBM-9"));
+        await s.Host.WaitFor(() => silent.EndPoints[0].ConnectionState == ConnectionState.Disconnected);
+        await s.Host.WaitFor(() => turnedOn);
+        var stored = await await s.Host.Run(() => store.GetItem(MachineSession.TbmId));
+        await s.Host.Run(() =>
+        {
+            Assert.Contains(silent, s.Landing.Configs);
+            Assert.True(s.Landing.Configs.Last().IsAddButton);
+            Assert.Equal("1.1.0", s.Machine.CurrentVersion);
+            Assert.False(silent.IsAvailable);
+        });
+        Assert.Equal("127.0.0.1", stored.DefaultIp);
+        Assert.Contains(s.Server.Received, c => c.Method == "GetTbmId");
+    }
+
+    [Fact]
+    public async Task ScanQrCode_ShowsDetailsStoresItAndAddsTheTile_NonConfigShowsFailure()
+    {
+        await using var s = await MachineSession.StartAsync();
+        var menu = await s.Host.Run(() => s.Host.MauiApp.Services.GetRequiredService<MenuPageViewModel>());
+        await s.Host.Run(() => menu.NavigateToViewCommand.Execute("QrCodeScanner"));
+        await Scan(s.Host, "{\"TbmId\":\"TBM-7\",\"TbmName\":\"TBM 7\",\"IpNumbers\":\"127.0.0.1|127.0.0.2\",\"Port\":9,\"Username\":\"miner\",\"LanguageCode\":\"de-DE\"}");
+        await s.Host.WaitFor(() => s.Host.ViewProvider.CurrentViewKey == "TbmConfigDetail");
+        await s.Host.Run(() => Assert.Equal("TBM 7", ((TbmConfigDetailViewModel)s.Host.ViewProvider.CurrentView.BindingContext).TbmConfig.TbmName));
+        var store = s.Host.MauiApp.Services.GetRequiredService<IDataAccess>();
+        await WaitForStored(store, "TBM-7", true);
+
+        await s.Host.Run(() => s.Host.MauiApp.Services.GetRequiredService<MainViewModel>().PreviousCommand.Execute(null));
+        await s.Host.WaitFor(() => s.Host.ViewProvider.CurrentViewKey == "LandingPage");
+        await s.Host.Run(() =>
+        {
+            Assert.Contains(s.Landing.Configs, c => c.ConfigBase?.TbmName == "TBM 7");
+            Assert.True(s.Landing.Configs.Last().IsAddButton);
+        });
+
+        AlertAnswerer.Shown.Clear();
+        await s.Host.Run(() => s.Landing.EditCommand.Execute(s.Landing.Configs.Last()));
+        await Scan(s.Host, "not a configuration");
+        await s.Host.WaitFor(() => AlertAnswerer.Shown.Any(a => a.Contains(LanguageHelper.GetStringFromKey("CyveLia.Core.Views.MenuPage.QRCodeScanFailure"))));
+    }
+
+    [Fact]
+    public async Task Details_ShowNameAddressesUserAndLanguage()
+    {
+        await using var s = await MachineSession.StartAsync();
+        await s.Host.Run(() => s.Landing.EditCommand.Execute(s.Machine));
+        await s.Host.Run(() =>
+        {
+            var details = (TbmConfigDetailViewModel)s.Host.ViewProvider.CurrentView.BindingContext;
+            Assert.Equal("TbmConfigDetail", s.Host.ViewProvider.CurrentViewKey);
+            Assert.Equal("TBM 42", details.TbmConfig.TbmName);
+            Assert.Equal("127.0.0.1", details.TbmIpNumbers);
+            Assert.Equal("operator", details.TbmConfig.Username);
+            Assert.Equal("English", details.SelectedLanguage.LanguageName);
+        });
+    }
+
+    [Fact]
+    public async Task Delete_DeclinedKeepsTheMachine_ConfirmedRemovesTileAndRow()
+    {
+        await using var s = await MachineSession.StartAsync();
+        var store = s.Host.MauiApp.Services.GetRequiredService<IDataAccess>();
+        var machine = await s.Host.Run(() => s.Machine);
+        try
+        {
+            AlertAnswerer.Accept = false;
+            await s.Host.Run(() => s.Landing.DeleteCommand.Execute(machine));
+            await Task.Delay(300);
+            await s.Host.Run(() => Assert.Contains(machine, s.Landing.Configs));
+            Assert.NotNull(await store.GetItem(MachineSession.TbmId));
+        }
+        finally
+        {
+            AlertAnswerer.Accept = true;
+        }
+
+        await s.Host.Run(() => s.Landing.DeleteCommand.Execute(machine));
+        await s.Host.WaitFor(() => !s.Landing.Configs.Contains(machine));
+        await WaitForStored(store, MachineSession.TbmId, false);
+    }
+
+    [Theory]
+    [InlineData("", "CyveLia.Core.View.ConnectionFailureTryAgain")]
+    [InlineData("one", "CyveLia.Core.Views.RetrieveVersionFailure")]
+    [InlineData("9.0", "CyveLia.Core.Views.VersionCompatibilityFailure")]
+    public async Task ToolsMenu_IsRefusedForAnUnknownUnreadableOrNewerVersion(string version, string message)
+    {
+        await using var s = await MachineSession.StartAsync();
+        AlertAnswerer.Shown.Clear();
+        await s.Host.Run(() =>
+        {
+            s.Machine.CurrentVersion = version;
+            s.Landing.ManageSelectedTbmCommand.Execute(s.Machine);
+        });
+        await s.Host.WaitFor(() => AlertAnswerer.Shown.Any(a => a.EndsWith(LanguageHelper.GetStringFromKey(message))));
+        await s.Host.Run(() => Assert.Equal("LandingPage", s.Host.ViewProvider.CurrentViewKey));
+    }
+
+    [Fact]
+    public async Task ToolsMenu_OpensForAKnownVersion()
+    {
+        await using var s = await MachineSession.StartAsync();
+        await s.OpenToolsMenuAsync();
+        await s.Host.Run(() => Assert.IsType<TbmManagementMenuViewModel>(s.Host.ViewProvider.CurrentView.BindingContext));
+    }
+
+    [Fact]
+    public async Task SystemStatus_ShowsThePushedItems_AndLeavesOnBack()
+    {
+        await using var s = await MachineSession.StartAsync();
+        await s.Host.Run(() => s.Landing.ShowSystemStatusCommand.Execute(s.Machine));
+        await s.Server.WaitForMethodAsync("GetSystemState");
+        await s.Host.WaitFor(() => (s.Host.ViewProvider.CurrentView.BindingContext as SystemStatusVM)?.SystemStatusDto?.SystemStatusItems.Count == 3);
+        await s.Host.Run(() => Assert.Equal("Guidance system ready", ((SystemStatusVM)s.Host.ViewProvider.CurrentView.BindingContext).SystemStatusDto.SystemStatusItems[0].Value));
+
+        await s.Host.Run(() => s.Host.MauiApp.Services.GetRequiredService<MainViewModel>().PreviousCommand.Execute(null));
+        await s.Server.WaitForMethodAsync("LeaveSystemState");
+        await s.Host.Run(() => Assert.Equal("LandingPage", s.Host.ViewProvider.CurrentViewKey));
+    }
+
+    [Fact]
+    public async Task ChangeLanguage_SwitchesTextsStoresTheChoiceAndTellsTheServer()
+    {
+        await using var s = await MachineSession.StartAsync();
+        await s.OpenToolsMenuAsync();
+        var menu = await s.Host.Run(() => s.Host.MauiApp.Services.GetRequiredService<MenuPageViewModel>());
+        await s.Host.Run(() => menu.NavigateToViewCommand.Execute("ChangeLanguageView"));
+        try
+        {
+            await s.Host.Run(() =>
+            {
+                var languages = (ChangeLanguageViewViewModel)s.Host.ViewProvider.CurrentView.BindingContext;
+                Assert.Equal(new[] { "English", "Deutsch" }, languages.Languages.Select(l => l.LanguageName));
+                var english = menu.LanguageHelper["CyveLia_Core_Views_MenuPage_Home"];
+                languages.SelectedLanguage = languages.Languages[1];
+                Assert.NotEqual(english, menu.LanguageHelper["CyveLia_Core_Views_MenuPage_Home"]);
+                Assert.False(languages.Languages[0].IsSelected);
+                Assert.Equal("de-DE", Preferences.Default.Get("ActivatedCulture", ""));
+            });
+            Assert.Equal("de-DE", (string)(await s.Server.WaitForCallAsync(c => c.Command == "CommonChangeLanguage" && (string)c.Parameter == "de-DE")).Parameter);
+        }
+        finally
+        {
+            await s.Host.Run(() => ((ChangeLanguageViewViewModel)s.Host.ViewProvider.CurrentView.BindingContext).SelectedLanguage = LanguageHelper.GetAvailableLanguages()[0]);
+        }
+    }
+
+    [Fact]
+    public async Task About_ShowsTheAppVersionAndTheImpressum()
+    {
+        using var host = await TestApp.StartAsync();
+        await host.Run(() => host.MauiApp.Services.GetRequiredService<MenuPageViewModel>().NavigateToViewCommand.Execute("AboutPage"));
+        await host.Run(() =>
+        {
+            var about = (AboutPageViewModel)host.ViewProvider.CurrentView.BindingContext;
+            Assert.Equal("AboutPage", host.ViewProvider.CurrentViewKey);
+            Assert.False(string.IsNullOrEmpty(about.Version));
+            Assert.Equal(LanguageHelper.GetStringFromKey("CyveLia.Core.Impressum"), about.Impressum.Html);
+        });
+    }
+
+    [Fact]
+    public async Task ScanNetwork_ChecksEveryMachineAgain()
+    {
+        await using var s = await MachineSession.StartAsync();
+        var asked = s.Server.Received.Count(c => c.Method == "GetTbmId");
+        await s.Host.Run(() => s.Host.MauiApp.Services.GetRequiredService<MenuPageViewModel>().CheckTbmsCommand.Execute(null));
+        await s.Host.WaitFor(() => s.Server.Received.Count(c => c.Method == "GetTbmId") > asked);
+    }
+
+    [Fact]
+    public async Task Back_ReturnsToTheListAndAtTheListAsksToQuit()
+    {
+        using var host = await TestApp.StartAsync();
+        await host.Run(() => host.MauiApp.Services.GetRequiredService<MenuPageViewModel>().NavigateToViewCommand.Execute("AboutPage"));
+        var root = await host.Run(() => (Page)host.App.MainPage);
+        await host.Run(() => root.SendBackButtonPressed());
+        await host.Run(() => Assert.Equal("LandingPage", host.ViewProvider.CurrentViewKey));
+
+        AlertAnswerer.Shown.Clear();
+        await host.Run(() => root.SendBackButtonPressed());
+        await host.WaitFor(() => AlertAnswerer.Shown.Any(a => a.EndsWith(LanguageHelper.GetStringFromKey("CyveLia.Core.Views.QWantToCloseMobileApp"))));
+    }
+
+    [Fact]
+    public async Task ServerMessageBox_IsShownAndTheAnswerGoesBack()
+    {
+        await using var s = await MachineSession.StartAsync();
+        await s.OpenToolsMenuAsync();
+        var menu = await s.Host.Run(() => (TbmManagementMenuViewModel)s.Host.ViewProvider.CurrentView.BindingContext);
+        await s.Host.WaitFor(() => menu.HasPermissionForRingViewer);
+        await s.Host.Run(() => menu.LaunchRingViewerCommand.Execute(null));
+        await s.Host.WaitFor(() => s.Host.ViewProvider.CurrentViewKey == CyveLia.Service.VersionManager.RingViewerPageKey);
+        AlertAnswerer.Shown.Clear();
+        await s.Server.PushBroadcast("CommonUserNotificationMessageBox", new { Text = "Proceed?", Caption = "Ring", OkButtonText = "OK", CancelButtonText = "Cancel" });
+        await s.Server.WaitForCommandAsync("CommonUserNotificationMessageBoxOk");
+        Assert.Contains("Ring: Proceed?", AlertAnswerer.Shown);
+    }
+
+    private static async Task WaitForStored(IDataAccess store, string tbmId, bool stored)
+    {
+        for (var i = 0; i < 100 && (await store.GetItem(tbmId) != null) != stored; i++)
+        {
+            await Task.Delay(100);
+        }
+        Assert.Equal(stored, await store.GetItem(tbmId) != null);
+    }
+
+    /// <summary>
+    /// Hands the camera stand-in of the shown scanner a PNG frame holding a QR code of the text.
+    /// </summary>
+    private static Task Scan(AppHost host, string text) => host.Run(() =>
+    {
+        var pixels = new BarcodeWriterPixelData { Format = BarcodeFormat.QR_CODE, Options = new EncodingOptions { Width = 300, Height = 300 } }.Write(text);
+        using var bitmap = new SKBitmap(new SKImageInfo(pixels.Width, pixels.Height, SKColorType.Bgra8888, SKAlphaType.Premul));
+        Marshal.Copy(pixels.Pixels, 0, bitmap.GetPixels(), pixels.Pixels.Length);
+        var camera = (CameraBarcodeReaderView)((ContentView)host.ViewProvider.CurrentView).Content;
+        Assert.Single(camera.ProcessFrame(bitmap.Encode(SKEncodedImageFormat.Png, 100).ToArray()));
+    });
+}
