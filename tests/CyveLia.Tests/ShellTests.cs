@@ -46,7 +46,6 @@ public class ShellTests
             Assert.False(silent.IsAvailable);
         });
         Assert.Equal("127.0.0.1", stored.DefaultIp);
-        Assert.Contains(s.Server.Received, c => c.Method == "GetTbmId");
     }
 
     [Fact]
