@@ -24,7 +24,7 @@ public class ShellTests
     public async Task Start_AnsweringMachineTurnsOnAndIsStored_SilentOneStaysOff()
     {
         await using var s = await MachineSession.StartAsync();
-        var store = s.Host.MauiApp.Services.GetRequiredService<IDataAccess>();
+        var store = Get<IDataAccess>(s.Host);
         await await s.Host.Run(() => store.AddItemAsync(new TbmConfigBase { TbmId = "TBM-9", TbmName = "Silent", IpNumbers = "127.0.0.1", Port = 9 }));
         var turnedOn = false;
         await await s.Host.Run(async () =>
@@ -52,15 +52,15 @@ public class ShellTests
     public async Task ScanQrCode_ShowsDetailsStoresItAndAddsTheTile_NonConfigShowsFailure()
     {
         await using var s = await MachineSession.StartAsync();
-        var menu = await s.Host.Run(() => s.Host.MauiApp.Services.GetRequiredService<MenuPageViewModel>());
+        var menu = await s.Host.Run(() => Get<MenuPageViewModel>(s.Host));
         await s.Host.Run(() => menu.NavigateToViewCommand.Execute("QrCodeScanner"));
         await Scan(s.Host, "{\"TbmId\":\"TBM-7\",\"TbmName\":\"TBM 7\",\"IpNumbers\":\"127.0.0.1|127.0.0.2\",\"Port\":9,\"Username\":\"miner\",\"LanguageCode\":\"de-DE\"}");
         await s.Host.WaitFor(() => s.Host.ViewProvider.CurrentViewKey == "TbmConfigDetail");
-        await s.Host.Run(() => Assert.Equal("TBM 7", ((TbmConfigDetailViewModel)s.Host.ViewProvider.CurrentView.BindingContext).TbmConfig.TbmName));
-        var store = s.Host.MauiApp.Services.GetRequiredService<IDataAccess>();
+        await s.Host.Run(() => Assert.Equal("TBM 7", Shown<TbmConfigDetailViewModel>(s.Host).TbmConfig.TbmName));
+        var store = Get<IDataAccess>(s.Host);
         await WaitForStored(store, "TBM-7", true);
 
-        await s.Host.Run(() => s.Host.MauiApp.Services.GetRequiredService<MainViewModel>().PreviousCommand.Execute(null));
+        await s.Host.Run(() => Get<MainViewModel>(s.Host).PreviousCommand.Execute(null));
         await s.Host.WaitFor(() => s.Host.ViewProvider.CurrentViewKey == "LandingPage");
         await s.Host.Run(() =>
         {
@@ -81,7 +81,7 @@ public class ShellTests
         await s.Host.Run(() => s.Landing.EditCommand.Execute(s.Machine));
         await s.Host.Run(() =>
         {
-            var details = (TbmConfigDetailViewModel)s.Host.ViewProvider.CurrentView.BindingContext;
+            var details = Shown<TbmConfigDetailViewModel>(s.Host);
             Assert.Equal("TbmConfigDetail", s.Host.ViewProvider.CurrentViewKey);
             Assert.Equal("TBM 42", details.TbmConfig.TbmName);
             Assert.Equal("127.0.0.1", details.TbmIpNumbers);
@@ -94,7 +94,7 @@ public class ShellTests
     public async Task Delete_DeclinedKeepsTheMachine_ConfirmedRemovesTileAndRow()
     {
         await using var s = await MachineSession.StartAsync();
-        var store = s.Host.MauiApp.Services.GetRequiredService<IDataAccess>();
+        var store = Get<IDataAccess>(s.Host);
         var machine = await s.Host.Run(() => s.Machine);
         try
         {
@@ -146,9 +146,9 @@ public class ShellTests
         await s.Host.Run(() => s.Landing.ShowSystemStatusCommand.Execute(s.Machine));
         await s.Server.WaitForMethodAsync("GetSystemState");
         await s.Host.WaitFor(() => (s.Host.ViewProvider.CurrentView.BindingContext as SystemStatusVM)?.SystemStatusDto?.SystemStatusItems.Count == 3);
-        await s.Host.Run(() => Assert.Equal("Guidance system ready", ((SystemStatusVM)s.Host.ViewProvider.CurrentView.BindingContext).SystemStatusDto.SystemStatusItems[0].Value));
+        await s.Host.Run(() => Assert.Equal("Guidance system ready", Shown<SystemStatusVM>(s.Host).SystemStatusDto.SystemStatusItems[0].Value));
 
-        await s.Host.Run(() => s.Host.MauiApp.Services.GetRequiredService<MainViewModel>().PreviousCommand.Execute(null));
+        await s.Host.Run(() => Get<MainViewModel>(s.Host).PreviousCommand.Execute(null));
         await s.Server.WaitForMethodAsync("LeaveSystemState");
         await s.Host.Run(() => Assert.Equal("LandingPage", s.Host.ViewProvider.CurrentViewKey));
     }
@@ -158,25 +158,26 @@ public class ShellTests
     {
         await using var s = await MachineSession.StartAsync();
         await s.OpenToolsMenuAsync();
-        var menu = await s.Host.Run(() => s.Host.MauiApp.Services.GetRequiredService<MenuPageViewModel>());
+        var menu = await s.Host.Run(() => Get<MenuPageViewModel>(s.Host));
         await s.Host.Run(() => menu.NavigateToViewCommand.Execute("ChangeLanguageView"));
         try
         {
             await s.Host.Run(() =>
             {
-                var languages = (ChangeLanguageViewViewModel)s.Host.ViewProvider.CurrentView.BindingContext;
+                var languages = Shown<ChangeLanguageViewViewModel>(s.Host);
                 Assert.Equal(new[] { "English", "Deutsch" }, languages.Languages.Select(l => l.LanguageName));
-                var english = menu.LanguageHelper["CyveLia_Core_Views_MenuPage_Home"];
+                var home = (Button)((Grid)((ContentPage)((FlyoutPage)s.Host.App.MainPage).Flyout).Content).Children[0];
+                var english = home.Text;
                 languages.SelectedLanguage = languages.Languages[1];
-                Assert.NotEqual(english, menu.LanguageHelper["CyveLia_Core_Views_MenuPage_Home"]);
-                Assert.False(languages.Languages[0].IsSelected);
+                Assert.NotEqual(english, home.Text);
+                Assert.True(languages.Languages[1].IsSelected && !languages.Languages[0].IsSelected);
                 Assert.Equal("de-DE", Preferences.Default.Get("ActivatedCulture", ""));
             });
             Assert.Equal("de-DE", (string)(await s.Server.WaitForCallAsync(c => c.Command == "CommonChangeLanguage" && (string)c.Parameter == "de-DE")).Parameter);
         }
         finally
         {
-            await s.Host.Run(() => ((ChangeLanguageViewViewModel)s.Host.ViewProvider.CurrentView.BindingContext).SelectedLanguage = LanguageHelper.GetAvailableLanguages()[0]);
+            await s.Host.Run(() => Shown<ChangeLanguageViewViewModel>(s.Host).SelectedLanguage = LanguageHelper.GetAvailableLanguages()[0]);
         }
     }
 
@@ -184,10 +185,10 @@ public class ShellTests
     public async Task About_ShowsTheAppVersionAndTheImpressum()
     {
         using var host = await TestApp.StartAsync();
-        await host.Run(() => host.MauiApp.Services.GetRequiredService<MenuPageViewModel>().NavigateToViewCommand.Execute("AboutPage"));
+        await host.Run(() => Get<MenuPageViewModel>(host).NavigateToViewCommand.Execute("AboutPage"));
         await host.Run(() =>
         {
-            var about = (AboutPageViewModel)host.ViewProvider.CurrentView.BindingContext;
+            var about = Shown<AboutPageViewModel>(host);
             Assert.Equal("AboutPage", host.ViewProvider.CurrentViewKey);
             Assert.False(string.IsNullOrEmpty(about.Version));
             Assert.Equal(LanguageHelper.GetStringFromKey("CyveLia.Core.Impressum"), about.Impressum.Html);
@@ -199,7 +200,7 @@ public class ShellTests
     {
         await using var s = await MachineSession.StartAsync();
         var asked = s.Server.Received.Count(c => c.Method == "GetTbmId");
-        await s.Host.Run(() => s.Host.MauiApp.Services.GetRequiredService<MenuPageViewModel>().CheckTbmsCommand.Execute(null));
+        await s.Host.Run(() => Get<MenuPageViewModel>(s.Host).CheckTbmsCommand.Execute(null));
         await s.Host.WaitFor(() => s.Server.Received.Count(c => c.Method == "GetTbmId") > asked);
     }
 
@@ -207,7 +208,7 @@ public class ShellTests
     public async Task Back_ReturnsToTheListAndAtTheListAsksToQuit()
     {
         using var host = await TestApp.StartAsync();
-        await host.Run(() => host.MauiApp.Services.GetRequiredService<MenuPageViewModel>().NavigateToViewCommand.Execute("AboutPage"));
+        await host.Run(() => Get<MenuPageViewModel>(host).NavigateToViewCommand.Execute("AboutPage"));
         var root = await host.Run(() => (Page)host.App.MainPage);
         await host.Run(() => root.SendBackButtonPressed());
         await host.Run(() => Assert.Equal("LandingPage", host.ViewProvider.CurrentViewKey));
@@ -218,19 +219,34 @@ public class ShellTests
     }
 
     [Fact]
-    public async Task ServerMessageBox_IsShownAndTheAnswerGoesBack()
+    public async Task ServerMessageBox_IsShownAndTheAnswerOkOrCancelGoesBack()
     {
         await using var s = await MachineSession.StartAsync();
         await s.OpenToolsMenuAsync();
-        var menu = await s.Host.Run(() => (TbmManagementMenuViewModel)s.Host.ViewProvider.CurrentView.BindingContext);
+        var menu = await s.Host.Run(() => Shown<TbmManagementMenuViewModel>(s.Host));
         await s.Host.WaitFor(() => menu.HasPermissionForRingViewer);
         await s.Host.Run(() => menu.LaunchRingViewerCommand.Execute(null));
         await s.Host.WaitFor(() => s.Host.ViewProvider.CurrentViewKey == CyveLia.Service.VersionManager.RingViewerPageKey);
+        var box = new { Text = "Proceed?", Caption = "Ring", OkButtonText = "OK", CancelButtonText = "Cancel" };
         AlertAnswerer.Shown.Clear();
-        await s.Server.PushBroadcast("CommonUserNotificationMessageBox", new { Text = "Proceed?", Caption = "Ring", OkButtonText = "OK", CancelButtonText = "Cancel" });
+        await s.Server.PushBroadcast("CommonUserNotificationMessageBox", box);
         await s.Server.WaitForCommandAsync("CommonUserNotificationMessageBoxOk");
         Assert.Contains("Ring: Proceed?", AlertAnswerer.Shown);
+        try
+        {
+            AlertAnswerer.Accept = false;
+            await s.Server.PushBroadcast("CommonUserNotificationMessageBox", box);
+            await s.Server.WaitForCommandAsync("CommonUserNotificationMessageBoxCancel");
+        }
+        finally
+        {
+            AlertAnswerer.Accept = true;
+        }
     }
+
+    private static T Shown<T>(AppHost host) => (T)host.ViewProvider.CurrentView.BindingContext;
+
+    private static T Get<T>(AppHost host) => host.MauiApp.Services.GetRequiredService<T>();
 
     private static async Task WaitForStored(IDataAccess store, string tbmId, bool stored)
     {
