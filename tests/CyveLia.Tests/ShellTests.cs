@@ -18,12 +18,28 @@ namespace CyveLia.Tests;
 /// <summary>
 /// The jobs of the machine list, the side menu, QR scan, details, language, about and back.
 /// </summary>
-public class ShellTests
+public class ShellTests : IAsyncLifetime
 {
+    private MachineSession s;
+
+    public async Task InitializeAsync() => s = await MachineSession.StartAsync();
+
+    /// <summary>
+    /// Deletes the stored machines, as the database outlives the app within one test run.
+    /// </summary>
+    public async Task DisposeAsync()
+    {
+        var store = Get<IDataAccess>(s.Host);
+        foreach (var row in await store.GetItems())
+        {
+            await store.DeleteItemAsync(row);
+        }
+        await s.DisposeAsync();
+    }
+
     [Fact]
     public async Task Start_AnsweringMachineTurnsOnAndIsStored_SilentOneStaysOff()
     {
-        await using var s = await MachineSession.StartAsync();
         var store = Get<IDataAccess>(s.Host);
         await await s.Host.Run(() => store.AddItemAsync(new TbmConfigBase { TbmId = "TBM-9", TbmName = "Silent", IpNumbers = "127.0.0.1", Port = 9 }));
         var turnedOn = false;
@@ -51,7 +67,6 @@ public class ShellTests
     [Fact]
     public async Task ScanQrCode_ShowsDetailsStoresItAndAddsTheTile_NonConfigShowsFailure()
     {
-        await using var s = await MachineSession.StartAsync();
         var menu = await s.Host.Run(() => Get<MenuPageViewModel>(s.Host));
         await s.Host.Run(() => menu.NavigateToViewCommand.Execute("QrCodeScanner"));
         await Scan(s.Host, "{\"TbmId\":\"TBM-7\",\"TbmName\":\"TBM 7\",\"IpNumbers\":\"127.0.0.1|127.0.0.2\",\"Port\":9,\"Username\":\"miner\",\"LanguageCode\":\"de-DE\"}");
@@ -77,7 +92,6 @@ public class ShellTests
     [Fact]
     public async Task Details_ShowNameAddressesUserAndLanguage()
     {
-        await using var s = await MachineSession.StartAsync();
         await s.Host.Run(() => s.Landing.EditCommand.Execute(s.Machine));
         await s.Host.Run(() =>
         {
@@ -93,7 +107,6 @@ public class ShellTests
     [Fact]
     public async Task Delete_DeclinedKeepsTheMachine_ConfirmedRemovesTileAndRow()
     {
-        await using var s = await MachineSession.StartAsync();
         var store = Get<IDataAccess>(s.Host);
         var machine = await s.Host.Run(() => s.Machine);
         try
@@ -120,7 +133,6 @@ public class ShellTests
     [InlineData("9.0", "CyveLia.Core.Views.VersionCompatibilityFailure")]
     public async Task ToolsMenu_IsRefusedForAnUnknownUnreadableOrNewerVersion(string version, string message)
     {
-        await using var s = await MachineSession.StartAsync();
         AlertAnswerer.Shown.Clear();
         await s.Host.Run(() =>
         {
@@ -134,7 +146,6 @@ public class ShellTests
     [Fact]
     public async Task ToolsMenu_OpensForAKnownVersion()
     {
-        await using var s = await MachineSession.StartAsync();
         await s.OpenToolsMenuAsync();
         await s.Host.Run(() => Assert.IsType<TbmManagementMenuViewModel>(s.Host.ViewProvider.CurrentView.BindingContext));
     }
@@ -142,7 +153,6 @@ public class ShellTests
     [Fact]
     public async Task SystemStatus_ShowsThePushedItems_AndLeavesOnBack()
     {
-        await using var s = await MachineSession.StartAsync();
         await s.Host.Run(() => s.Landing.ShowSystemStatusCommand.Execute(s.Machine));
         await s.Server.WaitForMethodAsync("GetSystemState");
         await s.Host.WaitFor(() => (s.Host.ViewProvider.CurrentView.BindingContext as SystemStatusVM)?.SystemStatusDto?.SystemStatusItems.Count == 3);
@@ -156,7 +166,6 @@ public class ShellTests
     [Fact]
     public async Task ChangeLanguage_SwitchesTextsStoresTheChoiceAndTellsTheServer()
     {
-        await using var s = await MachineSession.StartAsync();
         await s.OpenToolsMenuAsync();
         var menu = await s.Host.Run(() => Get<MenuPageViewModel>(s.Host));
         await s.Host.Run(() => menu.NavigateToViewCommand.Execute("ChangeLanguageView"));
@@ -184,7 +193,7 @@ public class ShellTests
     [Fact]
     public async Task About_ShowsTheAppVersionAndTheImpressum()
     {
-        using var host = await TestApp.StartAsync();
+        var host = s.Host;
         await host.Run(() => Get<MenuPageViewModel>(host).NavigateToViewCommand.Execute("AboutPage"));
         await host.Run(() =>
         {
@@ -198,7 +207,6 @@ public class ShellTests
     [Fact]
     public async Task ScanNetwork_ChecksEveryMachineAgain()
     {
-        await using var s = await MachineSession.StartAsync();
         var asked = s.Server.Received.Count(c => c.Method == "GetTbmId");
         await s.Host.Run(() => Get<MenuPageViewModel>(s.Host).CheckTbmsCommand.Execute(null));
         await s.Host.WaitFor(() => s.Server.Received.Count(c => c.Method == "GetTbmId") > asked);
@@ -207,7 +215,7 @@ public class ShellTests
     [Fact]
     public async Task Back_ReturnsToTheListAndAtTheListAsksToQuit()
     {
-        using var host = await TestApp.StartAsync();
+        var host = s.Host;
         await host.Run(() => Get<MenuPageViewModel>(host).NavigateToViewCommand.Execute("AboutPage"));
         var root = await host.Run(() => (Page)host.App.MainPage);
         await host.Run(() => root.SendBackButtonPressed());
@@ -221,7 +229,6 @@ public class ShellTests
     [Fact]
     public async Task ServerMessageBox_IsShownAndTheAnswerOkOrCancelGoesBack()
     {
-        await using var s = await MachineSession.StartAsync();
         await s.OpenToolsMenuAsync();
         var menu = await s.Host.Run(() => Shown<TbmManagementMenuViewModel>(s.Host));
         await s.Host.WaitFor(() => menu.HasPermissionForRingViewer);
