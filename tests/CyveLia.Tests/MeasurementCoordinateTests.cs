@@ -51,7 +51,7 @@ public class MeasurementCoordinateTests
         await server.WaitForCommandAsync(p + "Page3SetPointWhetherSaved");
         Assert.Equal("SetPointWhetherSaved {\"Key\":\"SR1\",\"Value\":false}", Sent(server, p + "Page3").Single());
 
-        await host.Run(() => { page2.NextCommand.Execute(null); });
+        await host.Run(() => All<Button>(host.ViewProvider.CurrentView).Single(b => b.Text == "Finish").Command.Execute(null));
         await host.WaitFor(() => host.ViewProvider.CurrentViewKey == "TbmManagementMenu");
         Assert.Contains(server.Received, r => r.Command == p + "Finish");
     }
@@ -114,6 +114,7 @@ public class MeasurementCoordinateTests
         await using var session = await MachineSession.StartAsync();
         var (host, server) = (session.Host, session.Server);
         var list = await OpenCoordinateManagerAsync(session);
+        Assert.Contains(server.Received, r => r.Method == "OpenModule" && r.Parameter.ToString() == "Pririzo.CoordinatePersistenceService.Manager.PersistentCoordinatesManager");
         Assert.Equal(new[] { "BS1", "BS2", "SR1" }, await host.Run(() => list.Coordinates.Select(c => c.Identifier)));
         await host.Run(() => list.SelectedSortingOption = list.AvailableSortingOptions[3]);
         Assert.Equal(new[] { "SR1", "BS1", "BS2" }, await host.Run(() => list.Coordinates.Select(c => c.Identifier)));
