@@ -63,19 +63,15 @@ public class MeasurementCoordinateTests
     {
         await using var session = await MachineSession.StartAsync();
         var (host, server) = (session.Host, session.Server);
-        dynamic page1 = await LaunchAsync(session, p);
-        await host.WaitFor(() => page1.NextCommand.CanExecute(null));
-        await host.Run(() => { page1.NextCommand.Execute(null); });
-        dynamic page2 = await ShownAsync(host, p + "Page2", vm => !vm.IsWaitingData);
+        var (page1, page2) = await ToPage2Async(session, p, vm => !vm.IsWaitingData);
         server.ClearReceived();
         await host.Run(() => { page2.PreviousCommand.Execute(null); });
-        await ShownAsync(host, p + "Page1", vm => true);
-        await server.WaitForCommandAsync(p + "Page1GetState");
-        Assert.Equal(p + "Previous", server.Received[0].Command);
+        await host.WaitFor(() => host.ViewProvider.CurrentViewKey == p + "Page1" && host.ViewProvider.CurrentViewDto.PositionDescription == "1/2");
+        Assert.Equal(new[] { "Previous", "Page1GetState" }, Sent(server, p));
 
         await host.Run(() => { page1.CancelCommand.Execute(null); });
         await host.WaitFor(() => host.ViewProvider.CurrentViewKey == "TbmManagementMenu");
-        Assert.Contains(server.Received, r => r.Command == p + "Cancel");
+        await server.WaitForCommandAsync(p + "Cancel");
     }
 
     [Theory]
@@ -93,9 +89,7 @@ public class MeasurementCoordinateTests
         server.AddRule(ScenarioRule.ObjectState(p + "Page2GetState", measuring), first: true);
         server.AddRule(new ScenarioRule { Command = p + "Cancel", Broadcasts = new() { GuidanceServerHost.MakeBroadcast(p + "Page2GetState", cancelling) } }, first: true);
 
-        dynamic page1 = await LaunchAsync(session, p);
-        await host.Run(() => { page1.NextCommand.Execute(null); });
-        dynamic page2 = await ShownAsync(host, p + "Page2", vm => vm.PrismList.Count == 2);
+        var (_, page2) = await ToPage2Async(session, p, vm => vm.PrismList.Count == 2);
         Assert.True(await host.Run(() => (bool)page2.IsWaitingData && !page2.PreviousCommand.CanExecute(null)));
         await server.PushBroadcast(p + "Page2GetState", finished);
         await host.WaitFor(() => !page2.IsWaitingData && page2.PreviousCommand.CanExecute(null));
@@ -216,6 +210,17 @@ public class MeasurementCoordinateTests
         var launch = p == Srpm ? menu.LaunchSegmentReferencePrismMeasurementCommand : menu.LaunchTunnelTargetPrismMeasurementCommand;
         await host.Run(() => launch.Execute(null));
         return await ShownAsync(host, p + "Page1", vm => vm.BacksightPrisms.Count == 2);
+    }
+
+    /// <summary>
+    /// Launches the wizard and taps Next on page 1; returns both pages once page 2 holds the condition.
+    /// </summary>
+    private static async Task<(dynamic, dynamic)> ToPage2Async(MachineSession session, string p, Func<dynamic, bool> ready)
+    {
+        var page1 = await LaunchAsync(session, p);
+        await session.Host.WaitFor(() => page1.NextCommand.CanExecute(null));
+        await session.Host.Run(() => { page1.NextCommand.Execute(null); });
+        return (page1, await ShownAsync(session.Host, p + "Page2", ready));
     }
 
     /// <summary>
