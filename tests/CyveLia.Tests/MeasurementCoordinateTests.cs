@@ -157,12 +157,12 @@ public class MeasurementCoordinateTests
         {
             await session.Host.Run(() => page.DeleteCoordinateCommand.Execute(null));
             await session.Host.WaitFor(() => AlertAnswerer.Shown.Count > shown);
+            await Task.Delay(200);
         }
         finally
         {
             AlertAnswerer.Accept = true;
         }
-        await Task.Delay(200);
         Assert.Equal("CoordinatePage", await session.Host.Run(() => session.Host.ViewProvider.CurrentViewKey));
         Assert.DoesNotContain(session.Server.Received, r => r.Command is CoordinatePage + "DeleteCoordinate" or CoordinatePage + "CancelDialog");
     }
@@ -171,12 +171,20 @@ public class MeasurementCoordinateTests
 
     private static async Task<CoordinateManagerVM> OpenCoordinateManagerAsync(MachineSession session)
     {
-        var host = session.Host;
+        var menu = await OpenMenuAsync(session);
+        await session.Host.Run(() => menu.LaunchCoordinateManagerCommand.Execute(null));
+        return await ShownAsync(session.Host, "CoordinateManagerPage", vm => vm.Coordinates?.Count == 3);
+    }
+
+    /// <summary>
+    /// Opens the tools menu and returns it once its state has arrived.
+    /// </summary>
+    private static async Task<TbmManagementMenuViewModel> OpenMenuAsync(MachineSession session)
+    {
         await session.OpenToolsMenuAsync();
-        var menu = await host.Run(() => (TbmManagementMenuViewModel)host.ViewProvider.CurrentView.BindingContext);
-        await host.WaitFor(() => menu.IsCoordinateManagerEnabled);
-        await host.Run(() => menu.LaunchCoordinateManagerCommand.Execute(null));
-        return await ShownAsync(host, "CoordinateManagerPage", vm => vm.Coordinates?.Count == 3);
+        var menu = await session.Host.Run(() => (TbmManagementMenuViewModel)session.Host.ViewProvider.CurrentView.BindingContext);
+        await session.Host.WaitFor(() => menu.IsSegmentReferencePrismMeasurementEnabled);
+        return menu;
     }
 
     /// <summary>
@@ -198,18 +206,14 @@ public class MeasurementCoordinateTests
         (JObject)server.Rules.First(r => r.Command == command).Broadcasts[0]["Payload"].DeepClone();
 
     /// <summary>
-    /// Opens the tools menu, waits for its state, runs the wizard's launch command and returns page 1
-    /// once its prisms are shown.
+    /// Runs the wizard's launch command in the tools menu and returns page 1 once its prisms are shown.
     /// </summary>
     private static async Task<dynamic> LaunchAsync(MachineSession session, string p)
     {
-        var host = session.Host;
-        await session.OpenToolsMenuAsync();
-        var menu = await host.Run(() => (TbmManagementMenuViewModel)host.ViewProvider.CurrentView.BindingContext);
-        await host.WaitFor(() => menu.IsSegmentReferencePrismMeasurementEnabled);
+        var menu = await OpenMenuAsync(session);
         var launch = p == Srpm ? menu.LaunchSegmentReferencePrismMeasurementCommand : menu.LaunchTunnelTargetPrismMeasurementCommand;
-        await host.Run(() => launch.Execute(null));
-        return await ShownAsync(host, p + "Page1", vm => vm.BacksightPrisms.Count == 2);
+        await session.Host.Run(() => launch.Execute(null));
+        return await ShownAsync(session.Host, p + "Page1", vm => vm.BacksightPrisms.Count == 2);
     }
 
     /// <summary>
