@@ -74,6 +74,7 @@ public class ShellTests : IAsyncLifetime
         await s.Host.Run(() => Assert.Equal("TBM 7", Shown<TbmConfigDetailViewModel>(s.Host).TbmConfig.TbmName));
         var store = Get<IDataAccess>(s.Host);
         await WaitForStored(store, "TBM-7", true);
+        await s.Host.WaitFor(() => s.Landing.Configs.Any(c => c.ConfigBase?.TbmName == "TBM 7"));
 
         await s.Host.Run(() => Get<MainViewModel>(s.Host).PreviousCommand.Execute(null));
         await s.Host.WaitFor(() => s.Host.ViewProvider.CurrentViewKey == "LandingPage");
