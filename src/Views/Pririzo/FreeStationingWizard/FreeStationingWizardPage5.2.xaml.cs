@@ -264,45 +264,16 @@ public partial class FreeStationingWizardPage5 : ContentView
     /// <summary>
     /// Usage cell of the new prisms grid: the prism's usage type as text.
     /// </summary>
-    private object CreateNewPrismTypeCell()
-    {
-        var prismUsageLabel = new Label
-        {
-            FontSize = GetResource<OnIdiom<double>>("DefaultFontSize"),
-            VerticalTextAlignment = TextAlignment.Center
-        };
-        prismUsageLabel.SetBinding(Label.TextProperty, "PrismUsageAsString");
-        return prismUsageLabel;
-    }
+    private object CreateNewPrismTypeCell() => PrismGridCells.Text(GetResource<OnIdiom<double>>("DefaultFontSize"), "PrismUsageAsString");
 
     private object CreateBacksightPrismIdCell() => CreatePointIdCell();
 
     /// <summary>
     /// "To remove" cell of the backsight prisms grid: a switch bound to the row's IsChecked.
     /// </summary>
-    private object CreateBacksightPrismRemoveCell()
-    {
-        var removeSwitch = new Switch { HorizontalOptions = LayoutOptions.Center };
-        removeSwitch.SetBinding(Switch.IsToggledProperty, "IsChecked");
-        return removeSwitch;
-    }
+    private object CreateBacksightPrismRemoveCell() => PrismGridCells.Toggle("IsChecked");
 
-    private Frame CreatePointIdCell()
-    {
-        var pointIdLabel = new Label
-        {
-            FontSize = GetResource<OnIdiom<double>>("DefaultFontSize"),
-            VerticalTextAlignment = TextAlignment.Center
-        };
-        pointIdLabel.SetBinding(Label.TextProperty, "PointId");
-
-        return new Frame
-        {
-            BackgroundColor = Colors.Gainsboro,
-            Padding = new Thickness(8, 0, 0, 0),
-            Content = pointIdLabel
-        };
-    }
+    private Frame CreatePointIdCell() => PrismGridCells.PointId(GetResource<OnIdiom<double>>("DefaultFontSize"), "PointId");
 
     private T GetResource<T>(string key)
     {

@@ -19,35 +19,12 @@ public partial class RelocationWizardPage5 : ContentView
     /// <summary>
     /// The point id cell: the row's PointID on a grey frame.
     /// </summary>
-    private object LoadPointIdCellTemplate()
-    {
-        var frame = new Frame
-        {
-            BackgroundColor = Colors.Gainsboro,
-            Padding = new Thickness(8, 0, 0, 0)
-        };
-        var label = new Label
-        {
-            FontSize = FindResource<OnIdiom<double>>("DefaultFontSize"),
-            VerticalTextAlignment = TextAlignment.Center
-        };
-        label.SetBinding(Label.TextProperty, "PointID");
-        frame.Content = label;
-        return frame;
-    }
+    private object LoadPointIdCellTemplate() => PrismGridCells.PointId(FindResource<OnIdiom<double>>("DefaultFontSize"), "PointID");
 
     /// <summary>
     /// The backsight check cell: a switch that includes the row's prism in the measurement.
     /// </summary>
-    private object LoadBacksightCheckCellTemplate()
-    {
-        var measureSwitch = new Switch
-        {
-            HorizontalOptions = LayoutOptions.Center
-        };
-        measureSwitch.SetBinding(Switch.IsToggledProperty, "IsToBeMeasured");
-        return measureSwitch;
-    }
+    private object LoadBacksightCheckCellTemplate() => PrismGridCells.Toggle("IsToBeMeasured");
 
     /// <summary>
     /// The first backsight cell: the switches of all rows share the grid's items as their group,

@@ -21,21 +21,7 @@ public partial class SegmentReferencePrismMeasurementWizardPage1 : ContentView
     {
         internal SegmentReferencePrismMeasurementWizardPage1 root;
 
-        internal object LoadDataTemplate()
-        {
-            var pointIdLabel = new Label
-            {
-                FontSize = (OnIdiom<double>)root.FindResource("DefaultFontSize"),
-                VerticalTextAlignment = TextAlignment.Center
-            };
-            pointIdLabel.SetBinding(Label.TextProperty, "PointID");
-            return new Frame
-            {
-                BackgroundColor = Colors.Gainsboro,
-                Padding = new Thickness(8, 0, 0, 0),
-                Content = pointIdLabel
-            };
-        }
+        internal object LoadDataTemplate() => PrismGridCells.PointId((OnIdiom<double>)root.FindResource("DefaultFontSize"), "PointID");
     }
 
     /// <summary>
@@ -45,16 +31,7 @@ public partial class SegmentReferencePrismMeasurementWizardPage1 : ContentView
     {
         internal SegmentReferencePrismMeasurementWizardPage1 root;
 
-        internal object LoadDataTemplate()
-        {
-            var prismTypeLabel = new Label
-            {
-                FontSize = (OnIdiom<double>)root.FindResource("DefaultFontSize"),
-                VerticalTextAlignment = TextAlignment.Center
-            };
-            prismTypeLabel.SetBinding(Label.TextProperty, "PrismType");
-            return prismTypeLabel;
-        }
+        internal object LoadDataTemplate() => PrismGridCells.Text((OnIdiom<double>)root.FindResource("DefaultFontSize"), "PrismType");
     }
 
     /// <summary>
@@ -64,16 +41,7 @@ public partial class SegmentReferencePrismMeasurementWizardPage1 : ContentView
     {
         internal SegmentReferencePrismMeasurementWizardPage1 root;
 
-        internal object LoadDataTemplate()
-        {
-            var ringNumberLabel = new Label
-            {
-                FontSize = (OnIdiom<double>)root.FindResource("DefaultFontSize"),
-                VerticalTextAlignment = TextAlignment.Center
-            };
-            ringNumberLabel.SetBinding(Label.TextProperty, "RingNumber");
-            return ringNumberLabel;
-        }
+        internal object LoadDataTemplate() => PrismGridCells.Text((OnIdiom<double>)root.FindResource("DefaultFontSize"), "RingNumber");
     }
 
     /// <summary>
@@ -84,11 +52,6 @@ public partial class SegmentReferencePrismMeasurementWizardPage1 : ContentView
     {
         internal SegmentReferencePrismMeasurementWizardPage1 root;
 
-        internal object LoadDataTemplate()
-        {
-            var useSwitch = new Switch { HorizontalOptions = LayoutOptions.Center };
-            useSwitch.SetBinding(Switch.IsToggledProperty, "IsToBeMeasured");
-            return useSwitch;
-        }
+        internal object LoadDataTemplate() => PrismGridCells.Toggle("IsToBeMeasured");
     }
 }
