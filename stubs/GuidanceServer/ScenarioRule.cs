@@ -114,9 +114,6 @@ public sealed class ScenarioRule
       Broadcasts = new List<JToken> { GuidanceServerHost.MakeBroadcast(command, payload) }
     };
 
-  /// <summary>Parses a rule or an array of rules (date-like strings stay strings).</summary>
-  public static List<ScenarioRule> ParseMany(string json) => GuidanceServerHost.ParseRules(json);
-
   public override string ToString() =>
     Command == null ? Method : Method + " " + Command;
 }
