@@ -18,6 +18,13 @@ public sealed class AppHost : IDisposable
     public Window Window { get; private set; }
     public IViewProvider ViewProvider => MauiApp.Services.GetRequiredService<IViewProvider>();
 
+    readonly TaskCompletionSource m_terminated = new(TaskCreationOptions.RunContinuationsAsynchronously);
+
+    /// <summary>
+    /// Completes when the app quits, where a device's platform would end it.
+    /// </summary>
+    public Task Terminated => m_terminated.Task;
+
     /// <summary>
     /// Starts the app on the host's main thread and creates its window.
     /// </summary>
@@ -39,6 +46,7 @@ public sealed class AppHost : IDisposable
         var mauiContext = new MauiContext(platformServices);
 
         App = (App)MauiApp.Services.GetRequiredService<IApplication>();
+        App.Handler = new HeadlessHandler(mauiContext, () => m_terminated.TrySetResult());
         Window = (Window)((IApplication)App).CreateWindow(new ActivationState(mauiContext));
         var page = Window.Page;
         Window.Page = null;

@@ -1,6 +1,7 @@
 // The platform handler that a device gives the window and the pages. Here it draws nothing: it
 // only hands MAUI the services (MauiContext) that the platform would, among them the host's alert
-// answerer.
+// answerer. On the application it takes the Terminate command that Application.Quit sends, where a
+// device's platform would end the app.
 using Microsoft.Maui;
 using Microsoft.Maui.Graphics;
 
@@ -8,7 +9,9 @@ namespace CyveLia.Host;
 
 public sealed class HeadlessHandler : IViewHandler
 {
-    public HeadlessHandler(IMauiContext mauiContext) => MauiContext = mauiContext;
+    readonly Action m_terminate;
+
+    public HeadlessHandler(IMauiContext mauiContext, Action terminate = null) => (MauiContext, m_terminate) = (mauiContext, terminate);
 
     public IMauiContext MauiContext { get; private set; }
     public IElement VirtualView { get; private set; }
@@ -20,7 +23,13 @@ public sealed class HeadlessHandler : IViewHandler
     public void SetMauiContext(IMauiContext mauiContext) => MauiContext = mauiContext;
     public void SetVirtualView(IElement view) => VirtualView = view;
     public void UpdateValue(string property) { }
-    public void Invoke(string command, object args = null) { }
+    public void Invoke(string command, object args = null)
+    {
+        if (command == "Terminate")
+        {
+            m_terminate?.Invoke();
+        }
+    }
     public void DisconnectHandler() => VirtualView = null;
     public Size GetDesiredSize(double widthConstraint, double heightConstraint) => Size.Zero;
     public void PlatformArrange(Rect frame) { }

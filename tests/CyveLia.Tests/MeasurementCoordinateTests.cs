@@ -115,6 +115,7 @@ public class MeasurementCoordinateTests
 
         var page = await OpenCoordinateAsync(host, list, 0);
         Assert.Equal("3", Sent(server, "CoordinateManagerOpenCoordinate").Single());
+        Assert.Equal("Coordinate", await host.Run(() => host.ViewProvider.CurrentViewPageTitle));
         Assert.Equal(new[] { "BS1", "5432.101", "1234.567", "321.004" }, await host.Run(() => All<ExtendedEntryBox>(host.ViewProvider.CurrentView).Select(e => e.EntryText)));
         await host.Run(() =>
         {

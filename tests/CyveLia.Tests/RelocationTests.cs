@@ -73,6 +73,8 @@ public class RelocationTests : IAsyncLifetime
 
         var page5 = await NextAsync<RelocationWizardPage5VM>(page4, "RelocationWizardPage5");
         await host.WaitFor(() => !page5.IsWaitingData && page5.BacksightPrisms.Count == 2);
+        await host.WaitFor(() => host.ViewProvider.CurrentView.GetVisualTreeDescendants().OfType<Button>()
+            .Single(b => b.Command == page5.PreviousCommand).IsEnabled);
         await host.Run(() => page5.UseJoystick = true);
         Assert.True(await Sent<bool>("RelocationWizardPage5SetJoystickUsage"));
 

@@ -225,6 +225,7 @@ public class ShellTests : IAsyncLifetime
         AlertAnswerer.Shown.Clear();
         await host.Run(() => root.SendBackButtonPressed());
         await host.WaitFor(() => AlertAnswerer.Shown.Any(a => a.EndsWith(LanguageHelper.GetStringFromKey("CyveLia.Core.Views.QWantToCloseMobileApp"))));
+        await host.WaitFor(() => host.Terminated.IsCompleted);
     }
 
     [Fact]

@@ -312,6 +312,7 @@ namespace CyveLia.ViewModels.Pririzo.RelocationWizard
             m_backsightPrisms.OnItemModified += SightPrismsItemModified;
             m_isRemoteSetted = false;
             (NextCommand as RelayCommand)?.NotifyCanExecuteChanged();
+            (PreviousCommand as RelayCommand)?.NotifyCanExecuteChanged();
         }
 
         private void SightPrismsItemModified(object sender, System.ComponentModel.PropertyChangedEventArgs requestArgs)
