@@ -84,8 +84,8 @@ class DataAccess : IDataAccess
 
     public async Task<TbmConfigBase> GetItem(string tbmId)
     {
-        // No CreateTable here, so on a fresh database this throws instead of returning null. It
-        // gives null only when no row has that id.
+        // It gives null when no row has that id, also on a fresh database.
+        await CreateTable();
         var item = await Con.Table<TbmConfigBase>().Where(s => s.TbmId == tbmId).FirstOrDefaultAsync();
 
         return item;

@@ -66,7 +66,7 @@ namespace CyveLia.Extensions
             }
 
             // Register value1 is greater or equal than value 2
-            return value2 - epsilon < value1;
+            return value2 - epsilon <= value1;
         }
 
 

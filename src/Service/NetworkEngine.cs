@@ -26,6 +26,9 @@ public class NetworkEngine
         // The connections and proxies are rebuilt first, so the lookups below always find an entry
         // for every endpoint.
         CreateConnections(tbms);
+        // Set by the first matching reply; the loop has ended before any reply comes, so Break
+        // cannot stop the later ones.
+        var answered = 0;
         Parallel.ForEach(tbms.EndPoints, async (endPoint, state) =>
         {
             try
@@ -35,32 +38,44 @@ public class NetworkEngine
                 // arrive before anyone is listening for it.
                 HubProxies[idEndPoint].On<Message>("SendTbmId", async tbmID =>
                 {
-                    var tbmPrincipal = tbms.ConfigBase.TbmId;
-                    var tbmVersion = tbmID.Value;
-                    // A reply that carries another machine's id is ignored, and the endpoint keeps
-                    // its current state.
-                    if (tbmPrincipal != tbmID.Text)
-                        return;
-                    endPoint.ConnectionState = Models.ConnectionState.Connected;
-                    var uri = new Uri(idEndPoint.Value);
-                    Models.EndPoint defaultEndPoint = null;
-                    foreach (var ep in tbms.EndPoints)
+                    try
                     {
-                        if (ep.url != endPoint.url) continue;
-                        defaultEndPoint = ep;
-                        break;
-                    }
+                        var tbmPrincipal = tbms.ConfigBase.TbmId;
+                        var tbmVersion = tbmID.Value;
+                        // A reply that carries another machine's id is ignored, and the endpoint
+                        // keeps its current state.
+                        if (tbmPrincipal != tbmID.Text)
+                            return;
+                        endPoint.ConnectionState = Models.ConnectionState.Connected;
+                        // Only the first answering endpoint becomes the default.
+                        if (Interlocked.Exchange(ref answered, 1) == 1)
+                            return;
+                        var uri = new Uri(idEndPoint.Value);
+                        Models.EndPoint defaultEndPoint = null;
+                        foreach (var ep in tbms.EndPoints)
+                        {
+                            if (ep.url != endPoint.url) continue;
+                            defaultEndPoint = ep;
+                            break;
+                        }
 
-                    if (defaultEndPoint != null)
-                        defaultEndPoint.IsDefault = true;
-                    // The first address DNS returns for the endpoint host is stored as the default
-                    // address.
-                    tbms.ConfigBase.DefaultIp = Dns.GetHostAddresses(uri.Host)[0].ToString();
-                    tbms.CurrentVersion = tbmVersion;
-                    await dataAccess.AddItemAsync(tbms.ConfigBase);
-                    // Listeners are notified only after the config has been saved.
-                    OnOnConnectionAvailable(tbms);
-                    state.Break();
+                        if (defaultEndPoint != null)
+                            defaultEndPoint.IsDefault = true;
+                        // The first address DNS returns for the endpoint host is stored as the
+                        // default address.
+                        tbms.ConfigBase.DefaultIp = Dns.GetHostAddresses(uri.Host)[0].ToString();
+                        tbms.CurrentVersion = tbmVersion;
+                        await dataAccess.AddItemAsync(tbms.ConfigBase);
+                        // Listeners are notified only after the config has been saved.
+                        OnOnConnectionAvailable(tbms);
+                        state.Break();
+                    }
+                    catch (Exception)
+                    {
+                        // A failed address lookup or save, as a failed start below, marks this
+                        // endpoint Disconnected instead of escaping this async handler.
+                        endPoint.ConnectionState = Models.ConnectionState.Disconnected;
+                    }
                 });
                 if (Connections[idEndPoint].State != Microsoft.AspNet.SignalR.Client.ConnectionState.Connected)
                     await Connections[idEndPoint].Start(new CustomHttpClient());

@@ -129,7 +129,7 @@ public class WebSocketService : IWebSocketService, INotifyPropertyChanged
   public void Disconnect()
   {
     // The observer is disposed first, so the Disconnected event raised by Stop is not handled. The
-    // state is published explicitly below instead.
+    // state is published and the login flag cleared explicitly below instead.
     m_stateChangeObserver?.Dispose();
     // Connections that never received a token from the server are not stopped.
     if (m_connection != null && !string.IsNullOrWhiteSpace(m_connection.ConnectionToken))
@@ -138,6 +138,7 @@ public class WebSocketService : IWebSocketService, INotifyPropertyChanged
     }
     
     SetConnectionState(ConnectionState.Disconnected);
+    IsLoggedIn = false;
   }
 
   public async Task<ServerRequestResult> Login(TbmConfigBase conf)

@@ -38,7 +38,8 @@ namespace CyveLia.UI
         /// </summary>
         static void SetScaleFactor(ILabel control, Activity activity, double viewWidth)
         {
-            var label = control as global::Android.Widget.TextView;
+            // The cross-platform label is drawn by its handler's native text view.
+            var label = control.Handler?.PlatformView as global::Android.Widget.TextView;
 
             if (label != null)
             {

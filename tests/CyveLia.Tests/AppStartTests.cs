@@ -15,6 +15,12 @@ public class AppStartTests
         using (var first = await TestApp.StartAsync())
         {
             var store = first.MauiApp.Services.GetRequiredService<IDataAccess>();
+            // A lookup on a fresh database (in a fresh documents folder) finds nothing.
+            var home = Environment.GetEnvironmentVariable("HOME");
+            Environment.SetEnvironmentVariable("HOME", Directory.CreateDirectory(Path.Combine(Directory.CreateTempSubdirectory("cyvelia-").FullName, "Documents")).Parent!.FullName);
+            var lookup = await first.Run(() => new DataAccess().GetItem("TBM-A"));
+            Environment.SetEnvironmentVariable("HOME", home);
+            Assert.Null(await lookup);
             foreach (var id in new[] { "TBM-A", "TBM-B" })
             {
                 Assert.True(await await first.Run(() => store.AddItemAsync(new TbmConfigBase { TbmId = id, TbmName = id, IpNumbers = "127.0.0.1", Port = 9, Username = "user" })));

@@ -1,4 +1,5 @@
 using Microsoft.Maui.Controls;
+using Newtonsoft.Json.Linq;
 using CyveLia.ViewModels.Pririzo;
 using CyveLia.ViewModels.Pririzo.RelocationWizard;
 using GuidanceServer;
@@ -123,6 +124,13 @@ public class RelocationTests : IAsyncLifetime
         var page1 = await OpenPage1Async();
         var host = Host;
         var page4 = await NextAsync<RelocationWizardPage4VM>(page1, "RelocationWizardPage4");
+        await host.WaitFor(() => page4.PreviousCommand.CanExecute(null));
+        // Back while the server disables Previous is refused, and page 4 keeps its page data.
+        var state = (JObject)Server.Rules.First(r => r.Command == "RelocationWizardPage4GetState").Broadcasts[0]["Payload"];
+        await Server.PushBroadcast("RelocationWizardPage4GetState", new JObject(state) { ["PreviousCommandEnabled"] = false });
+        await host.WaitFor(() => !page4.PreviousCommand.CanExecute(null));
+        await host.Run(() => { var data = host.ViewProvider.CurrentViewDto; host.ViewProvider.GoBack(); Assert.Same(data, host.ViewProvider.CurrentViewDto); });
+        await Server.PushBroadcast("RelocationWizardPage4GetState", state);
         await host.WaitFor(() => page4.PreviousCommand.CanExecute(null));
         Server.ClearReceived();
         await host.Run(() => page4.PreviousCommand.Execute(null));

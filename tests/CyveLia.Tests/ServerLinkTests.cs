@@ -37,6 +37,12 @@ public class ServerLinkTests
         var broadcast = await received.WaitAsync(TimeSpan.FromSeconds(10));
         Assert.Equal((MessageType.Object, "TbmManagementMenuGetState"), (broadcast.MessageType, broadcast.Context));
         link.Disconnect();
+
+        // A new connection after Disconnect logs in again.
+        Assert.False((await link.ConnectAsync(server.ServiceUrl)).IsFailed);
+        Assert.False((await link.Login(s_user)).IsFailed);
+        await server.WaitForCallAsync(c => c.Method == "Login" && c.ConnectionId != login.ConnectionId);
+        link.Disconnect();
     }
 
     [Fact]
@@ -67,5 +73,15 @@ public class ServerLinkTests
         Assert.Equal("1.1.0", machine.CurrentVersion);
         var store = session.Host.MauiApp.Services.GetRequiredService<IDataAccess>();
         Assert.Equal("127.0.0.1", (await await session.Host.Run(() => store.GetItem(MachineSession.TbmId))).DefaultIp);
+
+        // When two endpoints of the machine answer, only one becomes the default and is announced.
+        var twice = new TbmConfig(new TbmConfigBase { TbmId = MachineSession.TbmId, IpNumbers = "127.0.0.1|localhost", Port = session.Server.Port });
+        var engine = new NetworkEngine();
+        var announced = 0;
+        engine.OnConnectionAvailable += (_, _) => Interlocked.Increment(ref announced);
+        await session.Host.Run(() => engine.FindAvailableEndpoints(twice, store));
+        await session.Host.WaitFor(() => announced > 0 && twice.EndPoints.All(ep => ep.ConnectionState == ConnectionState.Connected));
+        await Task.Delay(500);
+        await session.Host.Run(() => Assert.Equal((1, 1), (twice.EndPoints.Count(ep => ep.IsDefault), announced)));
     }
 }

@@ -88,6 +88,13 @@ public class ShellTests : IAsyncLifetime
         await s.Host.Run(() => s.Landing.EditCommand.Execute(s.Landing.Configs.Last()));
         await Scan(s.Host, "not a configuration");
         await s.Host.WaitFor(() => AlertAnswerer.Shown.Any(a => a.Contains(LanguageHelper.GetStringFromKey("CyveLia.Core.Views.MenuPage.QRCodeScanFailure"))));
+
+        // A configuration with a bad field shows the failure and opens no details.
+        AlertAnswerer.Shown.Clear();
+        await s.Host.Run(() => s.Landing.EditCommand.Execute(s.Landing.Configs.Last()));
+        await Scan(s.Host, "{\"TbmId\":\"TBM-8\",\"TbmName\":\"TBM 8\",\"Port\":\"nine\"}");
+        await s.Host.WaitFor(() => AlertAnswerer.Shown.Any(a => a.Contains(LanguageHelper.GetStringFromKey("CyveLia.Core.Views.MenuPage.QRCodeScanFailure"))));
+        await s.Host.Run(() => Assert.Equal("LandingPage", s.Host.ViewProvider.CurrentViewKey));
     }
 
     [Fact]
@@ -162,6 +169,19 @@ public class ShellTests : IAsyncLifetime
         await s.Host.Run(() => Get<MainViewModel>(s.Host).PreviousCommand.Execute(null));
         await s.Server.WaitForMethodAsync("LeaveSystemState");
         await s.Host.Run(() => Assert.Equal("LandingPage", s.Host.ViewProvider.CurrentViewKey));
+
+        // Going back to a screen not on the stack does nothing; going back to the list leaves the status.
+        await s.Host.WaitFor(() => Get<CyveLia.Service.IWebSocketService>(s.Host).ConnectionState == ConnectionState.Disconnected);
+        s.Server.ClearReceived();
+        await s.Host.Run(() => s.Landing.ShowSystemStatusCommand.Execute(s.Machine));
+        await s.Server.WaitForMethodAsync("GetSystemState");
+        await s.Host.Run(() =>
+        {
+            s.Host.ViewProvider.GoBackTo("AboutPage");
+            Assert.Equal("SystemStatus", s.Host.ViewProvider.CurrentViewKey);
+            s.Host.ViewProvider.GoBackTo("LandingPage");
+        });
+        await s.Server.WaitForMethodAsync("LeaveSystemState");
     }
 
     [Fact]
@@ -221,6 +241,24 @@ public class ShellTests : IAsyncLifetime
         var root = await host.Run(() => (Page)host.App.MainPage);
         await host.Run(() => root.SendBackButtonPressed());
         await host.Run(() => Assert.Equal("LandingPage", host.ViewProvider.CurrentViewKey));
+
+        // The back command at the list only asks; declined, the list is not gone back to again.
+        var refreshed = false;
+        AlertAnswerer.Accept = false;
+        try
+        {
+            await host.Run(() =>
+            {
+                s.Landing.PropertyChanged += (_, e) => refreshed |= e.PropertyName == nameof(LandingPageViewModel.Configs);
+                Get<MainViewModel>(host).PreviousCommand.Execute(null);
+            });
+            await host.WaitFor(() => AlertAnswerer.Shown.Any(a => a.EndsWith(LanguageHelper.GetStringFromKey("CyveLia.Core.Views.QWantToCloseMobileApp"))));
+        }
+        finally
+        {
+            AlertAnswerer.Accept = true;
+        }
+        Assert.False(refreshed);
 
         AlertAnswerer.Shown.Clear();
         await host.Run(() => root.SendBackButtonPressed());

@@ -1,3 +1,4 @@
+using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;
 using Newtonsoft.Json.Linq;
@@ -158,10 +159,13 @@ public class ToolsMenuTests
     public async Task RunningWizard_IsResumedAtThePagesTheServerNames()
     {
         await using var s = await OpenMenuAsync();
+        var menuChanged = false;
+        await s.Host.Run(() => s.Host.MauiApp.Services.GetRequiredService<MenuPageViewModel>().PropertyChanged += (_, e) => menuChanged |= e.PropertyName == nameof(MenuPageViewModel.IsMenuAvailable));
         await s.Server.PushBroadcast("TbmManagementMenuGetState", MenuState(s, st => { st["IsRelocationStarted"] = true; st["IsAnyWizardActive"] = true; }));
 
         await s.Server.WaitForCommandAsync("CommonCurrentPage");
         await ShownAsync(s, "RelocationWizardPage2");
+        await s.Host.Run(() => Assert.True(menuChanged));
         await s.Server.WaitForCommandAsync("RelocationWizardPage2GetState");
     }
 

@@ -399,9 +399,9 @@ public static class ConvertExtensions
         foreach (var c in value)
         {
             // This pre-filter keeps most bad input away from the exception below. It allows
-            // whitespace, braces, parentheses, dashes, 'x' (for the hex-list form) and hex digits.
-            // Any other character fails at once.
-            if (!char.IsWhiteSpace(c) && (c != '{') && (c != '}') && (c != '(') && (c != ')') && (c != '-') && (c != 'x') && !char.IsDigit(c))
+            // whitespace, braces, parentheses, dashes, 'x' and commas (for the hex-list form) and
+            // hex digits. Any other character fails at once.
+            if (!char.IsWhiteSpace(c) && (c != '{') && (c != '}') && (c != '(') && (c != ')') && (c != '-') && (c != 'x') && (c != ',') && !char.IsDigit(c))
             {
                 // 'A'-'F'
                 if (char.ToUpperInvariant(c) < 'A' || char.ToUpperInvariant(c) > 'F')

@@ -35,8 +35,7 @@ public class MainViewModel : ConnectedObservableObject
 
     public virtual void PreviousPage()
     {
-        // At the root view the exit prompt is shown, but the code below still runs and navigates
-        // back.
+        // At the root view only the exit prompt is shown; there is nothing to go back to.
         if (m_viewProvider.CurrentViewKey == m_viewProvider.RootViewKey)
         {
             DependencyRegistry.Services.GetService<IDialogService>()
@@ -56,6 +55,7 @@ public class MainViewModel : ConnectedObservableObject
 
                                                     DependencyRegistry.Services.GetService<ICloseApplication>().Close();
                                                 });
+            return;
         }
 
         // Wizard pages handle back steps themselves; every other view uses the provider's back

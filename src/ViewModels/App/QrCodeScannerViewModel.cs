@@ -53,12 +53,13 @@ public class QrCodeScannerViewModel : ConnectedObservableObject
             ViewProvider.GoBack();
 
             // JSON errors are marked handled and show a message. Deserialization then continues,
-            // so a partly filled config or null can come back.
+            // so a partly filled config or null can come back; either is dropped.
+            var failed = false;
             TbmConfigBase config = JsonConvert.DeserializeObject<TbmConfigBase>(qrCode, new JsonSerializerSettings
                                                                                            {
-                                                                                               Error = HandleDeserializationError
+                                                                                               Error = (sender, errorArgs) => { failed = true; HandleDeserializationError(sender, errorArgs); }
                                                                                            });
-            if (null == config) return;
+            if (null == config || failed) return;
             
             var tbmConfig = new TbmConfig(config)
                             {

@@ -93,7 +93,7 @@ public class ViewProvider : ObservableObject, IViewProvider
 	{
 		CleanupViewModel(CurrentViewKey);
 
-		SetCurrentView(viewKey, true);
+		SetCurrentView(viewKey, false);
 
 		InitializeViewModel(viewKey, null);
 
@@ -113,13 +113,15 @@ public class ViewProvider : ObservableObject, IViewProvider
 		// Only the last screen of the sequence is initialized; intermediate ones are just stacked.
 		InitializeViewModel(CurrentViewKey, null);
 
+		InformSubscriberAboutViewChange();
+
 		UpdatePageTitle();
 	}
 	public void ChangeView(string viewKey, object data)
 	{
 		CleanupViewModel(CurrentViewKey);
 
-		SetCurrentView(viewKey, true);
+		SetCurrentView(viewKey, false);
 
 		InitializeViewModel(viewKey, data);
 
@@ -132,12 +134,12 @@ public class ViewProvider : ObservableObject, IViewProvider
 		if (m_views.Count <= 0)
 			return;
 
-		CleanupViewModel(CurrentViewKey);
-
-		// A view model can veto going back by returning false; its Cleanup has already run by
-		// then.
+		// A view model can veto going back by returning false; it is cleaned up only when it
+		// agrees.
 		if (!CleanUpOnGoBack(CurrentViewKey))
 			return;
+
+		CleanupViewModel(CurrentViewKey);
 
 		// The last entry is peeked rather than popped, so going back from the root keeps the root
 		// on the stack.
@@ -159,17 +161,18 @@ public class ViewProvider : ObservableObject, IViewProvider
 
 	public void GoBackTo(string viewKey)
 	{
-		if (m_views.Count <= 0)
+		// A key that is not on the stack is refused, so the recursion below always ends.
+		if (m_views.Count <= 0 || !m_views.Any(v => v.Key == viewKey))
 			return;
 
-		CleanupViewModel(viewKey);
-
-		// Pops until the key matches, recursing once per entry; if the key is never found,
-		// recursion stops only at the last entry, which it keeps returning.
+		// Pops until the key matches, recursing once per entry; the root, the last entry, is
+		// peeked and not popped.
 		var lastView = m_views.Count > 1 ? m_views.Pop() : m_views.First();
 
 		if (lastView.Key == viewKey)
 		{
+			// The view being left is cleaned up once, when the target is found.
+			CleanupViewModel(CurrentViewKey);
 			CurrentView = lastView.Value;
 			CurrentViewKey = lastView.Key;
 			InitializeOnGoBackViewModel(CurrentViewKey);
