@@ -93,10 +93,17 @@ public class DirectionNewPrismTests
         await using var s = await StartAsync();
         var page1 = await Launch<NewTunnelTargetPrismWizardPage1VM>(s, m => m.LaunchNewTunnelTargetPrismCommand, TT + "Page1");
         await s.Host.WaitFor(() => page1.Description == "Tunnel target" && !page1.IsWaitingData);
-        await s.Host.Run(() => { page1.Description = "TT north"; page1.PosHor = "-2.5"; });
+        await s.Host.Run(() => { page1.Description = "TT north"; page1.PosHor = "-2.5"; page1.PosVert = "1,5"; });
         Assert.Equal("\"TT north\"", Json(await s.Server.WaitForCallAsync(c => c.Command == TT + "Page3SetDescription" && c.Parameter.ToString() != "")));
         Assert.Equal("-2.5", await Sent(s, TT + "Page3SetPosHor"));
+        Assert.Equal("0.0", await Sent(s, TT + "Page3SetPosVert"));
         await s.Host.WaitFor(() => page1.NewTunnelTargetPrismWizardPage1Dto.Description.Value == "TT north");
+        // A state without its extended values leaves later edits still sent.
+        await Task.Delay(300);
+        await s.Server.PushBroadcast(TT + "Page3GetState", new { NextCommandEnabled = true, AvailablePrismTypes = Array.Empty<object>() });
+        await s.Host.WaitFor(() => page1.NewTunnelTargetPrismWizardPage1Dto.PointId == null);
+        await s.Host.Run(() => page1.PosChainage = "1250");
+        Assert.Equal("1250.0", await Sent(s, TT + "Page3SetPosChainage"));
 
         await Tap(s, page1.NextCommand);
         var page2 = await Shown<NewTunnelTargetPrismWizardPage2VM>(s, TT + "Page2");

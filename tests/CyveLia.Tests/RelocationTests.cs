@@ -49,9 +49,11 @@ public class RelocationTests : IAsyncLifetime
             Assert.Equal("Circular prism", page3.SelectedPrismType.Value);
             Assert.Equal("1240", page3.PosChainage);
             page3.PosHor = "2.5";
+            page3.PosVert = "1,5";
             page3.AimManually = true;
         });
         Assert.Equal(2.5, await Sent<double>("RelocationWizardPage3SetPosHor"));
+        Assert.Equal(0, await Sent<double>("RelocationWizardPage3SetPosVert"));
         Assert.True(await Sent<bool>("RelocationWizardPage3SetAimManually"));
         await host.WaitFor(() => page3.UseJoystick && page3.NextCommand.CanExecute(null));
 
@@ -81,7 +83,12 @@ public class RelocationTests : IAsyncLifetime
         var page5b = await NextAsync<RelocationWizardPage5bVM>(page5, "RelocationWizardPage5b");
         await host.WaitFor(() => page5b.IsJoystickEnabled);
 
+        // Repeat before the page's first state still sends the repeat.
+        Server.OnInvoke = call => call.Command == "RelocationWizardPage6GetState" ? new() : null;
         var page6 = await NextAsync<RelocationWizardPage6VM>(page5b, "RelocationWizardPage6");
+        await host.Run(() => page6.RepeatCommand.Execute(null));
+        await Server.WaitForCommandAsync("RelocationWizardPage6Repeat");
+        Server.OnInvoke = null;
         await host.WaitFor(() => !page6.IsWaitingData && page6.PrismList.Count == 2);
         await host.Run(() => page6.PrismList[0].IsToBeSaved = false);
         Assert.Equal("BS1", (await Sent<KeyValuePair<string, bool>>("RelocationWizardPage6SetPointWhetherSaved")).Key);
@@ -130,6 +137,13 @@ public class RelocationTests : IAsyncLifetime
         await Server.WaitForCommandAsync("RelocationWizardPage3GetState");
         var page3 = await Current<RelocationWizardPage3VM>();
         await host.WaitFor(() => !page3.IsWaitingData);
+        // A state with both commands disabled and no manual aiming keeps the page waiting.
+        var state = Server.Rules.First(r => r.Command == "RelocationWizardPage3GetState").Broadcasts[0]["Payload"].DeepClone();
+        foreach (var key in new[] { "AimManually", "UseJoystick", "NextCommandEnabled", "PreviousCommandEnabled" })
+            state[key] = false;
+        await Server.PushBroadcast("RelocationWizardPage3GetState", state);
+        await host.WaitFor(() => !page3.PreviousCommand.CanExecute(null));
+        await host.Run(() => Assert.True(page3.IsWaitingData));
 
         Server.AddRules("""[{"command":"RelocationWizardCancel","sameAs":["RelocationWizardPage3GetState"],"delayMs":1000}]""", first: true);
         await host.Run(() => page3.CancelCommand.Execute(null));

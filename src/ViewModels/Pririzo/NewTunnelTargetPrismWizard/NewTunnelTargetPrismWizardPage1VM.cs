@@ -105,7 +105,7 @@ namespace CyveLia.ViewModels.Pririzo.NewTunnelTargetPrismWizard
                 if (SetProperty(ref m_useJoystick, value)  && !m_isRemoteSet)
                 {
                     SetJoystickUsage(m_useJoystick);
-                    OnPropertyChanged("OrientationWizardPage1Dto");
+                    OnPropertyChanged(nameof(NewTunnelTargetPrismWizardPage1Dto));
                 }
             }
         }
@@ -163,7 +163,7 @@ namespace CyveLia.ViewModels.Pririzo.NewTunnelTargetPrismWizard
                 {
                     // Parsed with the invariant culture, so "12.5" sends 12.5. Empty or
                     // non-numeric text sends 0.
-                    SetPosChainage(double.TryParse(m_posChainage, NumberStyles.Number, CultureInfo.InvariantCulture, out double result) ? result : 0);
+                    SetPosChainage(double.TryParse(m_posChainage, NumberStyles.Float, CultureInfo.InvariantCulture, out double result) ? result : 0);
                 }
             }
         }
@@ -175,7 +175,7 @@ namespace CyveLia.ViewModels.Pririzo.NewTunnelTargetPrismWizard
             {
                 if (SetProperty(ref m_posHor, value) && !m_isRemoteSet)
                 {
-                    SetPosHor(double.TryParse(m_posHor, NumberStyles.Number, CultureInfo.InvariantCulture, out double result) ? result : 0);
+                    SetPosHor(double.TryParse(m_posHor, NumberStyles.Float, CultureInfo.InvariantCulture, out double result) ? result : 0);
                 }
             }
         }
@@ -187,7 +187,7 @@ namespace CyveLia.ViewModels.Pririzo.NewTunnelTargetPrismWizard
             {
                 if (SetProperty(ref m_posVert, value) && !m_isRemoteSet)
                 {
-                    SetPosVert(double.TryParse(m_posVert, NumberStyles.Number, CultureInfo.InvariantCulture, out double result) ? result : 0);
+                    SetPosVert(double.TryParse(m_posVert, NumberStyles.Float, CultureInfo.InvariantCulture, out double result) ? result : 0);
                 }
             }
         }
@@ -339,19 +339,19 @@ namespace CyveLia.ViewModels.Pririzo.NewTunnelTargetPrismWizard
 
             OnPropertyChanged(nameof(NewTunnelTargetPrismWizardPage1Dto));
 
-            PointId = NewTunnelTargetPrismWizardPage1Dto.PointId.Value;
-            Description = NewTunnelTargetPrismWizardPage1Dto.Description.Value;
+            PointId = NewTunnelTargetPrismWizardPage1Dto.PointId?.Value;
+            Description = NewTunnelTargetPrismWizardPage1Dto.Description?.Value;
             IsTwoFaces = NewTunnelTargetPrismWizardPage1Dto.IsTwoFaces;
-            NumberSets = NewTunnelTargetPrismWizardPage1Dto.NumberSets.Value.ToInvariantString();
+            NumberSets = NewTunnelTargetPrismWizardPage1Dto.NumberSets?.Value.ToInvariantString();
             AimManually = NewTunnelTargetPrismWizardPage1Dto.AimManually;
             UseJoystick = NewTunnelTargetPrismWizardPage1Dto.UseJoystick;
             // If the server's key is not among AvailablePrismTypes, the default pair is rejected
             // by the setter and the old selection remains.
             SelectedPrismType = NewTunnelTargetPrismWizardPage1Dto.AvailablePrismTypes
                 .FirstOrDefault(apt => apt.Key == NewTunnelTargetPrismWizardPage1Dto.SelectedPrismType.Key);
-            PosChainage = NewTunnelTargetPrismWizardPage1Dto.PosChainage.Value.ToInvariantString();
-            PosHor = NewTunnelTargetPrismWizardPage1Dto.PosHor.Value.ToInvariantString();
-            PosVert = NewTunnelTargetPrismWizardPage1Dto.PosVert.Value.ToInvariantString();
+            PosChainage = NewTunnelTargetPrismWizardPage1Dto.PosChainage?.Value.ToInvariantString();
+            PosHor = NewTunnelTargetPrismWizardPage1Dto.PosHor?.Value.ToInvariantString();
+            PosVert = NewTunnelTargetPrismWizardPage1Dto.PosVert?.Value.ToInvariantString();
 
             // Raised again so the picker refreshes even when SetProperty saw no change.
             OnPropertyChanged(nameof(SelectedPrismType));

@@ -137,8 +137,8 @@ namespace CyveLia.ViewModels.Pririzo.NewTunnelTargetPrismWizard
 
             // m_isRemoteSet is true here, so these assignments do not send SetCreate commands back
             // to the server.
-            IsCreateBackSightPrism = NewTunnelTargetPrismWizardPage2Dto.IsCreateBackSightPrism.Value;
-            IsCreateTunnelTargetPrism = NewTunnelTargetPrismWizardPage2Dto.IsCreateTunnelTargetPrism.Value;
+            IsCreateBackSightPrism = NewTunnelTargetPrismWizardPage2Dto.IsCreateBackSightPrism?.Value == true;
+            IsCreateTunnelTargetPrism = NewTunnelTargetPrismWizardPage2Dto.IsCreateTunnelTargetPrism?.Value == true;
 
             OnPropertyChanged(nameof(NewTunnelTargetPrismWizardPage2Dto));
 

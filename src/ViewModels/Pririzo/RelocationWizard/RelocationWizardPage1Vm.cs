@@ -248,7 +248,7 @@ public class RelocationWizardPage1VM : RelocationWizardPageBase
         ViewProvider.CurrentViewDto = RelocationWizardPage1Dto;
         IsCheckTpActive = RelocationWizardPage1Dto.IsCheckTpActive;
         IsTwoFaces = RelocationWizardPage1Dto.IsTwoFaces;
-        NumberSets = RelocationWizardPage1Dto.NumberSets.Value.ToInvariantString();
+        NumberSets = RelocationWizardPage1Dto.NumberSets?.Value.ToInvariantString();
 
         // Re-register the event handler
         m_backsightPrisms.OnItemModified += SightPrismsItemModified;

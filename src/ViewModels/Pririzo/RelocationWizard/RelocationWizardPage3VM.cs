@@ -115,7 +115,7 @@ public class RelocationWizardPage3VM : RelocationWizardPageBase
                  && !m_isRemoteSetted)
             {
                 SetJoystickUsage(m_useJoystick);
-                OnPropertyChanged("OrientationWizardPage1Dto");
+                OnPropertyChanged(nameof(RelocationWizardPage3Dto));
             }
         }
     }
@@ -172,7 +172,7 @@ public class RelocationWizardPage3VM : RelocationWizardPageBase
             {
                 // Parsed with the invariant culture, so '.' is the decimal separator: "2.5" sends
                 // 2.5, and text that does not parse sends 0.
-                bool isParsed = double.TryParse(m_posChainage, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out double posO);
+                bool isParsed = double.TryParse(m_posChainage, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out double posO);
                 SetPosChainage(isParsed ? posO : 0);
             }
         }
@@ -189,7 +189,7 @@ public class RelocationWizardPage3VM : RelocationWizardPageBase
             if (SetProperty(ref m_posHor, value)
                  && !m_isRemoteSetted)
             {
-                bool isParsed = double.TryParse(m_posHor, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out double posN);
+                bool isParsed = double.TryParse(m_posHor, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out double posN);
                 SetPosHor(isParsed ? posN : 0);
             }
         }
@@ -206,7 +206,7 @@ public class RelocationWizardPage3VM : RelocationWizardPageBase
             if (SetProperty(ref m_posVert, value)
                 && !m_isRemoteSetted)
             {
-                bool isParsed = double.TryParse(m_posVert, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out double posN);
+                bool isParsed = double.TryParse(m_posVert, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out double posN);
                 SetPosVert(isParsed ? posN : 0);
             }
         }
@@ -359,9 +359,9 @@ public class RelocationWizardPage3VM : RelocationWizardPageBase
 
         OnPropertyChanged(nameof(RelocationWizardPage3Dto));
         
-        PointId = RelocationWizardPage3Dto.PointId.Value;
+        PointId = RelocationWizardPage3Dto.PointId?.Value;
         IsTwoFaces = RelocationWizardPage3Dto.IsTwoFaces;
-        NumberSets = RelocationWizardPage3Dto.NumberSets.Value.ToInvariantString();
+        NumberSets = RelocationWizardPage3Dto.NumberSets?.Value.ToInvariantString();
         // This setter also sets IsWaitingData; the check at the end decides its final value. While
         // m_isRemoteSetted is true it does not mirror into joystick use, so UseJoystick below
         // takes the desktop value.
@@ -370,9 +370,9 @@ public class RelocationWizardPage3VM : RelocationWizardPageBase
 
         SelectedPrismType = RelocationWizardPage3Dto.AvailablePrismTypes.FirstOrDefault(apt => { return apt.Key == RelocationWizardPage3Dto.SelectedPrismType.Key; });
         
-        PosChainage = RelocationWizardPage3Dto.PosChainage.Value.ToInvariantString();
-        PosHor = RelocationWizardPage3Dto.PosHor.Value.ToInvariantString();
-        PosVert = RelocationWizardPage3Dto.PosVert.Value.ToInvariantString();
+        PosChainage = RelocationWizardPage3Dto.PosChainage?.Value.ToInvariantString();
+        PosHor = RelocationWizardPage3Dto.PosHor?.Value.ToInvariantString();
+        PosVert = RelocationWizardPage3Dto.PosVert?.Value.ToInvariantString();
         // Raised even when the setter ignored the value, so the picker redraws from the current
         // selection.
         OnPropertyChanged(nameof(SelectedPrismType));
@@ -386,6 +386,10 @@ public class RelocationWizardPage3VM : RelocationWizardPageBase
         if (RelocationWizardPage3Dto.NextCommandEnabled || RelocationWizardPage3Dto.PreviousCommandEnabled)
         {
             IsWaitingData = false;
+        }
+        else
+        {
+            IsWaitingData = true;
         }
     }
 }

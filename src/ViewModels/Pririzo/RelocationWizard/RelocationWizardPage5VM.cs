@@ -306,7 +306,7 @@ namespace CyveLia.ViewModels.Pririzo.RelocationWizard
             // These assignments run with the remote flag set, so they update the view without
             // sending the values back.
             IsTwoFaces = RelocationWizardPage5Dto.IsTwoFaces;
-            NumberSets = RelocationWizardPage5Dto.NumberSets.Value.ToInvariantString();
+            NumberSets = RelocationWizardPage5Dto.NumberSets?.Value.ToInvariantString();
             UseJoystick = RelocationWizardPage5Dto.UseJoystick;
 
             m_backsightPrisms.OnItemModified += SightPrismsItemModified;

@@ -134,9 +134,13 @@ public class RelocationWizardPage6VM : RelocationWizardPageBase
 
     private async void RepeatMeasurement()
     {
-        // Clearing Failure first keeps the page waiting until a fresh state reports success or
-        // failure again.
-        RelocationWizardPage6Dto.Failure = false;
+        // Waiting starts again, and clearing Failure first keeps the page waiting until a fresh
+        // state reports success or failure again. Before the first state there is nothing to clear.
+        IsWaitingData = true;
+        if (RelocationWizardPage6Dto != null)
+        {
+            RelocationWizardPage6Dto.Failure = false;
+        }
         await m_webSocketService.SendCommand(RemoteCommandPaths.Relocation.Page6.Repeat);
         await GetPageState();
     }

@@ -113,6 +113,7 @@ public class RelocationWizardPage7VM : RelocationWizardPageBase
 
     private async void RepeatMeasurement()
     {
+        IsWaitingData = true;
         if (RelocationWizardPage7Dto != null)
         {
             // Marking the page not repeatable keeps the busy indicator on until the server sends a
