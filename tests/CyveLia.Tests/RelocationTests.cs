@@ -146,10 +146,10 @@ public class RelocationTests : IAsyncLifetime
         var page3 = await Current<RelocationWizardPage3VM>();
         await host.WaitFor(() => !page3.IsWaitingData);
         // A state with both commands disabled and no manual aiming keeps the page waiting.
-        var state = Server.Rules.First(r => r.Command == "RelocationWizardPage3GetState").Broadcasts[0]["Payload"].DeepClone();
+        var page3State = Server.Rules.First(r => r.Command == "RelocationWizardPage3GetState").Broadcasts[0]["Payload"].DeepClone();
         foreach (var key in new[] { "AimManually", "UseJoystick", "NextCommandEnabled", "PreviousCommandEnabled" })
-            state[key] = false;
-        await Server.PushBroadcast("RelocationWizardPage3GetState", state);
+            page3State[key] = false;
+        await Server.PushBroadcast("RelocationWizardPage3GetState", page3State);
         await host.WaitFor(() => !page3.PreviousCommand.CanExecute(null));
         await host.Run(() => Assert.True(page3.IsWaitingData));
 
