@@ -595,7 +595,7 @@ public class TbmManagementMenuViewModel : ConnectedObservableObject, IWizardPage
                 else
                 {
                     IsLoggedIn = false;
-                    UserWarning = LanguageHelper.GetStringFromKey(serverRequestResult.ErrorMessageUserFriendly);
+                    UserWarning = LanguageHelper.GetStringFromKey((serverRequestResult.IsFailed ? serverRequestResult : changeLanguageResult).ErrorMessageUserFriendly);
                 }
             }
             else
@@ -608,8 +608,10 @@ public class TbmManagementMenuViewModel : ConnectedObservableObject, IWizardPage
                 }
             }
         }
-        catch
-        { }
+        catch (Exception e)
+        {
+            ShowErrorMessage(e);
+        }
         // These run even after an exception, so the UI reflects whatever login state resulted.
         OnPropertyChanged(nameof(IsLoggedIn));
         ButtonStateHandler();

@@ -163,9 +163,10 @@ namespace CyveLia.ViewModels.Pririzo.DirectionControlWizard
         
         private void SetNumberSets(int numberSets)
         {
-            // The field is written directly, so the setter does not run again and no
-            // PropertyChanged is raised for the normalised text.
+            // The field is written directly, so the setter does not run again; the change is then
+            // raised so the view shows the normalised text.
             m_numberSets = numberSets.ToInvariantString();
+            OnPropertyChanged(nameof(NumberSets));
             m_webSocketService.SendCommand(RemoteCommandPaths.DirectionControl.Page1.SetNumberSets, numberSets);
         }
 
@@ -188,6 +189,8 @@ namespace CyveLia.ViewModels.Pririzo.DirectionControlWizard
             // Removing from the DTO's list raises no change of its own, hence the explicit
             // notifications that follow.
             DirectionControlWizardPage1Dto.OtherPrisms.Remove(OtherSelectedPrism);
+            OtherSelectedPrism = null;
+            OtherPrismsCheck();
             OnPropertyChanged(nameof(BacksightPrisms));
             OnPropertyChanged(nameof(DirectionControlWizardPage1Dto));
         }

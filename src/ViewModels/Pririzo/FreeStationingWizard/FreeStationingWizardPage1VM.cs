@@ -220,6 +220,8 @@ public class FreeStationingWizardPage1VM : FreeStationingWizardPageBase
 		BacksightPrisms.Add(OtherSelectedPrism);
 		m_webSocketService.SendCommand(RemoteCommandPaths.FreeStationing.Page1.AddBacksightPrism, OtherSelectedPrism.PointID);
 		FreeStationingWizardPage1Dto.OtherPrisms.Remove(OtherSelectedPrism);
+		OtherSelectedPrism = null;
+		OtherPrismsCheck();
 		OnPropertyChanged(nameof(BacksightPrisms));
 		OnPropertyChanged(nameof(FreeStationingWizardPage1Dto));
 	}
@@ -391,8 +393,9 @@ public class FreeStationingWizardPage1VM : FreeStationingWizardPageBase
 	private void SetNumberSets(int numberSets)
 	{
 		// The backing field is set directly so the normalised text, for example "0" for bad input,
-		// does not trigger another send.
+		// does not trigger another send; the view is then told of it.
 		m_numberSets = numberSets.ToInvariantString();
+		OnPropertyChanged(nameof(NumberSets));
 		m_webSocketService.SendCommand(RemoteCommandPaths.FreeStationing.Page1.SetNumberSets, numberSets);
 	}
 

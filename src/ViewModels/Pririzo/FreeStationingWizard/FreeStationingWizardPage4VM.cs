@@ -268,6 +268,9 @@ namespace CyveLia.ViewModels.Pririzo.FreeStationingWizard
             NewBacksightPrismName = FreeStationingWizardPage4Dto.NewBacksightPrismName;
             AimManually = FreeStationingWizardPage4Dto.AimManually;
             UseJoystick = FreeStationingWizardPage4Dto.UseJoystick;
+            // While this flag is set, the selection and text setters below only update their fields.
+            // Values that came from the server are then not sent back to it as if the user had set them.
+            m_isRemoteSet = true;
             // The selection is taken from AvailablePrismTypes, so its key and text match a list
             // entry. If no entry has that key, FirstOrDefault yields a pair with a null Value, the
             // setter ignores it and the previous selection stays.
@@ -276,9 +279,6 @@ namespace CyveLia.ViewModels.Pririzo.FreeStationingWizard
             Chainage = FreeStationingWizardPage4Dto.Chainage;
             DistanceToAlignmentHz = FreeStationingWizardPage4Dto.DistanceToAlignmentHz;
             DistanceToAlignmentVt = FreeStationingWizardPage4Dto.DistanceToAlignmentVt;
-            // While this flag is set, the text setters below only update their fields. Values that
-            // came from the server are then not sent back to it as if the user had typed them.
-            m_isRemoteSet = true;
             NewBacksightPrismNameValue = NewBacksightPrismName.Value;
             // Uses invariant formatting, so 1234.5 becomes "1234.5" whatever the device culture. A
             // missing value gives null text.

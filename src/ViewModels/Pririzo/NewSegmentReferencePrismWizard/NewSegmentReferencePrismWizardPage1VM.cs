@@ -116,7 +116,7 @@ public class NewSegmentReferencePrismWizardPage1VM : NewSegmentReferencePrismWiz
             if (m_isRemoteSet)
                 return;
             SetJoystickUsage(m_useJoystick);
-            OnPropertyChanged("OrientationWizardPage1Dto");
+            OnPropertyChanged(nameof(NewSegmentReferencePrismWizardPage1Dto));
         }
     }
 

@@ -177,6 +177,7 @@ namespace CyveLia.ViewModels.Pririzo.TunnelTargetPrismMeasurementWizard
             BacksightPrisms.Add(OtherSelectedPrism);
             m_webSocketService.SendCommand(global::Pririzo.Web.WebSockets.RemoteCommandPaths.TunnelTargetPrismMeasurement.Page1.AddTunnelTargetPrism, OtherSelectedPrism.PointID);
             TunnelTargetPrismMeasurementWizardPage1Dto.OtherPrisms.Remove(OtherSelectedPrism);
+            OtherSelectedPrism = null;
             
             OnPropertyChanged(nameof(BacksightPrisms));
             OnPropertyChanged(nameof(TunnelTargetPrismMeasurementWizardPage1Dto));
@@ -191,8 +192,9 @@ namespace CyveLia.ViewModels.Pririzo.TunnelTargetPrismMeasurementWizard
         private void SetNumberSets(int numberSets)
         {
             // Writes the field directly rather than through the property, so normalising the text
-            // does not trigger the setter and send a second command.
+            // does not trigger the setter and send a second command; the view is told of the new text.
             m_numberSets = numberSets.ToInvariantString();
+            OnPropertyChanged(nameof(NumberSets));
             m_webSocketService.SendCommand(global::Pririzo.Web.WebSockets.RemoteCommandPaths.TunnelTargetPrismMeasurement.Page1.SetNumberSets, numberSets);
         }
 

@@ -148,6 +148,8 @@ namespace CyveLia.ViewModels.Pririzo.CoordinateManager.CoordinatePage
             }
             catch (System.Exception e)
             {
+                // A step of UpdateLocalVariables may have thrown with sending still suppressed.
+                m_isRemoteSet = false;
                 ShowErrorMessage(e);
             }
         }
@@ -155,8 +157,8 @@ namespace CyveLia.ViewModels.Pririzo.CoordinateManager.CoordinatePage
         private void UpdateLocalVariables()
         {
             // Suppresses sending while the page mirrors the desktop state, so the property setters
-            // below only update local fields and do not echo each value back as an edit; it must
-            // be reset at the end of this method.
+            // below only update local fields and do not echo each value back as an edit; it is
+            // reset at the end of this method, or by the catch in HandlePageStateResponse.
             m_isRemoteSet = true;
 
             Identifier = this.CoordinateDialogDto.Identifier.Value;
@@ -185,8 +187,7 @@ namespace CyveLia.ViewModels.Pririzo.CoordinateManager.CoordinatePage
             // each reload.
             RaiseCanExecuteChangedAll();
 
-            // Restored only on the normal path; if any step above throws, the catch in
-            // HandlePageStateResponse leaves the flag set and later user edits are not sent.
+            // If any step above throws, the catch in HandlePageStateResponse restores the flag.
             m_isRemoteSet = false;
         }
 
