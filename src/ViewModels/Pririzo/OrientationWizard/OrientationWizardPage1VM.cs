@@ -174,6 +174,8 @@ namespace CyveLia.ViewModels.Pririzo.OrientationWizard
             BacksightPrisms.Add(OtherSelectedPrism);
             m_webSocketService.SendCommand(RemoteCommandPaths.Orientation.Page1.AddBacksightPrism, OtherSelectedPrism.PointID);
             OrientationWizardPage1Dto.OtherPrisms.Remove(OtherSelectedPrism);
+            OtherSelectedPrism = null;
+            OtherPrismsExist = OrientationWizardPage1Dto.OtherPrisms.Any();
 
             OnPropertyChanged(nameof(BacksightPrisms));
             OnPropertyChanged(nameof(OrientationWizardPage1Dto));

@@ -198,6 +198,7 @@ public class RelocationWizardPage1VM : RelocationWizardPageBase
         m_webSocketService.SendCommand(RemoteCommandPaths.Relocation.Page1.AddBacksightPrism, OtherSelectedPrism.PointID);
 
         this.RelocationWizardPage1Dto.OtherPrisms.Remove(OtherSelectedPrism);
+        OtherSelectedPrism = null;
 
         OnPropertyChanged(nameof(BacksightPrisms));
         OnPropertyChanged(nameof(RelocationWizardPage1Dto));

@@ -229,6 +229,7 @@ namespace CyveLia.ViewModels.Pririzo.RelocationWizard
 
             // Removing it from the other list keeps a prism from appearing in both lists.
             RelocationWizardPage5Dto.OtherPrisms.Remove(OtherSelectedPrism);
+            OtherSelectedPrism = null;
 
             OnPropertyChanged(nameof(BacksightPrisms));
             OnPropertyChanged(nameof(RelocationWizardPage5Dto));

@@ -156,6 +156,7 @@ public class SegmentReferencePrismMeasurementWizardPage1VM : SegmentReferencePri
         // Moving the prism out of OtherPrisms keeps it from being added twice and updates
         // AreThereOtherPrisms.
         this.SegmentReferencePrismMeasurementWizardPage1Dto.OtherPrisms.Remove(OtherSelectedPrism);
+        OtherSelectedPrism = null;
         OnPropertyChanged(nameof(BacksightPrisms));
         OnPropertyChanged(nameof(SegmentReferencePrismMeasurementWizardPage1Dto));
         OnPropertyChanged(nameof(AreThereOtherPrisms));
