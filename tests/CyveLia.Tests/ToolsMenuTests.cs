@@ -228,6 +228,37 @@ public class ToolsMenuTests
         Assert.Equal(3, images.Count);
         Assert.Contains(Pixels(images["CanvasNavigation"]), IsGreen);
 
+        // A second tendency bar keeps the first one's canvas, and the axis layer keeps the caller's saved state.
+        await s.Host.Run(() =>
+        {
+            var vm = (PositionViewPageVM)Vm(s);
+            using SKBitmap b1 = new(300, 300), b2 = new(300, 300);
+            using SKCanvas c1 = new(b1), c2 = new(b2);
+            var first = new CreateTendencyBar(c1, 300, 300, vm.NavigationGraphicModelDto.TendencyVerticalDataModel, false);
+            new CreateTendencyBar(c2, 300, 300, vm.NavigationGraphicModelDto.TendencyVerticalDataModel, false).Draw();
+            first.Draw();
+            Assert.Contains(b1.Pixels, p => p.Alpha > 0);
+            c1.Save();
+            new LayerAxis(vm, vm.Graphics, c1, vm.NavigationGraphicModelDto).Draw(1);
+            Assert.Equal(2, c1.SaveCount);
+        });
+
+        // An unknown machine type draws the two-point arrow; a preview of 300 points is drawn too.
+        images.Clear();
+        graphic["MachineType"] = 3;
+        graphic["AlignmentPreviewPoints"] = new JArray(Enumerable.Repeat(new JObject { ["X"] = 0.0, ["Y"] = 0.0 }, 300));
+        await s.Server.PushBroadcast("PositionViewPage1GetState", graphic);
+        await s.Host.WaitFor(() => images.Count == 3);
+        Assert.Contains(Pixels(images["CanvasNavigation"]), IsGreen);
+
+        // Two preview circles 60 px below the centre: the smaller one shows whole inside the larger one's clip.
+        images.Clear();
+        graphic["AlignmentPreviewPoints"] = new JArray(Enumerable.Repeat(new JObject { ["X"] = 0.0, ["Y"] = -0.01134 }, 2));
+        await s.Server.PushBroadcast("PositionViewPage1GetState", graphic);
+        await s.Host.WaitFor(() => images.Count == 3);
+        using var nav = SKBitmap.FromImage(images["CanvasNavigation"]);
+        Assert.Equal(nav.GetPixel(120, 210), nav.GetPixel(120, 290));
+
         await BackAsync(s);
         await s.Server.WaitForCommandAsync("PositionViewPage1Leaving");
     }

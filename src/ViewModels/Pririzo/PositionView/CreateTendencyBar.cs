@@ -75,10 +75,7 @@ namespace CyveLia.ViewModels.Pririzo.PositionView
 		/// </summary>
 		private float m_predictedPointLineVertY2;
 
-		/// <summary>
-		/// Static: creating another instance replaces the canvas used by every instance.
-		/// </summary>
-		private static SKCanvas m_canvas;
+		private readonly SKCanvas m_canvas;
 		private readonly bool m_horizontal;
 		private readonly TendencyBarModelDto m_tendencyBarModel;
 		private readonly int m_height;
@@ -136,7 +133,7 @@ namespace CyveLia.ViewModels.Pririzo.PositionView
 		/// </summary>
 		public void DrawVerticalTendencyBar(TendencyBarModelDto model, int height, int width)
 		{
-			var p = new SKPaint { Color = PririzoBrushesProvider.ColorScaleBlue03, StrokeWidth = 2, Style = SKPaintStyle.Stroke };
+			using var p = new SKPaint { Color = PririzoBrushesProvider.ColorScaleBlue03, StrokeWidth = 2, Style = SKPaintStyle.Stroke };
 			//Clears the earlier event
 			m_canvas.Clear();
 
@@ -352,7 +349,7 @@ namespace CyveLia.ViewModels.Pririzo.PositionView
 		/// </summary>
 		public void DrawHorizontalTendencyBar(TendencyBarModelDto model, int height, int width)
 		{
-			var p = new SKPaint { Color = PririzoBrushesProvider.ColorScaleBlue03, StrokeWidth = 2, Style = SKPaintStyle.Stroke };
+			using var p = new SKPaint { Color = PririzoBrushesProvider.ColorScaleBlue03, StrokeWidth = 2, Style = SKPaintStyle.Stroke };
 			//Clears the earlier event
 			m_canvas.Clear();
 
@@ -371,10 +368,11 @@ namespace CyveLia.ViewModels.Pririzo.PositionView
 			m_canvas.DrawLine(currentCenterBarY, MarginValue, currentCenterBarY, canvasHeight - MarginValue, p);
 
 			//Calculate the scale related to the tendency and offset
+			// Without a usable max offset the scale is 0, as in the vertical bar, so every point
+			// sits on the centre line instead of reusing the previous call's scale.
+			m_scale = 0f;
 			if (maxOffset.HasValue && !maxOffset.Value.EqualsEpsilon(0))
 			{
-				// This writes the field rather than a local, so without a usable max offset the
-				// previous call's scale is reused instead of 0.
 				m_scale = (float)((currentCenterBarY - MarginChainage - Margin) / maxOffset.Value);
 			}
 
@@ -580,7 +578,7 @@ namespace CyveLia.ViewModels.Pririzo.PositionView
 			p2 = new SKPoint(pt2.X + (headWidth * cosine + headHeight * sine), pt2.Y - (headHeight * cosine - headWidth * sine));
 			var centerPoint = new SKPoint((p1.X + p2.X) / 2, (p1.Y + p2.Y) / 2);
 
-			SKPath path = new SKPath();
+			using SKPath path = new SKPath();
 
 			if (headFilled)
 			{

@@ -63,8 +63,8 @@ namespace CyveLia.ViewModels.Pririzo.PositionView
                 using (SKPath clipPath = new SKPath())
                 {
                     clipPath.MoveTo(-circleRadius + pointTransformed.X, pointTransformed.Y);
-                    clipPath.ArcTo(new SKPoint(circleRadius, circleRadius), 0f, SKPathArcSize.Small, SKPathDirection.Clockwise, new SKPoint(pointTransformed.X + circleRadius, 0f));
-                    clipPath.ArcTo(new SKPoint(circleRadius, circleRadius), 0f, SKPathArcSize.Small, SKPathDirection.Clockwise, new SKPoint(-circleRadius + pointTransformed.X, 0f));
+                    clipPath.ArcTo(new SKPoint(circleRadius, circleRadius), 0f, SKPathArcSize.Small, SKPathDirection.Clockwise, new SKPoint(pointTransformed.X + circleRadius, pointTransformed.Y));
+                    clipPath.ArcTo(new SKPoint(circleRadius, circleRadius), 0f, SKPathArcSize.Small, SKPathDirection.Clockwise, new SKPoint(-circleRadius + pointTransformed.X, pointTransformed.Y));
 
                     // Each clip intersects the previous ones, so later circles are limited to the
                     // area left by earlier clips; Restore below drops all clips together.
@@ -106,9 +106,8 @@ namespace CyveLia.ViewModels.Pririzo.PositionView
             if (m_alignmentPreviewPoints == null)
                 return;
 
-            // The loop counter is a byte, so only the first 255 points get a paint; Draw would
-            // then run past the end of the paint list.
-            for (byte count = 0; count < m_alignmentPreviewPoints.Count(); count++)
+            // One paint per preview point, in the order Draw indexes them.
+            for (int count = 0; count < m_alignmentPreviewPoints.Count(); count++)
             {
                 byte alpha = 255;
 

@@ -37,6 +37,7 @@ namespace CyveLia.ViewModels.Pririzo.PositionView
 
         public void RebuildPen()
         {
+            m_pen?.Dispose();
             m_pen = new SKPaint() { Color = SKColors.Black };
         }
 
@@ -45,10 +46,9 @@ namespace CyveLia.ViewModels.Pririzo.PositionView
             m_scalefactor = scale;
             RebuildPen();
 
-            // Two-point drawing is used for TBM and double-shield, but double-shield creates no
-            // middle point, and other types create no cross-hair items at all, so their checks
-            // depend on items that may be missing.
-            if (m_machineType == NavigationUiMachineType.TunnelBoringMachine  || m_machineType == NavigationUiMachineType.DoubleShield)
+            // Two-point drawing is used for every type but three-point, as in GetMaxXY; every type
+            // has at least the front and rear cross-hair items.
+            if (m_machineType != NavigationUiMachineType.ThreePoint)
             {
                 if (m_frontReferencePoint.IsValid && m_rearReferencePoint.IsValid)
                 {
@@ -95,8 +95,8 @@ namespace CyveLia.ViewModels.Pririzo.PositionView
         private void DrawPolygon(SKShader brush, PolygonPointList points)
         {
             // Each polygon is filled with the gradient and then outlined in black.
-            SKPaint paint = new SKPaint() { Style = SKPaintStyle.StrokeAndFill, Shader = brush };
-            SKPath path = GetPath(points.Points);
+            using SKPaint paint = new SKPaint() { Style = SKPaintStyle.StrokeAndFill, Shader = brush };
+            using SKPath path = GetPath(points.Points);
             m_canvas.DrawPath(path, paint);
             paint.Shader = null;
             paint.Color = SKColors.Black;
@@ -156,9 +156,8 @@ namespace CyveLia.ViewModels.Pririzo.PositionView
                 color1 = PririzoBrushesProvider.NavigationViewArrow2D[0];
                 color2 = PririzoBrushesProvider.NavigationViewArrow2D[2];
             }
-            // The gradient runs from the front point to the rear point in model coordinates,
-            // without the Y flip used by the paths.
-            SKShader brush = CreateGradientBrush(color1, color2, m_frontReferencePoint.GetPoint(), m_rearReferencePoint.GetPoint());
+            // The gradient runs from the front point to the rear point, Y-flipped like the paths.
+            using SKShader brush = CreateGradientBrush(color1, color2, Trans(m_frontReferencePoint.GetPoint()), Trans(m_rearReferencePoint.GetPoint()));
 
             List<PolygonPointList> pointsToDraw = new List<PolygonPointList>()
             {
@@ -226,9 +225,9 @@ namespace CyveLia.ViewModels.Pririzo.PositionView
                     color3 = PririzoBrushesProvider.NavigationViewArrow2D[2];
                     color4 = PririzoBrushesProvider.NavigationViewArrow2D[0];
                 }
-                SKShader frontBrush = CreateGradientBrush(color1, color2, m_middleReferencePoint.GetPoint(), m_frontReferencePoint.GetPoint());
+                using SKShader frontBrush = CreateGradientBrush(color1, color2, Trans(m_middleReferencePoint.GetPoint()), Trans(m_frontReferencePoint.GetPoint()));
 
-                SKShader backBrush = CreateGradientBrush(color3, color4, m_rearReferencePoint.GetPoint(), m_middleReferencePoint.GetPoint());
+                using SKShader backBrush = CreateGradientBrush(color3, color4, Trans(m_rearReferencePoint.GetPoint()), Trans(m_middleReferencePoint.GetPoint()));
 
                 List<PolygonPointList> pointsToDraw = new List<PolygonPointList>()
                 {
@@ -452,7 +451,7 @@ namespace CyveLia.ViewModels.Pririzo.PositionView
             {
                 CreateThreePointCrosHairItems();
             }
-            else if (m_machineType == NavigationUiMachineType.TunnelBoringMachine)
+            else  //TBM || Others
             {
                 CreateTwoPointCrosHairItems();
             }

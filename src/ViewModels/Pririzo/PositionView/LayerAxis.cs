@@ -29,6 +29,7 @@ namespace CyveLia.ViewModels.Pririzo.PositionView
 
         public override void Draw(float scale)
         {
+            m_canvas.Save();
                 // The stroke width is the inverse scale, so axis lines stay about one pixel wide
                 // on screen.
                 m_brush = new SKPaint() { Color = new SKColor(100, 100, 100, 125), StrokeWidth = (float)m_graphics.ScaleInverse.ScaleX, Style = SKPaintStyle.Stroke };
@@ -54,7 +55,7 @@ namespace CyveLia.ViewModels.Pririzo.PositionView
 
             // The text size is in pixels; the Scale calls below undo the canvas scale so labels
             // keep this size at any zoom.
-            SKPaint paint = new SKPaint() { Color = SKColors.Black, TextSize = m_scaleDelta * visualBound };
+            using SKPaint paint = new SKPaint() { Color = SKColors.Black, TextSize = m_scaleDelta * visualBound };
 
             for (int i = 1; i <= stepCount; i++)
             {
@@ -64,9 +65,9 @@ namespace CyveLia.ViewModels.Pririzo.PositionView
                 m_canvas.DrawLine(x, -axisDescHalfLenght, x, axisDescHalfLenght, m_brush);   //x Axes
                 m_canvas.DrawLine(-x, -axisDescHalfLenght, -x, axisDescHalfLenght, m_brush); //x Axes
             }
-            // This Restore has no matching Save in this method and pops a state saved before Draw
-            // was called.
+            // Matches the Save at the start of Draw, so the caller's saved state stays on the stack.
             m_canvas.Restore();
+            m_brush.Dispose();
 
             var maxValue = AxisLength;
             var minValue = -1 * AxisLength;

@@ -26,11 +26,11 @@ namespace CyveLia.ViewModels.Pririzo.PositionView
 
             int diameterSize = Math.Min(m_graphics.Size.Height, m_graphics.Size.Width);
             string text = m_navigationGraphicModelDto.NumberFormattingAxis;
-            // The corner sits at (-AxisLength, AxisLength) in scaled canvas units, so the label
-            // moves outward when the axis length grows.
-            SKPoint point = new((float)-AxisLength, (float)AxisLength);
+            // The corner sits at (-AxisLength, AxisLength) in model units, Y-flipped onto the
+            // canvas, so the label moves outward when the axis length grows.
+            SKPoint point = TransPoint((float)-AxisLength, (float)AxisLength);
             // Text size follows the smaller view side in pixels, e.g. 0.045 * 800 = 36.
-            var paint = new SKPaint { Color = SKColors.Black, TextSize = m_scaleDelta * diameterSize };
+            using var paint = new SKPaint { Color = SKColors.Black, TextSize = m_scaleDelta * diameterSize };
 
             m_canvas.Save();
             // Undoes the global canvas scale around the anchor point, so the text keeps its pixel

@@ -52,7 +52,7 @@ namespace CyveLia.ViewModels.Pririzo.PositionView
 
         protected void DrawRollBar(SKCanvas canvas, double angle)
         {
-            SKPaint black = new()
+            using SKPaint black = new()
             {
                 Color = new SKColor(100, 100, 100, 125),
                 StrokeWidth = (float)(m_graphics.ScaleInverse.ScaleX),
@@ -61,7 +61,7 @@ namespace CyveLia.ViewModels.Pririzo.PositionView
 
             int diameterSize = Math.Min(m_graphics.Size.Height, m_graphics.Size.Width);
 
-            SKPaint orange = new()
+            using SKPaint orange = new()
             {
                 Color = NavigationStyles.ColorVmtlogoOrange,
                 Style = SKPaintStyle.Fill
@@ -100,7 +100,7 @@ namespace CyveLia.ViewModels.Pririzo.PositionView
                 using (var path = new SKPath())
                 {
                     path.MoveTo(leftbottom);
-                    path.ArcTo(new SKPoint(rInner, rInner), 0, SKPathArcSize.Small, SKPathDirection.Clockwise, rightbottompart2);
+                    path.ArcTo(new SKPoint(rOutter, rOutter), 0, SKPathArcSize.Small, SKPathDirection.Clockwise, rightbottompart2);
 
                     path.LineTo(rightbottom);
                     path.ArcTo(new SKPoint(rInner, rInner), 0, SKPathArcSize.Small, SKPathDirection.CounterClockwise, leftinner);
@@ -112,7 +112,7 @@ namespace CyveLia.ViewModels.Pririzo.PositionView
                 using (var path = new SKPath())
                 {
                     path.MoveTo(leftbottom);
-                    path.ArcTo(new SKPoint(rInner, rInner), 0, SKPathArcSize.Small, SKPathDirection.CounterClockwise, rightbottompart2);
+                    path.ArcTo(new SKPoint(rOutter, rOutter), 0, SKPathArcSize.Small, SKPathDirection.CounterClockwise, rightbottompart2);
                     path.LineTo(rightbottom);
                     path.ArcTo(new SKPoint(rInner, rInner), 0, SKPathArcSize.Small, SKPathDirection.Clockwise, leftinner);
                     path.Close();

@@ -133,7 +133,7 @@ namespace CyveLia.ViewModels.Pririzo.RingViewer.Ring
       // Moves the text below the arrow line by one text height plus half the weight stroke, so it
       // does not overlap the arrow.
       SKPoint offset = new SKPoint(0, TextSize + WeightStrokeWidth / 2);
-      SKPath  path   = GetTextPath(centerPoint, targetPoint);
+      using SKPath path = GetTextPath(centerPoint, targetPoint);
 
       Canvas.DrawTextOnPath(text, path, offset, paint);
     }

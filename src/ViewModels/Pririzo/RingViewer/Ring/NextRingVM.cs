@@ -60,7 +60,7 @@ namespace CyveLia.ViewModels.Pririzo.RingViewer.Ring
       
       paint.Color     = PririzoBrushesProvider.StandardFontColor;
 
-      string text =  m_nextRingDto.Name1 + TextSeparator + m_nextRingDto.Name2;
+      string text =  m_nextRingDto.Visible2 ? m_nextRingDto.Name1 + TextSeparator + m_nextRingDto.Name2 : m_nextRingDto.Name1;
       float  width = paint.MeasureText(text);
       // The whole label's width is added to the radius so longer labels are placed further out and
       // clear the ring; Draw resets the radius each frame.

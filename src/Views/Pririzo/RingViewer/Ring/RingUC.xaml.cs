@@ -15,13 +15,17 @@ public partial class RingUC : Grid
 	    BindingContextChanged += OnBindingContextChanged;
     }
 
+    private RingUCVM m_ringUcVM;
+
     /// <summary>
     /// Casts without a null check, so the binding context must be a RingUCVM; each context change
-    /// subscribes again and never unsubscribes the previous one.
+    /// unsubscribes from the previous one and subscribes to the new one.
     /// </summary>
     private void OnBindingContextChanged(object? sender, EventArgs e)
     {
-	    ((RingUCVM) BindingContext).PaintSurfaceRedraw += OnPaintSurfaceRedraw;
+	    if (m_ringUcVM != null) m_ringUcVM.PaintSurfaceRedraw -= OnPaintSurfaceRedraw;
+	    m_ringUcVM = (RingUCVM) BindingContext;
+	    m_ringUcVM.PaintSurfaceRedraw += OnPaintSurfaceRedraw;
     }
 
     private void OnPaintSurfaceRedraw()
