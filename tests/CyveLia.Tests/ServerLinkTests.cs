@@ -75,7 +75,7 @@ public class ServerLinkTests
         Assert.Equal("127.0.0.1", (await await session.Host.Run(() => store.GetItem(MachineSession.TbmId))).DefaultIp);
 
         // When two endpoints of the machine answer, only one becomes the default and is announced.
-        var twice = new TbmConfig(new TbmConfigBase { TbmId = MachineSession.TbmId, IpNumbers = "127.0.0.1|localhost", Port = session.Server.Port });
+        var twice = new TbmConfig(new TbmConfigBase { TbmId = MachineSession.TbmId, TbmName = "TBM 42", IpNumbers = "127.0.0.1|localhost", Port = session.Server.Port });
         var engine = new NetworkEngine();
         var announced = 0;
         engine.OnConnectionAvailable += (_, _) => Interlocked.Increment(ref announced);
