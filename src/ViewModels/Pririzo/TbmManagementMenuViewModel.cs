@@ -816,14 +816,14 @@ public class TbmManagementMenuViewModel : ConnectedObservableObject, IWizardPage
                 PrerequisitesError, LanguageHelper.GetStringFromKey("Common.Dialogs.Buttons.Ok"), SendOkForDialog);
         }
 
-        if (!state.IsFreeStationingStarted && ViewProvider.CurrentViewKey == ViewModelLocator.FreeStationingWizardPage1Key && !string.IsNullOrWhiteSpace(PrerequisitesError))
+        if (!state.IsFreeStationingStarted && !state.IsNewBacksightPrismStarted && ViewProvider.CurrentViewKey == ViewModelLocator.FreeStationingWizardPage1Key && !string.IsNullOrWhiteSpace(PrerequisitesError))
         {
             ViewProvider.GoBack();
             m_dialogService.ShowMessageAsync(LanguageHelper.GetStringFromKey("Common.Dialogs.Failure"),
                 PrerequisitesError, LanguageHelper.GetStringFromKey("Common.Dialogs.Buttons.Ok"), SendOkForDialog);
         }
 
-        if (!state.IsNewBacksightPrismStarted && ViewProvider.CurrentViewKey == ViewModelLocator.FreeStationingWizardPage1Key && !string.IsNullOrWhiteSpace(PrerequisitesError))
+        if (!state.IsNewBacksightPrismStarted && !state.IsFreeStationingStarted && ViewProvider.CurrentViewKey == ViewModelLocator.FreeStationingWizardPage1Key && !string.IsNullOrWhiteSpace(PrerequisitesError))
         {
             ViewProvider.GoBack();
             m_dialogService.ShowMessageAsync(LanguageHelper.GetStringFromKey("Common.Dialogs.Failure"),
