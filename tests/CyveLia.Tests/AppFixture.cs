@@ -1,4 +1,6 @@
+using Newtonsoft.Json.Linq;
 using CyveLia.Host;
+using GuidanceServer;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
@@ -33,4 +35,10 @@ public static class TestApp
             await Task.Delay(50);
         }
     }
+
+    /// <summary>
+    /// A copy of the state that the shipped scenario broadcasts for the command.
+    /// </summary>
+    public static JObject ShippedState(this GuidanceServerHost server, string command) =>
+        (JObject)server.Rules.First(r => r.Command == command).Broadcasts[0]["Payload"].DeepClone();
 }

@@ -115,7 +115,7 @@ public class FreeStationingOrientationTests : IAsyncLifetime
         await h.Run(() => p3.CancelCommand.Execute(null));
         await s.Server.WaitForCommandAsync(Fs + "Cancel");
         Assert.Equal((true, Fs + "Page3"), await h.Run(() => (h.ViewProvider.IsCancelling, h.ViewProvider.CurrentViewKey)));
-        await s.Server.PushBroadcast(Fs + "Page3GetState", Payload(s.Server, Fs + "Page3GetState"));
+        await s.Server.PushBroadcast(Fs + "Page3GetState", s.Server.ShippedState(Fs + "Page3GetState"));
         await h.WaitFor(() => h.ViewProvider.CurrentViewKey == Menu && !h.ViewProvider.IsCancelling);
 
         await LaunchAsync<Fs1>(h, m => m.LaunchFreeStationCommand);
@@ -259,13 +259,10 @@ public class FreeStationingOrientationTests : IAsyncLifetime
         _ => true
     };
 
-    static JObject Payload(GuidanceServerHost server, string state) =>
-        (JObject)server.Rules.First(r => r.Command == state).Broadcasts[0]["Payload"].DeepClone();
-
     /// <summary>A rule answering the command with the shipped state, changed.</summary>
     static ScenarioRule Answer(GuidanceServerHost server, string command, string state, Action<JObject> change)
     {
-        var payload = Payload(server, state);
+        var payload = server.ShippedState(state);
         change(payload);
         return new ScenarioRule { Command = command, Broadcasts = new() { new JObject { ["MessageType"] = "Object", ["Context"] = state, ["Payload"] = payload } } };
     }

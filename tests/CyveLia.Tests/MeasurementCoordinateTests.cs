@@ -81,7 +81,7 @@ public class MeasurementCoordinateTests
     {
         await using var session = await MachineSession.StartAsync();
         var (host, server) = (session.Host, session.Server);
-        var finished = ShippedState(server, p + "Page2GetState");
+        var finished = server.ShippedState(p + "Page2GetState");
         var measuring = (JObject)finished.DeepClone();
         measuring["NextCommandEnabled"] = measuring["PreviousCommandEnabled"] = false;
         var cancelling = (JObject)finished.DeepClone();
@@ -202,9 +202,6 @@ public class MeasurementCoordinateTests
     /// </summary>
     private static List<string> Sent(GuidanceServerHost server, string prefix) => server.Received.Where(r => r.Command?.StartsWith(prefix) == true)
         .Select(r => (r.Command[prefix.Length..] + " " + (r.Parameter is JObject o && o.ContainsKey("ValueString") ? o["Value"] : r.Parameter)?.ToString(Formatting.None)).Trim()).ToList();
-
-    private static JObject ShippedState(GuidanceServerHost server, string command) =>
-        (JObject)server.Rules.First(r => r.Command == command).Broadcasts[0]["Payload"].DeepClone();
 
     /// <summary>
     /// Runs the wizard's launch command in the tools menu and returns page 1 once its prisms are shown.

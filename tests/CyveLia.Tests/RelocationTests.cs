@@ -133,7 +133,7 @@ public class RelocationTests : IAsyncLifetime
         var page4 = await NextAsync<RelocationWizardPage4VM>(page1, "RelocationWizardPage4");
         await host.WaitFor(() => page4.PreviousCommand.CanExecute(null));
         // Back while the server disables Previous is refused, and page 4 keeps its page data.
-        var state = (JObject)Server.Rules.First(r => r.Command == "RelocationWizardPage4GetState").Broadcasts[0]["Payload"];
+        var state = Server.ShippedState("RelocationWizardPage4GetState");
         await Server.PushBroadcast("RelocationWizardPage4GetState", new JObject(state) { ["PreviousCommandEnabled"] = false });
         await host.WaitFor(() => !page4.PreviousCommand.CanExecute(null));
         await host.Run(() => { var data = host.ViewProvider.CurrentViewDto; host.ViewProvider.GoBack(); Assert.Same(data, host.ViewProvider.CurrentViewDto); });
@@ -146,7 +146,7 @@ public class RelocationTests : IAsyncLifetime
         var page3 = await Current<RelocationWizardPage3VM>();
         await host.WaitFor(() => !page3.IsWaitingData);
         // A state with both commands disabled and no manual aiming keeps the page waiting.
-        var page3State = Server.Rules.First(r => r.Command == "RelocationWizardPage3GetState").Broadcasts[0]["Payload"].DeepClone();
+        var page3State = Server.ShippedState("RelocationWizardPage3GetState");
         foreach (var key in new[] { "AimManually", "UseJoystick", "NextCommandEnabled", "PreviousCommandEnabled" })
             page3State[key] = false;
         await Server.PushBroadcast("RelocationWizardPage3GetState", page3State);

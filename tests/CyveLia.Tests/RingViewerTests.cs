@@ -65,7 +65,7 @@ public class RingViewerTests : IAsyncLifetime
         Assert.Equal("L", (string)(await session.Server.WaitForCommandAsync("RingViewerSetSelectedNextRing")).Parameter);
 
         // After the build the server has chosen "U", moved the TSC values on and allows no build.
-        var built = StatePayload();
+        var built = session.Server.ShippedState(State);
         built["CanBuildRing"] = false;
         built["TscPrevNextDto"]["TscHzNextToShow"] = "9";
         built["RingUcDto"]["NextRingsDto"]["NextRings"][0]["Selected2"] = false;
@@ -143,7 +143,7 @@ public class RingViewerTests : IAsyncLifetime
         // Not built and not next: grey for a TSC warning or a ring built inside the machine, else white.
         Answer("RingViewerGetRingListState", "RingViewerGetRingListState",
                JObject.Parse("""{"RingItems":[{"Number":"9","HasTscWarning":true},{"Number":"9","WillBeBuiltInsideMachine":true},{"Number":"9"}]}"""));
-        var hidden = StatePayload();
+        var hidden = session.Server.ShippedState(State);
         hidden["ShowRingList"] = false;
         await session.Server.PushBroadcast(State, hidden);
         await host.WaitFor(() => list.Parent is VisualElement { IsVisible: false } && Rows()[0].Children[1] is Label { Text: "9" });
@@ -183,9 +183,6 @@ public class RingViewerTests : IAsyncLifetime
         session.Server.AddRule(new ScenarioRule { Command = command, Broadcasts = new() { GuidanceServerHost.MakeBroadcast(context, payload) } }, first: true);
 
     int TscStates() => session.Server.Received.Count(c => c.Command == "RingViewerTscReferenceRingGetState");
-
-    JObject StatePayload() =>
-        (JObject)session.Server.Rules.First(r => r.Command == State).Broadcasts[0]["Payload"].DeepClone();
 
     async Task<(AppHost, View, RingViewerVM)> OpenAsync()
     {

@@ -53,7 +53,7 @@ public class ToolsMenuTests
     /// <summary>The scenario's menu state (navigation stopped), changed.</summary>
     static JObject MenuState(MachineSession s, Action<JObject> change)
     {
-        var state = (JObject)s.Server.Rules.First(r => r.Command == "TbmManagementMenuGetState").Broadcasts[0]["Payload"].DeepClone();
+        var state = s.Server.ShippedState("TbmManagementMenuGetState");
         state["IsNavigationStarted"] = false;
         change(state);
         return state;
