@@ -12,6 +12,6 @@ namespace CyveLia.Models
         /// IsFailed.
         /// </summary>
         public static ServerRequestResult DefaultSuccessResult() => new() { IsFailed = false, ErrorID = -1 };
-        public static ServerRequestResult FailedSuccessResult() => new() { IsFailed = true, ErrorID = -1 };
+        public static ServerRequestResult DefaultFailedResult() => new() { IsFailed = true, ErrorID = -1 };
     }
 }

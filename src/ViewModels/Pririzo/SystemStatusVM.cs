@@ -122,7 +122,7 @@ namespace CyveLia.ViewModels.Pririzo
             var endpoint = SelectedTbm.EndPoints.FirstOrDefault(ep => ep.IsDefault);
             if (endpoint == null)
             {
-                return ServerRequestResult.FailedSuccessResult();
+                return ServerRequestResult.DefaultFailedResult();
             }
 
             // The socket service may capture the current context while connecting, and the stream
