@@ -32,7 +32,7 @@ public sealed class MachineSession : IAsyncDisposable
             TbmId = TbmId, TbmName = "TBM 42", IpNumbers = "127.0.0.1", Port = session.Server.Port,
             Username = "operator", UserUuid = "5f0c2a5e-0000-4000-8000-000000000042", LanguageCode = "en-US"
         }));
-        await await session.Host.Run(() => session.Landing.ListTmbConfigurations());
+        await await session.Host.Run(() => session.Landing.ListTbmConfigurations());
         await session.Host.Run(() => session.Landing.RefreshTbmList.Execute(null));
         await session.Host.WaitFor(() => !string.IsNullOrEmpty(session.Machine.CurrentVersion));
         return session;

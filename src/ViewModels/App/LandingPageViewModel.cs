@@ -75,7 +75,7 @@ public class LandingPageViewModel : ConnectedObservableObject
         var toCheck = Configs
                         .Where(c => !c.IsAddButton)
                         .ToList();
-        Parallel.ForEach(toCheck, ConnectAsync);
+        Parallel.ForEach(toCheck, FindAvailableEndpoints);
     }
 
     private void ShowSystemStatus(object param)
@@ -116,7 +116,7 @@ public class LandingPageViewModel : ConnectedObservableObject
     /// </summary>
     public async Task Initialize()
     {
-        await ListTmbConfigurations();
+        await ListTbmConfigurations();
         IsBusy = false;
         CheckTbms();
         MessagingCenter.Unsubscribe<TbmConfigDetailViewModel, TbmConfigBase>(this, Events.AddUpdateConfiguration);
@@ -138,7 +138,7 @@ public class LandingPageViewModel : ConnectedObservableObject
         CheckTbms();
     }
 
-    private void ConnectAsync(TbmConfig tbmConfig)
+    private void FindAvailableEndpoints(TbmConfig tbmConfig)
     {
         var engine = new NetworkEngine();
         engine.FindAvailableEndpoints(tbmConfig, m_dataAccess);
@@ -147,15 +147,15 @@ public class LandingPageViewModel : ConnectedObservableObject
     /// <summary>
     /// The add placeholder is always appended last, after the stored configurations.
     /// </summary>
-    public async Task ListTmbConfigurations()
+    public async Task ListTbmConfigurations()
     {
         Configs.Clear();
-        var tbMconfigs = new List<TbmConfig>(
+        var tbmConfigs = new List<TbmConfig>(
                             (await GetTbmConfigurationList())
                             .Select(tbc => new TbmConfig(tbc))
                          );
 
-        foreach (var tbmConfig in tbMconfigs)
+        foreach (var tbmConfig in tbmConfigs)
         {
             Configs.Add(tbmConfig);
         }
