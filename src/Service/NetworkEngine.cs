@@ -21,30 +21,30 @@ public class NetworkEngine
     /// Tries every endpoint of the machine at once. The first endpoint that answers with this
     /// machine's id becomes the default, and its address and version are saved.
     /// </summary>
-    public void FindAvailableEndpoints(TbmConfig tbms, IDataAccess dataAccess)
+    public void FindAvailableEndpoints(TbmConfig tbmConfig, IDataAccess dataAccess)
     {
         // The connections and proxies are rebuilt first, so the lookups below always find an entry
         // for every endpoint.
-        CreateConnections(tbms);
+        CreateConnections(tbmConfig);
         // Set by the first matching reply; the loop has ended before any reply comes, so Break
         // cannot stop the later ones.
         var answered = 0;
-        Parallel.ForEach(tbms.EndPoints, async (endPoint, state) =>
+        Parallel.ForEach(tbmConfig.EndPoints, async (endPoint, state) =>
         {
             try
             {
-                var idEndPoint = new KeyValuePair<string, string>(tbms.ConfigBase.TbmId, endPoint.url);
+                var idEndPoint = new KeyValuePair<string, string>(tbmConfig.ConfigBase.TbmId, endPoint.url);
                 // The handler is attached before Start and Invoke, so a reply to GetTbmId cannot
                 // arrive before anyone is listening for it.
-                HubProxies[idEndPoint].On<Message>("SendTbmId", async tbmID =>
+                HubProxies[idEndPoint].On<Message>("SendTbmId", async reply =>
                 {
                     try
                     {
-                        var tbmPrincipal = tbms.ConfigBase.TbmId;
-                        var tbmVersion = tbmID.Value;
+                        var tbmId = tbmConfig.ConfigBase.TbmId;
+                        var tbmVersion = reply.Value;
                         // A reply that carries another machine's id is ignored, and the endpoint
                         // keeps its current state.
-                        if (tbmPrincipal != tbmID.Text)
+                        if (tbmId != reply.Text)
                             return;
                         endPoint.ConnectionState = Models.ConnectionState.Connected;
                         // Only the first answering endpoint becomes the default.
@@ -52,7 +52,7 @@ public class NetworkEngine
                             return;
                         var uri = new Uri(idEndPoint.Value);
                         Models.EndPoint defaultEndPoint = null;
-                        foreach (var ep in tbms.EndPoints)
+                        foreach (var ep in tbmConfig.EndPoints)
                         {
                             if (ep.url != endPoint.url) continue;
                             defaultEndPoint = ep;
@@ -63,11 +63,11 @@ public class NetworkEngine
                             defaultEndPoint.IsDefault = true;
                         // The first address DNS returns for the endpoint host is stored as the
                         // default address.
-                        tbms.ConfigBase.DefaultIp = Dns.GetHostAddresses(uri.Host)[0].ToString();
-                        tbms.CurrentVersion = tbmVersion;
-                        await dataAccess.AddItemAsync(tbms.ConfigBase);
+                        tbmConfig.ConfigBase.DefaultIp = Dns.GetHostAddresses(uri.Host)[0].ToString();
+                        tbmConfig.CurrentVersion = tbmVersion;
+                        await dataAccess.AddItemAsync(tbmConfig.ConfigBase);
                         // Listeners are notified only after the config has been saved.
-                        OnOnConnectionAvailable(tbms);
+                        OnOnConnectionAvailable(tbmConfig);
                         state.Break();
                     }
                     catch (Exception)
@@ -85,13 +85,13 @@ public class NetworkEngine
             {
                 // A failed start or invoke marks only this endpoint as Disconnected. The others
                 // keep trying.
-                var ep = tbms.EndPoints.FirstOrDefault(ep => ep.url == endPoint.url);
+                var ep = tbmConfig.EndPoints.FirstOrDefault(ep => ep.url == endPoint.url);
                 if (ep != null)
                     ep.ConnectionState = Models.ConnectionState.Disconnected;
             }
             catch (Exception)
             {
-                var ep = tbms.EndPoints.FirstOrDefault(ep => ep.url == endPoint.url);
+                var ep = tbmConfig.EndPoints.FirstOrDefault(ep => ep.url == endPoint.url);
                 if (ep != null)
                     ep.ConnectionState = Models.ConnectionState.Disconnected;
             }
@@ -102,13 +102,13 @@ public class NetworkEngine
     /// Builds one connection and one hub proxy for each key pair of TbmId and url. Endpoints that
     /// share a url share one connection.
     /// </summary>
-    private void CreateConnections(TbmConfig tbms)
+    private void CreateConnections(TbmConfig tbmConfig)
     {
         Connections = new Dictionary<KeyValuePair<string, string>, HubConnection>();
         HubProxies = new Dictionary<KeyValuePair<string, string>, IHubProxy>();
-        foreach (var endPoint in tbms.EndPoints)
+        foreach (var endPoint in tbmConfig.EndPoints)
         {
-            var idEndPoint = new KeyValuePair<string, string>(tbms.ConfigBase.TbmId, endPoint.url);
+            var idEndPoint = new KeyValuePair<string, string>(tbmConfig.ConfigBase.TbmId, endPoint.url);
             if (!Connections.ContainsKey(idEndPoint))
                 Connections.Add(idEndPoint, new HubConnection(endPoint.url));
             if (!HubProxies.ContainsKey(idEndPoint))
