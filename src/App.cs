@@ -52,12 +52,12 @@ namespace CyveLia
 
       resourceDictionary.Add("Locator", new ViewModelLocator());
 
-      var thickness = default(Thickness);
-      thickness.Left = 10.0;
-      thickness.Top = 6.0;
-      thickness.Right = 10.0;
-      thickness.Bottom = 6.0;
-      resourceDictionary.Add("GroupContainerMargin", thickness);
+      var groupContainerMargin = default(Thickness);
+      groupContainerMargin.Left = 10.0;
+      groupContainerMargin.Top = 6.0;
+      groupContainerMargin.Right = 10.0;
+      groupContainerMargin.Bottom = 6.0;
+      resourceDictionary.Add("GroupContainerMargin", groupContainerMargin);
 
       var labelStyle = new Style(typeof(Label));
       labelStyle.Setters.Add(new Setter { Property = Label.FontSizeProperty, Value = defaultFontSize });
@@ -148,10 +148,10 @@ namespace CyveLia
       borderlessPickerStyle.Setters.Add(new Setter { Property = Picker.FontSizeProperty, Value = defaultFontSize });
       resourceDictionary.Add(borderlessPickerStyle);
 
-      var dataTemplate = new DataTemplate(LoadDefaultCellTemplate);
-      resourceDictionary.Add("DefaultCellTemplateForDatagrid", dataTemplate);
-      var dataTemplate2 = new DataTemplate(LoadFirstCellTemplate);
-      resourceDictionary.Add("FirstCellTemplateForDatagrid", dataTemplate2);
+      var defaultCellTemplate = new DataTemplate(LoadDefaultCellTemplate);
+      resourceDictionary.Add("DefaultCellTemplateForDatagrid", defaultCellTemplate);
+      var firstCellTemplate = new DataTemplate(LoadFirstCellTemplate);
+      resourceDictionary.Add("FirstCellTemplateForDatagrid", firstCellTemplate);
 
       Resources = resourceDictionary;
     }

@@ -65,10 +65,10 @@ namespace CyveLia.UI
         static void MeasureTextSize(Activity activity, string text, out double width)
         {
             TextView dummyLabel = new(activity);
-            global::Android.Graphics.Paint p = dummyLabel.Paint;
+            global::Android.Graphics.Paint paint = dummyLabel.Paint;
             global::Android.Graphics.Rect bounds = new global::Android.Graphics.Rect();
 
-            p.GetTextBounds(text, 0, text.Length, bounds);
+            paint.GetTextBounds(text, 0, text.Length, bounds);
 
             width = bounds.Width() / activity.ApplicationContext.Resources.DisplayMetrics.ScaledDensity;
         }

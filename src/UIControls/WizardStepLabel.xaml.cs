@@ -34,19 +34,19 @@ set => SetValue(StepNameTextProperty, value);
 /// </summary>
 private static void StepCountTextPropertyChanged(BindableObject bindable, object oldValue, object newValue)
 {
-var wstepLabel = (WizardStepLabel)bindable;
-if (wstepLabel != null)
+var stepLabel = (WizardStepLabel)bindable;
+if (stepLabel != null)
 {
-wstepLabel.StepCountLabel.Text = (string)newValue;
+stepLabel.StepCountLabel.Text = (string)newValue;
 }
 
 }
 private static void StepNameTextPropertyChanged(BindableObject bindable, object oldValue, object newValue)
 {
-var wstepLabel = (WizardStepLabel)bindable;
-if (wstepLabel != null)
+var stepLabel = (WizardStepLabel)bindable;
+if (stepLabel != null)
 {
-wstepLabel.StepNameLabel.Text = (string)newValue;
+stepLabel.StepNameLabel.Text = (string)newValue;
 }
 
 }

@@ -13,8 +13,8 @@ internal class DataGridColorProvider : IColorProvider
         // missing.
         return
             Application.Current is not null
-            && Application.Current.Resources.TryGetValue("ApplicationBackgroundColor", out object vAppBackgroundColor)
-            ? (Color)vAppBackgroundColor
+            && Application.Current.Resources.TryGetValue("ApplicationBackgroundColor", out object appBackgroundColor)
+            ? (Color)appBackgroundColor
             : Colors.Transparent;
     }
 }

@@ -60,10 +60,10 @@ public class MainViewModel : ConnectedObservableObject
 
         // Wizard pages handle back steps themselves; every other view uses the provider's back
         // stack.
-        var pririzoPage =  m_viewProvider.CurrentView?.BindingContext as IWizardPage;
-        if (null != pririzoPage)
+        var wizardPage =  m_viewProvider.CurrentView?.BindingContext as IWizardPage;
+        if (null != wizardPage)
         {
-            pririzoPage.PreviousPage();
+            wizardPage.PreviousPage();
         }
         else
         {

@@ -45,7 +45,7 @@ public class MenuPageViewModel: ConnectedObservableObject
         MessagingCenter.Subscribe<ViewProvider>(this, Interactions.App.Events.ViewChanged, OnViewChanged);
     }
 
-    private void OnViewChanged(ViewProvider obj)
+    private void OnViewChanged(ViewProvider sender)
     {
        OnPropertyChanged(nameof(IsMenuAvailable));
     }

@@ -30,16 +30,16 @@ public partial class RootPage : FlyoutPage
             DependencyRegistry.Services.GetService<IDialogService>().ShowMessageAsync(
                 "CyveLia.Core.Views.Exit".GetStringFromKey(),
                 "CyveLia.Core.Views.QWantToCloseMobileApp".GetStringFromKey(),
-                "CyveLia.Core.Views.Yes".GetStringFromKey(),"CyveLia.Core.Views.No".GetStringFromKey(), (returnvalue =>
+                "CyveLia.Core.Views.Yes".GetStringFromKey(),"CyveLia.Core.Views.No".GetStringFromKey(), (returnValue =>
             {
-                if (!returnvalue)
+                if (!returnValue)
                     return;
-                var disconnectService= DependencyRegistry.Services.GetService<IWebSocketService>();
+                var webSocketService= DependencyRegistry.Services.GetService<IWebSocketService>();
                 // Disconnect runs in the background and is not awaited, so closing proceeds
                 // without waiting for it.
                 Task.Run(() =>
                 {
-                    disconnectService.Disconnect();
+                    webSocketService.Disconnect();
                 });
 
                 DependencyRegistry.Services.GetService<ICloseApplication>().Close();

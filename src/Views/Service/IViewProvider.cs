@@ -25,7 +25,7 @@ namespace CyveLia.Views.Service
         /// <summary>
         /// Takes a sequence of view keys rather than a single one.
         /// </summary>
-        void ChangeViewWithSteps(IEnumerable<string> viewKey);
+        void ChangeViewWithSteps(IEnumerable<string> viewKeys);
         /// <summary>
         /// This overload passes an extra object along with the key.
         /// </summary>
