@@ -276,16 +276,16 @@ public static class ConvertExtensions
     public static bool TryParseToDoubleFromSystem(this string value, out double result)
     {
         // check if system decimal seperator doesn't match invariant culture
-        var systemDecimalSeperatorDouble = DependencyRegistry.Services.GetService<ILocalize>().SystemDecimalSeperator;
+        var systemDecimalSeparator = DependencyRegistry.Services.GetService<ILocalize>().SystemDecimalSeperator;
         // The replace runs only when the system separator differs from ".". Under a "," culture,
         // "3,5" becomes "3.5" and parses as 3.5. Because AllowThousands is on, text that already
         // uses "." may also carry "," as a group mark. "1,234.5" then becomes "1.234.5" and fails
         // to parse.
-        if (systemDecimalSeperatorDouble != CultureInfo.InvariantCulture.NumberFormat.NumberDecimalSeparator)
+        if (systemDecimalSeparator != CultureInfo.InvariantCulture.NumberFormat.NumberDecimalSeparator)
         {
             // check if the string contains at least one system decimal seperator (was entered manually)
-            if (value.Contains(systemDecimalSeperatorDouble))
-                value = value.Replace(systemDecimalSeperatorDouble, CultureInfo.InvariantCulture.NumberFormat.NumberDecimalSeparator);
+            if (value.Contains(systemDecimalSeparator))
+                value = value.Replace(systemDecimalSeparator, CultureInfo.InvariantCulture.NumberFormat.NumberDecimalSeparator);
         }
 
         // parse string
@@ -468,36 +468,36 @@ public static class ConvertExtensions
     /// </summary>
     private static string ToInvariantStringInternal(TimeSpan value, bool ignoreSeconds, bool ignoreMilliSeconds, bool daysAsHours)
     {
-        var toRet = new StringBuilder();
+        var text = new StringBuilder();
         if (value.Ticks < 0)
-            toRet.Append("-");
+            text.Append("-");
 
         if (daysAsHours)
         {
             // Days fold into hours and the result is padded to at least two digits. So 1.5 days
             // becomes "36", with no day part.
-            toRet.Append((Math.Abs(value.Hours + 24 * value.Days)).ToInvariantString("00"));
+            text.Append((Math.Abs(value.Hours + 24 * value.Days)).ToInvariantString("00"));
         }
         else
         {
             // The day part is left out when it is zero, so spans under a day read "hh:mm[:ss]".
             if (value.Days != 0)
             {
-                toRet.Append((Math.Abs(value.Days)).ToInvariantString());
-                toRet.Append(".");
+                text.Append((Math.Abs(value.Days)).ToInvariantString());
+                text.Append(".");
             }
 
-            toRet.Append((Math.Abs(value.Hours)).ToInvariantString("00"));
+            text.Append((Math.Abs(value.Hours)).ToInvariantString("00"));
         }
 
-        toRet.Append(":");
-        toRet.Append((Math.Abs(value.Minutes)).ToInvariantString("00"));
+        text.Append(":");
+        text.Append((Math.Abs(value.Minutes)).ToInvariantString("00"));
 
         if (!ignoreSeconds)
         {
             // exact seconds are included
-            toRet.Append(":");
-            toRet.Append((Math.Abs(value.Seconds)).ToInvariantString("00"));
+            text.Append(":");
+            text.Append((Math.Abs(value.Seconds)).ToInvariantString("00"));
         }
 
         // The fractional part is measured in ticks, 7 digits per second, beyond whole seconds.
@@ -505,23 +505,23 @@ public static class ConvertExtensions
         if (!ignoreMilliSeconds)
         {
             // exact milliseconds are included
-            var millis = Math.Abs(value.Ticks - new TimeSpan(value.Days, value.Hours, value.Minutes, value.Seconds).Ticks);
-            if (millis != 0)
+            var fractionTicks = Math.Abs(value.Ticks - new TimeSpan(value.Days, value.Hours, value.Minutes, value.Seconds).Ticks);
+            if (fractionTicks != 0)
             {
-                toRet.Append(".");
-                var toAdd = millis.ToInvariantString("0000000");
+                text.Append(".");
+                var fraction = fractionTicks.ToInvariantString("0000000");
                 // Whole milliseconds are cut to 3 digits. 5,000,000 ticks gives "500", while 1234
                 // ticks keeps all 7 digits, "0001234".
-                if (toAdd.Substring(3, 4) == "0000")
+                if (fraction.Substring(3, 4) == "0000")
                 {
-                    toRet.Append(toAdd.Substring(0, 3));
+                    text.Append(fraction.Substring(0, 3));
                 }
                 else
-                    toRet.Append(toAdd);
+                    text.Append(fraction);
             }
         }
 
-        return toRet.ToString();
+        return text.ToString();
     }
 
     public static string ToInvariantString(this TimeSpan value)
