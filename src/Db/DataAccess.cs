@@ -72,8 +72,7 @@ class DataAccess : IDataAccess
         try
         {
             await CreateTable();
-            var items = await Con.Table<TbmConfigBase>().ToListAsync();
-            return items;
+            return await Con.Table<TbmConfigBase>().ToListAsync();
         }
         catch (Exception e)
         {
@@ -86,9 +85,7 @@ class DataAccess : IDataAccess
     {
         // It gives null when no row has that id, also on a fresh database.
         await CreateTable();
-        var item = await Con.Table<TbmConfigBase>().Where(s => s.TbmId == tbmId).FirstOrDefaultAsync();
-
-        return item;
+        return await Con.Table<TbmConfigBase>().Where(s => s.TbmId == tbmId).FirstOrDefaultAsync();
     }
 
     #region Helpers

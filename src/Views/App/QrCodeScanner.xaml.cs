@@ -16,7 +16,7 @@ public partial class QrCodeScanner : ContentView
         // model.
         if (BindingContext is QrCodeScannerViewModel vm)
         {
-            vm.BarcodeDetectedCommand?.Execute((e));
+            vm.BarcodeDetectedCommand?.Execute(e);
         }
     }
 }
