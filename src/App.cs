@@ -134,7 +134,7 @@ namespace CyveLia
       resourceDictionary.Add("GridHeaderSmallStyle", gridHeaderSmallStyle);
 
       var paletteCollection = new PaletteCollection();
-      paletteCollection.Add(new Color(0.9019608f, 0.9019608f, 0.9019608f, 1f));
+      paletteCollection.Add(applicationBackgroundColor);
       var dataGridStyle = new Style(typeof(global::Maui.DataGrid.DataGrid));
       dataGridStyle.Setters.Add(new Setter { Property = global::Maui.DataGrid.DataGrid.HeaderLabelStyleProperty, Value = gridHeaderSmallStyle });
       dataGridStyle.Setters.Add(new Setter { Property = global::Maui.DataGrid.DataGrid.HeaderBackgroundProperty, Value = applicationBackgroundColor });
