@@ -257,7 +257,7 @@ public class LandingPageViewModel : ConnectedObservableObject
         }
     }
 
-    private void OnTbmConfigurationAddUpdate(TbmConfigDetailViewModel view, TbmConfigBase config)
+    private void OnTbmConfigurationAddUpdate(TbmConfigDetailViewModel sender, TbmConfigBase config)
     {
         // Entries are matched by TbmId; the placeholder has no ConfigBase and never matches. An
         // updated entry moves to the end, behind the add button, until InitializeOnGoBackViewModel
