@@ -149,7 +149,7 @@ public partial class RelocationWizardPage1 : ContentView
             Title = GetText("CyveLia.Core.Modules.Navigation.Assistants.Common.PointID"),
             Width = new GridLength(2.1, GridUnitType.Star),
         };
-        pointIdColumn.CellTemplate = new DataTemplate(LoadDataTemplate);
+        pointIdColumn.CellTemplate = new DataTemplate(LoadPointIdCellTemplate);
         prismGrid.Columns.Add(pointIdColumn);
 
         var useMeasurementColumn = new DataGridColumn

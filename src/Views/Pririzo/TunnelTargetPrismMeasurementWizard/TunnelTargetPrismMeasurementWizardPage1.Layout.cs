@@ -90,28 +90,28 @@ public partial class TunnelTargetPrismMeasurementWizardPage1 : ContentView
             HorizontalContentAlignment = LayoutOptions.StartAndExpand,
             Title = Translate("CyveLia.Core.Modules.Navigation.Assistants.Common.PointID"),
             Width = new GridLength(5.3, GridUnitType.Star),
-            CellTemplate = new DataTemplate(new bs { root = this }.LoadDataTemplate),
+            CellTemplate = new DataTemplate(new PointIdCellTemplate { root = this }.LoadDataTemplate),
         });
         BacksightPrisms.Columns.Add(new DataGridColumn
         {
             Title = Translate("CyveLia.Core.Modules.Navigation.Assistants.Common.PrismType"),
             SortingEnabled = false,
             Width = new GridLength(4, GridUnitType.Star),
-            CellTemplate = new DataTemplate(new bt { root = this }.LoadDataTemplate),
+            CellTemplate = new DataTemplate(new PrismTypeCellTemplate { root = this }.LoadDataTemplate),
         });
         BacksightPrisms.Columns.Add(new DataGridColumn
         {
             Title = Translate("CyveLia.Core.Modules.Navigation.Assistants.Common.RingNumber"),
             SortingEnabled = false,
             Width = new GridLength(4, GridUnitType.Star),
-            CellTemplate = new DataTemplate(new bu { root = this }.LoadDataTemplate),
+            CellTemplate = new DataTemplate(new RingNumberCellTemplate { root = this }.LoadDataTemplate),
         });
         BacksightPrisms.Columns.Add(new DataGridColumn
         {
             Title = Translate("CyveLia.Core.Modules.Navigation.Assistants.Common.Use"),
             SortingEnabled = false,
             Width = new GridLength(4, GridUnitType.Star),
-            CellTemplate = new DataTemplate(new bv { root = this }.LoadDataTemplate),
+            CellTemplate = new DataTemplate(new UseCellTemplate { root = this }.LoadDataTemplate),
         });
         var prismsFrame = new Frame
         {
