@@ -91,10 +91,10 @@ public class RelocationWizardPage1VM : RelocationWizardPageBase
             // Text that does not parse as an integer is sent as 0.
             if (SetProperty(ref m_numberSets, value) && !m_isRemoteSetted)
             {
-                var result = int.TryParse(m_numberSets, out var num)
-                    ? num
+                var numberSets = int.TryParse(m_numberSets, out var parsed)
+                    ? parsed
                     : 0;
-                SetNumberSets(result);
+                SetNumberSets(numberSets);
             }
         }
     }

@@ -172,8 +172,8 @@ public class RelocationWizardPage3VM : RelocationWizardPageBase
             {
                 // Parsed with the invariant culture, so '.' is the decimal separator: "2.5" sends
                 // 2.5, and text that does not parse sends 0.
-                bool isParsed = double.TryParse(m_posChainage, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out double posO);
-                SetPosChainage(isParsed ? posO : 0);
+                bool isParsed = double.TryParse(m_posChainage, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out double posChainage);
+                SetPosChainage(isParsed ? posChainage : 0);
             }
         }
     }
@@ -189,8 +189,8 @@ public class RelocationWizardPage3VM : RelocationWizardPageBase
             if (SetProperty(ref m_posHor, value)
                  && !m_isRemoteSetted)
             {
-                bool isParsed = double.TryParse(m_posHor, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out double posN);
-                SetPosHor(isParsed ? posN : 0);
+                bool isParsed = double.TryParse(m_posHor, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out double posHor);
+                SetPosHor(isParsed ? posHor : 0);
             }
         }
     }
@@ -206,8 +206,8 @@ public class RelocationWizardPage3VM : RelocationWizardPageBase
             if (SetProperty(ref m_posVert, value)
                 && !m_isRemoteSetted)
             {
-                bool isParsed = double.TryParse(m_posVert, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out double posN);
-                SetPosVert(isParsed ? posN : 0);
+                bool isParsed = double.TryParse(m_posVert, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out double posVert);
+                SetPosVert(isParsed ? posVert : 0);
             }
         }
     }
@@ -338,9 +338,9 @@ public class RelocationWizardPage3VM : RelocationWizardPageBase
             // pass.
             m_relocationWizardPage3Dto = wizardDto.ToObject<RelocationWizardPage3Dto>();
         }
-        catch (Exception obj)
+        catch (Exception exception)
         {
-            ShowErrorMessage(obj);
+            ShowErrorMessage(exception);
             return;
         }
 

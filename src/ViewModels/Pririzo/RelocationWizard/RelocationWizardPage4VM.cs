@@ -100,9 +100,9 @@ public class RelocationWizardPage4VM : RelocationWizardPageBase
             JObject wizardDto = (JObject)messagePayload;
             m_relocationWizardPage4Dto = wizardDto.ToObject<RelocationWizardPage4Dto>();
         }
-        catch (Exception obj)
+        catch (Exception exception)
         {
-            ShowErrorMessage(obj);
+            ShowErrorMessage(exception);
             return;
         }
 

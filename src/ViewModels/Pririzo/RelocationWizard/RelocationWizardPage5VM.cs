@@ -108,7 +108,7 @@ namespace CyveLia.ViewModels.Pririzo.RelocationWizard
 
                 // Text that does not parse as an integer is sent as 0; for example "abc" becomes
                 // 0.
-                var numberSets = int.TryParse(m_numberSets, out var value2) ? value2 : 0;
+                var numberSets = int.TryParse(m_numberSets, out var parsed) ? parsed : 0;
                 SetNumberSets(numberSets);
             }
         }
