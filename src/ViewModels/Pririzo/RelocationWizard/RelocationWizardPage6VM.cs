@@ -197,8 +197,8 @@ public class RelocationWizardPage6VM : RelocationWizardPageBase
 
         m_prismList.OnItemModified += SightPrismsItemModified;
 
-        ((NextCommand as RelayCommand)!)?.NotifyCanExecuteChanged();
-        ((PreviousCommand as RelayCommand)!)?.NotifyCanExecuteChanged();
+        (NextCommand as RelayCommand)?.NotifyCanExecuteChanged();
+        (PreviousCommand as RelayCommand)?.NotifyCanExecuteChanged();
 
         // The busy indicator clears only once the server reports a usable result or a failure; any
         // other state keeps waiting.

@@ -161,8 +161,8 @@ public class RelocationWizardPage7VM : RelocationWizardPageBase
        OnPropertyChanged(nameof(RelocationWizardPage7Dto));
        RefreshGridHeader();
         
-        ((NextCommand as RelayCommand)!)?.NotifyCanExecuteChanged();
-        ((PreviousCommand as RelayCommand)!)?.NotifyCanExecuteChanged();
+        (NextCommand as RelayCommand)?.NotifyCanExecuteChanged();
+        (PreviousCommand as RelayCommand)?.NotifyCanExecuteChanged();
 
         // Waiting ends when the user can either continue or repeat.
         if (RelocationWizardPage7Dto.NextCommandEnabled || RelocationWizardPage7Dto.IsRepeatable)

@@ -144,8 +144,7 @@ public class JoystickPageVM : ConnectedObservableObject
     {
         // The direction parameter is sent as its string form, or null when the command has no
         // parameter.
-        ServerRequestResult requestResult = await m_webSocketService.SendCommand(RemoteCommandPaths.Joystick.TurnToDirection, direction?.ToString());
-        RequestResult = requestResult;
+        RequestResult = await m_webSocketService.SendCommand(RemoteCommandPaths.Joystick.TurnToDirection, direction?.ToString());
     }
     /// <summary>
     /// send command to stop turning to direction
