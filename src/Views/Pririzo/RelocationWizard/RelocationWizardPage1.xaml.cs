@@ -4,7 +4,7 @@ namespace CyveLia.Views.Pririzo.RelocationWizard;
 public partial class RelocationWizardPage1 : ContentView
 {
 	/// <summary>
-	/// Code-behind only loads the XAML; its behaviour lives in the bound view model.
+	/// Code-behind only builds the layout in code; its behaviour lives in the bound view model.
 	/// </summary>
 	public RelocationWizardPage1()
 	{

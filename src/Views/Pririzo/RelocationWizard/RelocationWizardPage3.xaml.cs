@@ -14,13 +14,12 @@ namespace CyveLia.Views.Pririzo.RelocationWizard;
 public partial class RelocationWizardPage3 : ContentView
 {
 	/// <summary>
-	/// Keeps no state and does no work beyond loading its markup, so each wizard step instance can
+	/// Keeps no state and does no work beyond building its layout, so each wizard step instance can
 	/// be created cheaply and reused.
 	/// </summary>
 	public RelocationWizardPage3()
 	{
-		// Builds the controls declared in the paired markup; named elements stay null until this
-		// call returns.
+		// Builds the controls in code; the layout lives in RelocationWizardPage3.Layout.cs.
 		InitializeComponent();
 	}
 }
