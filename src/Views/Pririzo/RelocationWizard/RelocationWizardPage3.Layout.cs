@@ -1,4 +1,3 @@
-using System.CodeDom.Compiler;
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.Xaml;
@@ -10,7 +9,6 @@ namespace CyveLia.Views.Pririzo.RelocationWizard;
 
 public partial class RelocationWizardPage3 : ContentView
 {
-	[GeneratedCode("Microsoft.Maui.Controls.SourceGen", "1.0.0.0")]
 	private void InitializeComponent()
 	{
 		var resources = new ResourceDictionary();
