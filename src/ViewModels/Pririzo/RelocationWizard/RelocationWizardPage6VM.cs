@@ -11,8 +11,6 @@ using CyveLia.Service;
 using System.ComponentModel;
 using CyveLia.ViewModels.Pririzo.PositionView;
 using CyveLia.Views;
-using Button = Microsoft.Maui.Controls.Button;
-using Color = Microsoft.Maui.Graphics.Color;
 using LanguageHelper = CyveLia.Extensions.LanguageHelper;
 using CyveLia.Views.Service;
 

@@ -7,7 +7,6 @@ using CyveLia.Models;
 using CyveLia.Service;
 using CyveLia.ViewModels.Pririzo.OrientationWizard;
 using CyveLia.Views.Service;
-using Color = Microsoft.Maui.Graphics.Color;
 using LanguageHelper = CyveLia.Extensions.LanguageHelper;
 
 namespace CyveLia.ViewModels.Pririzo.RelocationWizard;

@@ -1,7 +1,3 @@
-using System.Reactive.Linq;
-using CommunityToolkit.Mvvm.Input;
-using CommunityToolkit.Mvvm.ComponentModel;
-
 namespace CyveLia.Views.Pririzo.RelocationWizard;
 
 public partial class RelocationWizardPage1 : ContentView

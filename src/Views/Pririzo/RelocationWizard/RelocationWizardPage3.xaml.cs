@@ -1,12 +1,4 @@
 using Microsoft.Maui.Controls;
-using Newtonsoft.Json;
-using System.Net.Http;
-using System.Net.Http.Headers;
-using Microsoft.AspNet.SignalR.Client;
-using SQLite;
-using Maui.DataGrid;
-using Microsoft.Extensions.DependencyInjection;
-using Microsoft.Maui.ApplicationModel.DataTransfer;
 
 namespace CyveLia.Views.Pririzo.RelocationWizard;
 
