@@ -11,8 +11,6 @@ using CyveLia.Service;
 using System.ComponentModel;
 using CyveLia.ViewModels.Pririzo.PositionView;
 using CyveLia.Views;
-using Button = Microsoft.Maui.Controls.Button;
-using Color = Microsoft.Maui.Graphics.Color;
 using LanguageHelper = CyveLia.Extensions.LanguageHelper;
 using CyveLia.Views.Service;
 
@@ -197,8 +195,8 @@ public class RelocationWizardPage6VM : RelocationWizardPageBase
 
         m_prismList.OnItemModified += SightPrismsItemModified;
 
-        ((NextCommand as RelayCommand)!)?.NotifyCanExecuteChanged();
-        ((PreviousCommand as RelayCommand)!)?.NotifyCanExecuteChanged();
+        (NextCommand as RelayCommand)?.NotifyCanExecuteChanged();
+        (PreviousCommand as RelayCommand)?.NotifyCanExecuteChanged();
 
         // The busy indicator clears only once the server reports a usable result or a failure; any
         // other state keeps waiting.

@@ -7,7 +7,6 @@ using CyveLia.Models;
 using CyveLia.Service;
 using CyveLia.ViewModels.Pririzo.OrientationWizard;
 using CyveLia.Views.Service;
-using Color = Microsoft.Maui.Graphics.Color;
 using LanguageHelper = CyveLia.Extensions.LanguageHelper;
 
 namespace CyveLia.ViewModels.Pririzo.RelocationWizard;
@@ -161,8 +160,8 @@ public class RelocationWizardPage7VM : RelocationWizardPageBase
        OnPropertyChanged(nameof(RelocationWizardPage7Dto));
        RefreshGridHeader();
         
-        ((NextCommand as RelayCommand)!)?.NotifyCanExecuteChanged();
-        ((PreviousCommand as RelayCommand)!)?.NotifyCanExecuteChanged();
+        (NextCommand as RelayCommand)?.NotifyCanExecuteChanged();
+        (PreviousCommand as RelayCommand)?.NotifyCanExecuteChanged();
 
         // Waiting ends when the user can either continue or repeat.
         if (RelocationWizardPage7Dto.NextCommandEnabled || RelocationWizardPage7Dto.IsRepeatable)
