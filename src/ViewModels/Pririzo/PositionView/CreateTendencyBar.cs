@@ -133,7 +133,7 @@ namespace CyveLia.ViewModels.Pririzo.PositionView
 		/// </summary>
 		public void DrawVerticalTendencyBar(TendencyBarModelDto model, int height, int width)
 		{
-			using var p = new SKPaint { Color = PririzoBrushesProvider.ColorScaleBlue03, StrokeWidth = 2, Style = SKPaintStyle.Stroke };
+			using var centerLinePaint = new SKPaint { Color = PririzoBrushesProvider.ColorScaleBlue03, StrokeWidth = 2, Style = SKPaintStyle.Stroke };
 			//Clears the earlier event
 			m_canvas.Clear();
 
@@ -145,11 +145,11 @@ namespace CyveLia.ViewModels.Pririzo.PositionView
 			var maxOffset = CalculateMaxOffset(model);
 			//Which part of the image is scale
 			//The center line of the arrows.
-			var currentCenterBarX = canvasHeight * 0.5f;
+			var currentCenterBarY = canvasHeight * 0.5f;
 			//Size of the predicted point
 			var predictedSize = 15;
 			//Draw the horizontal line
-			m_canvas.DrawLine(MarginValue, currentCenterBarX, canvasWidth - MarginValue, currentCenterBarX, p);
+			m_canvas.DrawLine(MarginValue, currentCenterBarY, canvasWidth - MarginValue, currentCenterBarY, centerLinePaint);
 
 			//Calculate the scale related to the tendency and offset
 			var scale = 0f;
@@ -159,18 +159,18 @@ namespace CyveLia.ViewModels.Pririzo.PositionView
 				// line minus both margins. With a height of 400 and a max offset of 2, (200 - 10 -
 				// 13) / 2 = 88.5. When there is no max offset the scale stays 0, so every point
 				// sits on the centre line.
-				scale = (float)((currentCenterBarX - MarginChainage - Margin) / maxOffset.Value);
+				scale = (float)((currentCenterBarY - MarginChainage - Margin) / maxOffset.Value);
 			}
 
 			//If Vsp2 offset i.e. Back offset has a value, offset is drawn on the bar, otherwise in the center of the bar
 			if (model.Offset2.HasValue)
 			{
-				m_backY = (float)(currentCenterBarX - model.Offset2.Value * scale);
+				m_backY = (float)(currentCenterBarY - model.Offset2.Value * scale);
 				m_backX = MarginValue;
 			}
 			else
 			{
-				m_backY = currentCenterBarX;
+				m_backY = currentCenterBarY;
 				m_backX = MarginValue;
 			}
 
@@ -180,11 +180,11 @@ namespace CyveLia.ViewModels.Pririzo.PositionView
 				var predictedPointBarX = canvasWidth - MarginValue - predictedSize;
 				if (model.OffsetPredictedPoint.HasValue)
 				{
-					m_predictedPointLineHozY1 = m_predictedPointLineHozY2 = (float)(currentCenterBarX - model.OffsetPredictedPoint.Value * scale);
+					m_predictedPointLineHozY1 = m_predictedPointLineHozY2 = (float)(currentCenterBarY - model.OffsetPredictedPoint.Value * scale);
 				}
 				else
 				{
-					m_predictedPointLineHozY1 = m_predictedPointLineHozY2 = currentCenterBarX;
+					m_predictedPointLineHozY1 = m_predictedPointLineHozY2 = currentCenterBarY;
 				}
 				//Draw predicted point
 				m_predictedPointLineHozX1 = predictedPointBarX - predictedSize;
@@ -219,23 +219,23 @@ namespace CyveLia.ViewModels.Pririzo.PositionView
 				// ratio it falls back to three quarters of the way to the cross.
 				if (null != model.Offset1 && null != model.FrontCurrPosX && ratio != null)
 				{
-					m_frontY = (float)(currentCenterBarX - model.Offset1.Value * scale);
+					m_frontY = (float)(currentCenterBarY - model.Offset1.Value * scale);
 					m_frontX = (float)(model.FrontCurrPosX.Value * ratio + frontAdd.Value);
 				}
 				else
 				{
-					m_frontY = currentCenterBarX;
+					m_frontY = currentCenterBarY;
 					m_frontX = MarginValue + 3 * (predictedPointBarX - MarginValue) / 4;
 				}
 
 				if (model.OffsetMiddle.HasValue && model.MiddleCurrPosX.HasValue && ratio != null)
 				{
-					m_middleY = (float)(currentCenterBarX - model.OffsetMiddle.Value * scale);
+					m_middleY = (float)(currentCenterBarY - model.OffsetMiddle.Value * scale);
 					m_middleX = (float)(model.MiddleCurrPosX.Value * ratio + frontAdd.Value);
 				}
 				else
 				{
-					m_middleY = currentCenterBarX;
+					m_middleY = currentCenterBarY;
 					m_middleX = MarginValue + 2 * (predictedPointBarX - MarginValue) / 4;
 				}
 
@@ -244,12 +244,12 @@ namespace CyveLia.ViewModels.Pririzo.PositionView
 				// to one half, so the default order runs back, middle-back, middle, front.
 				if (model.OffsetMiddleBack.HasValue && model.MiddleBackCurrPosX.HasValue && ratio != null && frontAdd != null)
 				{
-					m_middleBackY = (float)(currentCenterBarX - model.OffsetMiddleBack.Value * scale);
+					m_middleBackY = (float)(currentCenterBarY - model.OffsetMiddleBack.Value * scale);
 					m_middleBackX = (float)(model.MiddleBackCurrPosX.Value * ratio + frontAdd.Value);
 				}
 				else
 				{
-					m_middleBackY = currentCenterBarX;
+					m_middleBackY = currentCenterBarY;
 					m_middleBackX = MarginValue + (predictedPointBarX - MarginValue) / 4;
 				}
 			}
@@ -260,11 +260,11 @@ namespace CyveLia.ViewModels.Pririzo.PositionView
 				m_frontX = canvasWidth - MarginValue;
 				if (model.Offset1.HasValue)
 				{
-					m_frontY = (float)(currentCenterBarX - model.Offset1.Value * scale);
+					m_frontY = (float)(currentCenterBarY - model.Offset1.Value * scale);
 				}
 				else
 				{
-					m_frontY = currentCenterBarX;
+					m_frontY = currentCenterBarY;
 				}
 
 				double? ratio = null;
@@ -279,12 +279,12 @@ namespace CyveLia.ViewModels.Pririzo.PositionView
 
 				if (model.OffsetMiddle.HasValue && model.MiddleCurrPosX.HasValue && ratio != null)
 				{
-					m_middleY = (float)(currentCenterBarX - model.OffsetMiddle.Value * scale);
+					m_middleY = (float)(currentCenterBarY - model.OffsetMiddle.Value * scale);
 					m_middleX = (float)(model.MiddleCurrPosX.Value * ratio + frontAdd.Value);
 				}
 				else
 				{
-					m_middleY = currentCenterBarX;
+					m_middleY = currentCenterBarY;
 					// The defaults split the back-to-front span into thirds, with middle-back at
 					// 1/3 and middle at 2/3.
 					m_middleX = MarginValue + 2 * (m_frontX - MarginValue) / 3;
@@ -292,12 +292,12 @@ namespace CyveLia.ViewModels.Pririzo.PositionView
 
 				if (model.OffsetMiddleBack.HasValue && model.MiddleBackCurrPosX.HasValue && ratio != null && frontAdd != null)
 				{
-					m_middleBackY = (float)(currentCenterBarX - model.OffsetMiddleBack.Value * scale);
+					m_middleBackY = (float)(currentCenterBarY - model.OffsetMiddleBack.Value * scale);
 					m_middleBackX = (float)(model.MiddleBackCurrPosX.Value * ratio + frontAdd.Value);
 				}
 				else
 				{
-					m_middleBackY = currentCenterBarX;
+					m_middleBackY = currentCenterBarY;
 					m_middleBackX = MarginValue + (m_frontX - MarginValue) / 3;
 				}
 			}
@@ -311,8 +311,8 @@ namespace CyveLia.ViewModels.Pririzo.PositionView
 
 			var tendencyFrontRenderedText = model.TendencyFront is null ? "---" : model.TendencyFrontRendered;
 			var tendencyFrontX = m_arrowValuePainter.MeasureText(tendencyFrontRenderedText);
-			var tendencyBackRenderTest = model.TendencyBack is null ? "---" : model.TendencyBackRendered;
-			var tendencyBackX = m_arrowValuePainter.MeasureText(tendencyBackRenderTest);
+			var tendencyBackRenderedText = model.TendencyBack is null ? "---" : model.TendencyBackRendered;
+			var tendencyBackX = m_arrowValuePainter.MeasureText(tendencyBackRenderedText);
 
 			if (m_hasMiddle)
 			{
@@ -323,7 +323,7 @@ namespace CyveLia.ViewModels.Pririzo.PositionView
 
 				//Arrow4's center
 				m_canvas.DrawCircle(new SKPoint((m_backX + m_middleBackX) / 2, (m_backY + m_middleBackY) / 2), TendencyValueFontSize * ScaleOfCircleToValue, m_arrowValueBackgroundPainter);
-				m_canvas.DrawText(tendencyBackRenderTest, middleBackPoint, m_arrowValuePainter);
+				m_canvas.DrawText(tendencyBackRenderedText, middleBackPoint, m_arrowValuePainter);
 
 				this.DrawArrow(new SKPoint(m_middleX, m_middleY), new SKPoint(m_frontX, m_frontY), 10, 10, true);
 				var frontPoint = new SKPoint((m_middleX + m_frontX - tendencyFrontX) / 2, (m_middleY + m_frontY + tendencyFrontX / 2) / 2);
@@ -349,7 +349,7 @@ namespace CyveLia.ViewModels.Pririzo.PositionView
 		/// </summary>
 		public void DrawHorizontalTendencyBar(TendencyBarModelDto model, int height, int width)
 		{
-			using var p = new SKPaint { Color = PririzoBrushesProvider.ColorScaleBlue03, StrokeWidth = 2, Style = SKPaintStyle.Stroke };
+			using var centerLinePaint = new SKPaint { Color = PririzoBrushesProvider.ColorScaleBlue03, StrokeWidth = 2, Style = SKPaintStyle.Stroke };
 			//Clears the earlier event
 			m_canvas.Clear();
 
@@ -361,11 +361,11 @@ namespace CyveLia.ViewModels.Pririzo.PositionView
 			var maxOffset = CalculateMaxOffset(model);
 			//Which part of the image is scale
 			//The center line of the arrows.
-			var currentCenterBarY = canvasWidth * 0.5f;
+			var currentCenterBarX = canvasWidth * 0.5f;
 			//Size of the predicted point
 			var predictedSize = 15;
 			//Draw the vertical line
-			m_canvas.DrawLine(currentCenterBarY, MarginValue, currentCenterBarY, canvasHeight - MarginValue, p);
+			m_canvas.DrawLine(currentCenterBarX, MarginValue, currentCenterBarX, canvasHeight - MarginValue, centerLinePaint);
 
 			//Calculate the scale related to the tendency and offset
 			// Without a usable max offset the scale is 0, as in the vertical bar, so every point
@@ -373,7 +373,7 @@ namespace CyveLia.ViewModels.Pririzo.PositionView
 			m_scale = 0f;
 			if (maxOffset.HasValue && !maxOffset.Value.EqualsEpsilon(0))
 			{
-				m_scale = (float)((currentCenterBarY - MarginChainage - Margin) / maxOffset.Value);
+				m_scale = (float)((currentCenterBarX - MarginChainage - Margin) / maxOffset.Value);
 			}
 
 			//If Vsp2 offset i.e. Back offset has a value, offset is drawn on the bar, otherwise in the center of the bar
@@ -381,12 +381,12 @@ namespace CyveLia.ViewModels.Pririzo.PositionView
 			{
 				// The horizontal bar adds the offset where the vertical bar subtracts it, so
 				// positive offsets go right here and up there.
-				m_backX = (float)(currentCenterBarY + model.Offset2.Value * m_scale);
+				m_backX = (float)(currentCenterBarX + model.Offset2.Value * m_scale);
 				m_backY = canvasHeight - MarginValue;
 			}
 			else
 			{
-				m_backX = currentCenterBarY;
+				m_backX = currentCenterBarX;
 				m_backY = canvasHeight - MarginValue;
 			}
 
@@ -398,11 +398,11 @@ namespace CyveLia.ViewModels.Pririzo.PositionView
 				var predictedPointBarY = MarginValue + predictedSize;
 				if (model.OffsetPredictedPoint.HasValue)
 				{
-					m_predictedPointLineHozX1 = m_predictedPointLineHozX2 = (float)(currentCenterBarY + model.OffsetPredictedPoint.Value * m_scale);
+					m_predictedPointLineHozX1 = m_predictedPointLineHozX2 = (float)(currentCenterBarX + model.OffsetPredictedPoint.Value * m_scale);
 				}
 				else
 				{
-					m_predictedPointLineHozX1 = m_predictedPointLineHozX2 = currentCenterBarY;
+					m_predictedPointLineHozX1 = m_predictedPointLineHozX2 = currentCenterBarX;
 				}
 				//Draw predicted point
 				m_predictedPointLineHozY1 = predictedPointBarY - predictedSize;
@@ -435,12 +435,12 @@ namespace CyveLia.ViewModels.Pririzo.PositionView
 
 				if (null != model.Offset1 && null != model.FrontCurrPosX && ratio != null)
 				{
-					m_frontX = (float)(currentCenterBarY + model.Offset1.Value * m_scale);
+					m_frontX = (float)(currentCenterBarX + model.Offset1.Value * m_scale);
 					m_frontY = (float)(model.FrontCurrPosX.Value * ratio + frontAdd.Value);
 				}
 				else
 				{
-					m_frontX = currentCenterBarY;
+					m_frontX = currentCenterBarX;
 					// The fallback positions are measured upward from the bottom margin, as three
 					// quarters, one half and one quarter of the way to the cross.
 					m_frontY = canvasHeight - MarginValue - 3 * (canvasHeight - MarginValue - predictedPointBarY) / 4;
@@ -448,24 +448,24 @@ namespace CyveLia.ViewModels.Pririzo.PositionView
 
 				if (model.OffsetMiddle.HasValue && model.MiddleCurrPosX.HasValue && ratio != null)
 				{
-					m_middleX = (float)(currentCenterBarY + model.OffsetMiddle.Value * m_scale);
+					m_middleX = (float)(currentCenterBarX + model.OffsetMiddle.Value * m_scale);
 					m_middleY = (float)(model.MiddleCurrPosX.Value * ratio + frontAdd.Value);
 				}
 				else
 				{
-					m_middleX = currentCenterBarY;
+					m_middleX = currentCenterBarX;
 					m_middleY = canvasHeight - MarginValue - 2 * (canvasHeight - MarginValue - predictedPointBarY) / 4;
 				}
 
 
 				if (model.OffsetMiddleBack.HasValue && model.MiddleBackCurrPosX.HasValue && ratio != null && frontAdd != null)
 				{
-					m_middleBackX = (float)(currentCenterBarY + model.OffsetMiddleBack.Value * m_scale);
+					m_middleBackX = (float)(currentCenterBarX + model.OffsetMiddleBack.Value * m_scale);
 					m_middleBackY = (float)(model.MiddleBackCurrPosX.Value * ratio + frontAdd.Value);
 				}
 				else
 				{
-					m_middleBackX = currentCenterBarY;
+					m_middleBackX = currentCenterBarX;
 					m_middleBackY = canvasHeight - MarginValue - (canvasHeight - MarginValue - predictedPointBarY) / 4;
 				}
 			}
@@ -474,11 +474,11 @@ namespace CyveLia.ViewModels.Pririzo.PositionView
 				m_frontY = MarginValue;
 				if (model.Offset1.HasValue)
 				{
-					m_frontX = (float)(currentCenterBarY + model.Offset1.Value * m_scale);
+					m_frontX = (float)(currentCenterBarX + model.Offset1.Value * m_scale);
 				}
 				else
 				{
-					m_frontX = currentCenterBarY;
+					m_frontX = currentCenterBarX;
 				}
 
 				double? ratio = null;
@@ -493,23 +493,23 @@ namespace CyveLia.ViewModels.Pririzo.PositionView
 
 				if (model.OffsetMiddle.HasValue && model.MiddleCurrPosX.HasValue && ratio != null)
 				{
-					m_middleX = (float)(currentCenterBarY + model.OffsetMiddle.Value * m_scale);
+					m_middleX = (float)(currentCenterBarX + model.OffsetMiddle.Value * m_scale);
 					m_middleY = (float)(model.MiddleCurrPosX.Value * ratio + frontAdd.Value);
 				}
 				else
 				{
-					m_middleX = currentCenterBarY;
+					m_middleX = currentCenterBarX;
 					m_middleY = canvasHeight - MarginValue - 2 * (canvasHeight - MarginValue - m_frontY) / 3;
 				}
 
 				if (model.OffsetMiddleBack.HasValue && model.MiddleBackCurrPosX.HasValue && ratio != null && frontAdd != null)
 				{
-					m_middleBackX = (float)(currentCenterBarY + model.OffsetMiddleBack.Value * m_scale);
+					m_middleBackX = (float)(currentCenterBarX + model.OffsetMiddleBack.Value * m_scale);
 					m_middleBackY = (float)(model.MiddleBackCurrPosX.Value * ratio + frontAdd.Value);
 				}
 				else
 				{
-					m_middleBackX = currentCenterBarY;
+					m_middleBackX = currentCenterBarX;
 					m_middleBackY = canvasHeight - MarginValue - (canvasHeight - MarginValue - m_frontY) / 3;
 				}
 			}
@@ -524,8 +524,8 @@ namespace CyveLia.ViewModels.Pririzo.PositionView
 			var tendencyFrontRenderedText = model.TendencyFront is null ? "---" : model.TendencyFrontRendered;
 			var tendencyFrontX = m_arrowValuePainter.MeasureText(tendencyFrontRenderedText);
 
-			var tendencyBackRenderTest = model.TendencyBack is null ? "---" : model.TendencyBackRendered;
-			var tendencyBackX = m_arrowValuePainter.MeasureText(tendencyBackRenderTest);
+			var tendencyBackRenderedText = model.TendencyBack is null ? "---" : model.TendencyBackRendered;
+			var tendencyBackX = m_arrowValuePainter.MeasureText(tendencyBackRenderedText);
 
 			if (m_hasMiddle)
 			{
@@ -534,7 +534,7 @@ namespace CyveLia.ViewModels.Pririzo.PositionView
 
 				//Arrow4's center
 				m_canvas.DrawCircle(new SKPoint((m_backX + m_middleBackX) / 2, (m_backY + m_middleBackY - TendencyValueFontSize * ScaleOfCircleToValue) / 2), TendencyValueFontSize * ScaleOfCircleToValue, m_arrowValueBackgroundPainter);
-				m_canvas.DrawText(tendencyBackRenderTest, middleBackPoint, m_arrowValuePainter);
+				m_canvas.DrawText(tendencyBackRenderedText, middleBackPoint, m_arrowValuePainter);
 
 				this.DrawArrow(new SKPoint(m_middleX, m_middleY), new SKPoint(m_frontX, m_frontY), 10, 10, true);
 				var frontPoint = new SKPoint((m_middleX + m_frontX - tendencyFrontX) / 2, (m_middleY + m_frontY) / 2);
@@ -616,8 +616,8 @@ namespace CyveLia.ViewModels.Pririzo.PositionView
 			double maxOffset = Math.Max(Math.Abs(dataModel.Offset1.Value), Math.Abs(dataModel.Offset2.Value));
 
 			// A missing predicted-point offset counts as 0, so it never raises the maximum.
-			double maxOffsetMiddle = dataModel.OffsetPredictedPoint is null ? 0 : Math.Abs(dataModel.OffsetPredictedPoint.Value);
-			maxOffset = Math.Max(maxOffset, maxOffsetMiddle);
+			double maxOffsetPredictedPoint = dataModel.OffsetPredictedPoint is null ? 0 : Math.Abs(dataModel.OffsetPredictedPoint.Value);
+			maxOffset = Math.Max(maxOffset, maxOffsetPredictedPoint);
 
 			switch ((NavigationUiMachineType)dataModel.MachineType)
 			{

@@ -42,7 +42,7 @@ namespace CyveLia.ViewModels.Pririzo.PositionView
             // Point positions are multiplied by inverse scale over the standard scale, so at the
             // standard scale the factor is about 1/(0.000189 * 0.000189) and positions move as the
             // zoom changes.
-            float radiusScaleFactor = (float)m_graphics.ScaleInverse.ScaleX / (float)m_standardScale;
+            float positionScaleFactor = (float)m_graphics.ScaleInverse.ScaleX / (float)m_standardScale;
 
             m_canvas.Save();
             int circleCount = 0;
@@ -55,7 +55,7 @@ namespace CyveLia.ViewModels.Pririzo.PositionView
                 float circleRadius = (float)(0.5 * circleDiameter);
 
                
-                SKPoint pointTransformed = TransPoint((float)(location.X * radiusScaleFactor), (float)(location.Y * radiusScaleFactor));
+                SKPoint pointTransformed = TransPoint((float)(location.X * positionScaleFactor), (float)(location.Y * positionScaleFactor));
                 // m_circleBrushes holds one paint per preview point, built in the same order, so
                 // circleCount indexes it directly.
                 m_canvas.DrawCircle(pointTransformed, circleRadius, m_circleBrushes[circleCount]);

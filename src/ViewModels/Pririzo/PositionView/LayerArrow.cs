@@ -167,9 +167,9 @@ namespace CyveLia.ViewModels.Pririzo.PositionView
             // list is not the painting order.
             pointsToDraw.Sort(new PolygonPointList.PolygonPointListSorter(m_rearReferencePoint.GetPoint(), m_frontReferencePoint.GetPoint()));
 
-            foreach (PolygonPointList point in pointsToDraw)
+            foreach (PolygonPointList polygon in pointsToDraw)
             {
-                DrawPolygon(brush, point);
+                DrawPolygon(brush, polygon);
             }
 
             // The centre line goes on after the faces so it stays visible on top of them.
@@ -238,22 +238,22 @@ namespace CyveLia.ViewModels.Pririzo.PositionView
                 // the back body paints over the front.
                 pointsToDraw.Sort(new PolygonPointList.PolygonPointListSorter(m_middleReferencePoint.GetPoint(), m_frontReferencePoint.GetPoint()));
 
-                foreach (PolygonPointList point in pointsToDraw)
+                foreach (PolygonPointList polygon in pointsToDraw)
                 {
-                    DrawPolygon(frontBrush, point);
+                    DrawPolygon(frontBrush, polygon);
                 }
 
                 m_canvas.DrawLine(Trans(m_frontReferencePoint.GetPoint()), Trans(m_middleReferencePoint.GetPoint()), m_pen);
 
-                List<PolygonPointList> pointsToDrawFront = new List<PolygonPointList>()
+                List<PolygonPointList> pointsToDrawBack = new List<PolygonPointList>()
                 {
                     backUpControlPoints, backLeftControlPoints, backRightControlPoints, backDownControlPoints
                 };
 
-                pointsToDrawFront.Sort(new PolygonPointList.PolygonPointListSorter(m_rearReferencePoint.GetPoint(), m_middleReferencePoint.GetPoint()));
-                foreach (PolygonPointList point in pointsToDrawFront)
+                pointsToDrawBack.Sort(new PolygonPointList.PolygonPointListSorter(m_rearReferencePoint.GetPoint(), m_middleReferencePoint.GetPoint()));
+                foreach (PolygonPointList polygon in pointsToDrawBack)
                 {
-                    DrawPolygon(backBrush, point);
+                    DrawPolygon(backBrush, polygon);
                 }
                 m_canvas.DrawLine(Trans(m_middleReferencePoint.GetPoint()), Trans(m_rearReferencePoint.GetPoint()), m_pen);
 
@@ -397,19 +397,18 @@ namespace CyveLia.ViewModels.Pririzo.PositionView
         private SKPoint Rotate(SKPoint point, SKPoint origin)
         {
             // The angle is the roll times the configured maximum, negated because of the later Y
-            // flip, and limited to ±3.14 radians (about ±180°), even though the variable name says
-            // degrees.
-            double angleDegrees = -m_rotationAngle * m_rotationAngleSuperelevation;
-            if (angleDegrees > m_rotationAngleMax)
-                angleDegrees = m_rotationAngleMax;
-            else if (angleDegrees < -m_rotationAngleMax)
-                angleDegrees = -m_rotationAngleMax;
+            // flip, and limited to ±3.14 radians (about ±180°).
+            double angleRadians = -m_rotationAngle * m_rotationAngleSuperelevation;
+            if (angleRadians > m_rotationAngleMax)
+                angleRadians = m_rotationAngleMax;
+            else if (angleRadians < -m_rotationAngleMax)
+                angleRadians = -m_rotationAngleMax;
             float relativeX = point.X - origin.X;
             float relativeY = point.Y - origin.Y;
 
             // Math.Sin and Math.Cos take radians, so the clamped value is used as radians.
-            double sin = Math.Sin(angleDegrees);
-            double cos = Math.Cos(angleDegrees);
+            double sin = Math.Sin(angleRadians);
+            double cos = Math.Cos(angleRadians);
             double x = relativeX * cos - relativeY * sin;
             double y = relativeX * sin + relativeY * cos;
             return new SKPoint((float)x + origin.X, (float)y + origin.Y);

@@ -37,10 +37,10 @@ namespace CyveLia.ViewModels.Pririzo.PositionView
 
             int stepCount = GetStepCount();
             int visualBound = Math.Min(m_graphics.Size.Height, m_graphics.Size.Width);
-            double scale2 = visualBound * m_graphics.ScaleInverse.ScaleX;
+            double scaledVisualBound = visualBound * m_graphics.ScaleInverse.ScaleX;
             // The half-length of each axis is 0.45 of the shorter side in pixels; on a 1000 px
             // side that is 450 px each way from the origin.
-            float lenght = (float)(m_scaleDelta * scale2) * 10;
+            float lenght = (float)(m_scaleDelta * scaledVisualBound) * 10;
             float textLabelPosition = lenght * m_labelPositionRate;
             // The text offset is 0.08 * 0.08 * 4 = 0.0256 of the half-length, placed past the
             // label offset.
@@ -81,31 +81,31 @@ namespace CyveLia.ViewModels.Pririzo.PositionView
             // inside the axis end.
             float maxWidth = (float)(paint.MeasureText(maxValueStr) * m_graphics.ScaleInverse.ScaleY);
 
-            var pos = new SKPoint(-lenght + textPosition, textLabelPosition + textPosition);
+            var leftLabelPoint = new SKPoint(-lenght + textPosition, textLabelPosition + textPosition);
             m_canvas.Save();
             // Scaling around the text anchor cancels the canvas zoom while the label keeps its
             // position in model units.
-            m_canvas.Scale((float)m_graphics.ScaleInverse.ScaleX, (float)m_graphics.ScaleInverse.ScaleY, pos.X, pos.Y);
-            m_canvas.DrawText(minValueStr, pos, paint);
+            m_canvas.Scale((float)m_graphics.ScaleInverse.ScaleX, (float)m_graphics.ScaleInverse.ScaleY, leftLabelPoint.X, leftLabelPoint.Y);
+            m_canvas.DrawText(minValueStr, leftLabelPoint, paint);
             m_canvas.Restore();
 
-            var posd = new SKPoint(textPosition, -lenght + textLabelPosition + textPosition);
+            var topLabelPoint = new SKPoint(textPosition, -lenght + textLabelPosition + textPosition);
             m_canvas.Save();
-            m_canvas.Scale((float)m_graphics.ScaleInverse.ScaleX, (float)m_graphics.ScaleInverse.ScaleY, posd.X, posd.Y);
-            m_canvas.DrawText(maxValueStr, posd, paint);
+            m_canvas.Scale((float)m_graphics.ScaleInverse.ScaleX, (float)m_graphics.ScaleInverse.ScaleY, topLabelPoint.X, topLabelPoint.Y);
+            m_canvas.DrawText(maxValueStr, topLabelPoint, paint);
             m_canvas.Restore();
 
-            var post = new SKPoint(+lenght - maxWidth - textPosition, textLabelPosition + textPosition);
+            var rightLabelPoint = new SKPoint(+lenght - maxWidth - textPosition, textLabelPosition + textPosition);
             m_canvas.Save();
-            m_canvas.Scale((float)m_graphics.ScaleInverse.ScaleX, (float)m_graphics.ScaleInverse.ScaleY, post.X, post.Y);
-            m_canvas.DrawText(maxValueStr, post, paint);
+            m_canvas.Scale((float)m_graphics.ScaleInverse.ScaleX, (float)m_graphics.ScaleInverse.ScaleY, rightLabelPoint.X, rightLabelPoint.Y);
+            m_canvas.DrawText(maxValueStr, rightLabelPoint, paint);
             m_canvas.Restore();
 
             // The lower label sits at +length, which is the bottom end after the canvas Y flip.
-            var pose = new SKPoint(textPosition, +lenght);
+            var bottomLabelPoint = new SKPoint(textPosition, +lenght);
             m_canvas.Save();
-            m_canvas.Scale((float)m_graphics.ScaleInverse.ScaleX, (float)m_graphics.ScaleInverse.ScaleY, pose.X, pose.Y);
-            m_canvas.DrawText(minValueStr, pose, paint);
+            m_canvas.Scale((float)m_graphics.ScaleInverse.ScaleX, (float)m_graphics.ScaleInverse.ScaleY, bottomLabelPoint.X, bottomLabelPoint.Y);
+            m_canvas.DrawText(minValueStr, bottomLabelPoint, paint);
             m_canvas.Restore();
         }
 

@@ -52,7 +52,7 @@ namespace CyveLia.ViewModels.Pririzo.PositionView
 
         protected void DrawRollBar(SKCanvas canvas, double angle)
         {
-            using SKPaint black = new()
+            using SKPaint gray = new()
             {
                 Color = new SKColor(100, 100, 100, 125),
                 StrokeWidth = (float)(m_graphics.ScaleInverse.ScaleX),
@@ -85,13 +85,13 @@ namespace CyveLia.ViewModels.Pririzo.PositionView
             SKPoint b = TransPoint(bInner, bInner);
             SKPoint a = TransPoint(-bInner, bInner);
 
-            SKPoint leftbottom = TransPoint(0, rOutter);
-            SKPoint leftinner = TransPoint(0, rInner);
+            SKPoint zeroOuter = TransPoint(0, rOutter);
+            SKPoint zeroInner = TransPoint(0, rInner);
 
             // The angle is measured from the upward vertical, so sin gives x and cos gives y.
             // Angle 0 points straight up.
-            SKPoint rightbottom = TransPoint(Math.Sin(angle) * rInner, Math.Cos(angle) * rInner);
-            SKPoint rightbottompart2 = TransPoint(Math.Sin(angle) * rOutter, Math.Cos(angle) * rOutter);
+            SKPoint angleInner = TransPoint(Math.Sin(angle) * rInner, Math.Cos(angle) * rInner);
+            SKPoint angleOuter = TransPoint(Math.Sin(angle) * rOutter, Math.Cos(angle) * rOutter);
 
             // The arc sweep direction must follow the sign of the angle, or Skia draws the arc the
             // wrong way round.
@@ -99,11 +99,11 @@ namespace CyveLia.ViewModels.Pririzo.PositionView
             {
                 using (var path = new SKPath())
                 {
-                    path.MoveTo(leftbottom);
-                    path.ArcTo(new SKPoint(rOutter, rOutter), 0, SKPathArcSize.Small, SKPathDirection.Clockwise, rightbottompart2);
+                    path.MoveTo(zeroOuter);
+                    path.ArcTo(new SKPoint(rOutter, rOutter), 0, SKPathArcSize.Small, SKPathDirection.Clockwise, angleOuter);
 
-                    path.LineTo(rightbottom);
-                    path.ArcTo(new SKPoint(rInner, rInner), 0, SKPathArcSize.Small, SKPathDirection.CounterClockwise, leftinner);
+                    path.LineTo(angleInner);
+                    path.ArcTo(new SKPoint(rInner, rInner), 0, SKPathArcSize.Small, SKPathDirection.CounterClockwise, zeroInner);
                     canvas.DrawPath(path, orange);
                 }
             }
@@ -111,10 +111,10 @@ namespace CyveLia.ViewModels.Pririzo.PositionView
             {
                 using (var path = new SKPath())
                 {
-                    path.MoveTo(leftbottom);
-                    path.ArcTo(new SKPoint(rOutter, rOutter), 0, SKPathArcSize.Small, SKPathDirection.CounterClockwise, rightbottompart2);
-                    path.LineTo(rightbottom);
-                    path.ArcTo(new SKPoint(rInner, rInner), 0, SKPathArcSize.Small, SKPathDirection.Clockwise, leftinner);
+                    path.MoveTo(zeroOuter);
+                    path.ArcTo(new SKPoint(rOutter, rOutter), 0, SKPathArcSize.Small, SKPathDirection.CounterClockwise, angleOuter);
+                    path.LineTo(angleInner);
+                    path.ArcTo(new SKPoint(rInner, rInner), 0, SKPathArcSize.Small, SKPathDirection.Clockwise, zeroInner);
                     path.Close();
                     canvas.DrawPath(path, orange);
                 }
@@ -129,7 +129,7 @@ namespace CyveLia.ViewModels.Pririzo.PositionView
                 path.LineTo(b);
                 path.ArcTo(new SKPoint(rInner, rInner), 0, SKPathArcSize.Small, SKPathDirection.CounterClockwise, a);
                 path.Close();
-                canvas.DrawPath(path, black);
+                canvas.DrawPath(path, gray);
             }
         }
     }

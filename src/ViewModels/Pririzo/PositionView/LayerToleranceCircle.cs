@@ -19,7 +19,7 @@ namespace CyveLia.ViewModels.Pririzo.PositionView
         public override void Draw(float scale)
         {
             int toleranceLineWidth = 1;
-            SKPaint style = new()
+            SKPaint paint = new()
             {
                 Color = NavigationStyles.ColorVmtlogoOrange,
                 StrokeWidth = toleranceLineWidth,
@@ -28,14 +28,14 @@ namespace CyveLia.ViewModels.Pririzo.PositionView
 
             // The radius is converted from model units to pixels with the current scale. The 0.5
             // and the 2.0 cancel, so the result is ToleranceCircleRadius * ScaleX.
-            double diameter = 0.5 * m_navigationGraphicModelDto.ToleranceCircleRadius * m_graphics.Scales.ScaleX;
-            float diameterOfCircle = (float)(2.0 * diameter);
+            double halfRadius = 0.5 * m_navigationGraphicModelDto.ToleranceCircleRadius * m_graphics.Scales.ScaleX;
+            float circleRadius = (float)(2.0 * halfRadius);
 
             m_canvas.Save();
             // Drawn in pixel space under the inverse scale, so the 1-pixel stroke is not
             // magnified.
             m_canvas.Scale((float)(m_graphics.ScaleInverse.ScaleX), (float)(m_graphics.ScaleInverse.ScaleY));
-            m_canvas.DrawCircle(new SKPoint(0, 0), diameterOfCircle, style);
+            m_canvas.DrawCircle(new SKPoint(0, 0), circleRadius, paint);
             m_canvas.Restore();
         }
     }

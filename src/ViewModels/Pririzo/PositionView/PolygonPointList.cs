@@ -36,24 +36,24 @@ namespace CyveLia.ViewModels.Pririzo.PositionView
                 m_axisOut = axisOut;
             }
 
-            public int Compare(PolygonPointList obj1, PolygonPointList obj2)
+            public int Compare(PolygonPointList first, PolygonPointList second)
             {
-                float m_axisInVectorX = m_axisIn.X - m_axisOut.X;
-                float m_axisInVectorY = m_axisIn.Y - m_axisOut.Y;
+                float axisVectorX = m_axisIn.X - m_axisOut.X;
+                float axisVectorY = m_axisIn.Y - m_axisOut.Y;
 
-                // obj1
-                float? stationVectorX = obj1?.RepresentingPoint.X - m_axisOut.X;
-                float? stationVectorY = obj1?.RepresentingPoint.Y - m_axisOut.Y;
+                // first
+                float? stationVectorX = first?.RepresentingPoint.X - m_axisOut.X;
+                float? stationVectorY = first?.RepresentingPoint.Y - m_axisOut.Y;
 
                 // Dot product with the axis direction, i.e. the signed distance along the axis,
                 // scaled by the axis length.
-                float? dotProduct1 = m_axisInVectorX * stationVectorX + m_axisInVectorY * stationVectorY;
+                float? dotProduct1 = axisVectorX * stationVectorX + axisVectorY * stationVectorY;
 
-                // obj2
-                float? stationVectorX2 = obj2?.RepresentingPoint.X - m_axisOut.X;
-                float? stationVectorY2 = obj2?.RepresentingPoint.Y - m_axisOut.Y;
+                // second
+                float? stationVectorX2 = second?.RepresentingPoint.X - m_axisOut.X;
+                float? stationVectorY2 = second?.RepresentingPoint.Y - m_axisOut.Y;
 
-                float? dotProduct2 = m_axisInVectorX * stationVectorX2 + m_axisInVectorY * stationVectorY2;
+                float? dotProduct2 = axisVectorX * stationVectorX2 + axisVectorY * stationVectorY2;
 
                 // The arguments are swapped to sort in descending order. A null operand gives 0,
                 // so nulls compare equal to anything.
