@@ -124,7 +124,7 @@ namespace CyveLia.ViewModels.Pririzo.PositionView
         private SKShader CreateGradientBrush(SKColor color1, SKColor color2, SKPoint point1, SKPoint point2)
         {
             SKColor[] colors = new SKColor[2] { color1, color2 };
-            return SKShader.CreateLinearGradient(point1, point2, colors, null, SKShaderTileMode.Clamp); ;
+            return SKShader.CreateLinearGradient(point1, point2, colors, null, SKShaderTileMode.Clamp);
         }
 
         protected void Draw2PtArrow()

@@ -218,7 +218,7 @@ namespace CyveLia.ViewModels.Pririzo.PositionView
             // Throws if a tendency model is null. The ?. only guards the outer object.
             HorizontalTendencyTitle = m_navigationGraphicModelDto?.TendencyHorizontalDataModel.ValueText + " " + m_navigationGraphicModelDto?.TendencyHorizontalDataModel.NumberFormatting;
             VerticalTendencyTitle = m_navigationGraphicModelDto?.TendencyVerticalDataModel.ValueText + " " + m_navigationGraphicModelDto?.TendencyVerticalDataModel.NumberFormatting;
-            IsThreePoint = m_navigationGraphicModelDto.MachineType == 1;
+            IsThreePoint = m_navigationGraphicModelDto.MachineType == (int)NavigationUiMachineType.ThreePoint;
             OnPropertyChanged(nameof(NavigationGraphicModelDto));
             OnPropertyChanged(nameof(ElapsedTime));
             OnPropertyChanged(nameof(HorizontalTendencyTitle));
