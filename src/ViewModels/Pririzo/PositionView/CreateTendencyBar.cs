@@ -369,7 +369,7 @@ namespace CyveLia.ViewModels.Pririzo.PositionView
 
 			//Calculate the scale related to the tendency and offset
 			// Without a usable max offset the scale is 0, as in the vertical bar, so every point
-			// sits on the centre line instead of reusing the previous call's scale.
+			// sits on the centre line.
 			m_scale = 0f;
 			if (maxOffset.HasValue && !maxOffset.Value.EqualsEpsilon(0))
 			{

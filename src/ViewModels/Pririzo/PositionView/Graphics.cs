@@ -66,8 +66,8 @@ namespace CyveLia.ViewModels.Pririzo.PositionView
         public void SetSize(SkiaSharp.SKSizeI newSize, bool zoomToFit = false)
         {
             // Size is replaced when it changes, when zoom-to-fit is requested, or when a real size
-            // replaces the initial zero size; the centerPoint and zoomToFit values are not
-            // otherwise used here.
+            // replaces the initial zero size; the zoomToFit value is not otherwise
+            // used here.
             if (Size != newSize || zoomToFit || Size == new SkiaSharp.SKSizeI(0, 0) && newSize != new SkiaSharp.SKSizeI(0, 0))
                 Size = newSize;
         }

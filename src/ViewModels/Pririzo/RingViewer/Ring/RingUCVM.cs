@@ -101,8 +101,8 @@ namespace CyveLia.ViewModels.Pririzo.RingViewer.Ring
 
       PrimaryRingClearanceVisible = ringUcDto.PrimaryRingClearanceVisible;
 
-      // The not-allowed colour is only ever set here; no line shown restores the default, so it
-      // stays for later DTOs on the same instance.
+      // The not-allowed colour is only ever set here; nothing restores the default, so it stays
+      // for later DTOs on the same instance.
       if (ringUcDto.IsForReportButNotAllowedRing)
         m_ringVM1.RingColor = PririzoBrushesProvider.RingBuildListRingSequenceNotAllowedBackground;
 
