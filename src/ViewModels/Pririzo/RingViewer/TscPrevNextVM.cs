@@ -7,7 +7,7 @@ namespace CyveLia.ViewModels.Pririzo.RingViewer;
 /// </summary>
 public class TscPrevNextVM : ObservableObject
 {
-    private string m_userControlTitleKey;
+    private string m_userControlTitle;
     private string m_unitToShow;
     private string m_tscHzPrevToShow;
     private string m_tscHzNextToShow;
@@ -17,8 +17,8 @@ public class TscPrevNextVM : ObservableObject
 
     public string UserControlTitle
     {
-        get => m_userControlTitleKey;
-        set => SetProperty(ref m_userControlTitleKey, value);
+        get => m_userControlTitle;
+        set => SetProperty(ref m_userControlTitle, value);
     }
 
     public string UnitToShow

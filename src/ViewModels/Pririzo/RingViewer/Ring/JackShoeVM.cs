@@ -19,10 +19,10 @@ namespace CyveLia.ViewModels.Pririzo.RingViewer.Ring
 
     #region Methods
 
-    public void ProcessDto(JackShoeDto jackShoeRingDto)
+    public void ProcessDto(JackShoeDto jackShoeDto)
     {
-      m_name     = jackShoeRingDto.Name;
-      m_position = jackShoeRingDto.Position;
+      m_name     = jackShoeDto.Name;
+      m_position = jackShoeDto.Position;
     }
 
     protected override void DrawControl()

@@ -57,7 +57,7 @@ namespace CyveLia.ViewModels.Pririzo.RingViewer.Ring
     private readonly JackShoeRingVM m_jackShoeRingVM = new JackShoeRingVM();
     private readonly SegmentedRingNamesVM m_segmentedRingNamesVM = new SegmentedRingNamesVM();
     private readonly LeadTscVM m_leadTscVM = new LeadTscVM();
-    private readonly ReferenceRingNameVM m_referenceRingName = new ReferenceRingNameVM();
+    private readonly ReferenceRingNameVM m_referenceRingNameVM = new ReferenceRingNameVM();
     
     public NextRingsVM NextRingsVM { get; } = new NextRingsVM();
 
@@ -95,7 +95,7 @@ namespace CyveLia.ViewModels.Pririzo.RingViewer.Ring
 
       m_ringVM2.ProcessDto(ringUcDto.Ring2Dto);
       NextRingsVM.ProcessDto(ringUcDto.NextRingsDto);
-      m_referenceRingName.ProcessDto(ringUcDto.ReferenceRingNameDto);
+      m_referenceRingNameVM.ProcessDto(ringUcDto.ReferenceRingNameDto);
       m_jackShoeRingVM.ProcessDto(ringUcDto.JackShoeRingDto);
       m_segmentedRingNamesVM.ProcessDto(ringUcDto.SegmentedRingNamesDto);
 
@@ -120,7 +120,7 @@ namespace CyveLia.ViewModels.Pririzo.RingViewer.Ring
       m_leadTscVM.Draw(args);
       m_ringVM2.Draw(args);
       NextRingsVM.Draw(args);
-      m_referenceRingName.Draw(args);
+      m_referenceRingNameVM.Draw(args);
       m_jackShoeRingVM.Draw(args);
       m_segmentedRingNamesVM.Draw(args);
     }
