@@ -214,8 +214,7 @@ namespace CyveLia.ViewModels.Pririzo.RingViewer
 
       try
       {
-        TscReferenceRingDto tscReferenceRingDto = ((JObject)messagePayload).ToObject<TscReferenceRingDto>();
-        TscReferenceRingDto = tscReferenceRingDto;
+        TscReferenceRingDto = ((JObject)messagePayload).ToObject<TscReferenceRingDto>();
 
         // Value on a null clearance throws and lands in the catch, leaving later fields and the
         // drawing from the previous state.
