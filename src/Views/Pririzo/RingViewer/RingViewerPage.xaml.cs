@@ -1,7 +1,7 @@
 namespace CyveLia.Views.Pririzo.RingViewer;
 
-[global::Microsoft.Maui.Controls.Xaml.XamlCompilation(global::Microsoft.Maui.Controls.Xaml.XamlCompilationOptions.Compile)]
-public partial class RingViewerPage : global::Microsoft.Maui.Controls.ContentView
+[XamlCompilation(XamlCompilationOptions.Compile)]
+public partial class RingViewerPage : ContentView
 {
 	public RingViewerPage()
 	{
