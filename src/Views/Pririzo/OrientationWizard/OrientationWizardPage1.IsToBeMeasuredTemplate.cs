@@ -15,14 +15,14 @@ public partial class OrientationWizardPage1 : ContentView
     /// Each read builds a new template, so every cell gets its own centred Switch bound to that row
     /// item's IsToBeMeasured.
     /// </summary>
-    public object LoadDataTemplate => new DataTemplate(() =>
+    public DataTemplate IsToBeMeasuredTemplate => new DataTemplate(() =>
     {
 
-        Switch warningIconImage = new Switch { HorizontalOptions = LayoutOptions.Center };
+        Switch toBeMeasuredSwitch = new Switch { HorizontalOptions = LayoutOptions.Center };
 
-        warningIconImage.SetBinding(Switch.IsToggledProperty, new Binding("IsToBeMeasured"));
+        toBeMeasuredSwitch.SetBinding(Switch.IsToggledProperty, new Binding("IsToBeMeasured"));
 
-        return warningIconImage;
+        return toBeMeasuredSwitch;
 
     });
 }

@@ -170,7 +170,7 @@ namespace CyveLia.Views.Pririzo.OrientationWizard
 			};
 			BacksightPrisms.Columns.Add(pointColumn);
 
-			var checkTemplate = (DataTemplate)LoadDataTemplate;
+			var checkTemplate = IsToBeMeasuredTemplate;
 			var checkColumn = new DataGridColumn
 			{
 				Title = Translate("CyveLia.Core.Modules.Navigation.Assistants.OrientationWizard.Header.BTCheck"),
