@@ -484,12 +484,12 @@ public class TbmManagementMenuViewModel : ConnectedObservableObject, IWizardPage
     {
         // This is the strict gate for starting a tool: navigation stopped, logged in, no wizard
         // running and a live connection. Losing any one of these disables every tool that uses it.
-        bool isConnected = NavigationState == NavigationState.NavigationStopped && IsLoggedIn && !IsAnyWizardActive && State == ConnectionState.Connected;
+        bool canStartTool = NavigationState == NavigationState.NavigationStopped && IsLoggedIn && !IsAnyWizardActive && State == ConnectionState.Connected;
         if (IsRoadheaderSystem)
         {
             // Navigation stays enabled while started, so the user can still stop it even when the
             // strict gate is closed.
-            IsNavigationEnabled = isConnected || NavigationState == NavigationState.NavigationStarted;
+            IsNavigationEnabled = canStartTool || NavigationState == NavigationState.NavigationStarted;
             // On roadheader systems these read their own backing fields back. A value cleared
             // while a wizard is active therefore stays cleared until HandleBroadcastObject sets it
             // again.
@@ -507,18 +507,18 @@ public class TbmManagementMenuViewModel : ConnectedObservableObject, IWizardPage
             // The position view does not require navigation to be stopped. It only needs a
             // logged-in, connected session with no wizard running.
             IsPositionViewEnabled = IsLoggedIn && !IsAnyWizardActive && State == ConnectionState.Connected;
-            IsJoystickEnabled = HasPermissionForJoystick && isConnected;
-            IsOrientationEnabled = HasPermissionForOrientation && isConnected;
-            IsFreeStationingEnabled = HasPermissionForFreeStationing && m_isFreeStationingButtonEnabled && isConnected;
-            IsNewBacksightPrismEnabled = HasPermissionForNewBacksightPrism && m_isNewBacksightPrismButtonEnabled && isConnected;
-            IsNavigationEnabled = isConnected || NavigationState == NavigationState.NavigationStarted;
+            IsJoystickEnabled = HasPermissionForJoystick && canStartTool;
+            IsOrientationEnabled = HasPermissionForOrientation && canStartTool;
+            IsFreeStationingEnabled = HasPermissionForFreeStationing && m_isFreeStationingButtonEnabled && canStartTool;
+            IsNewBacksightPrismEnabled = HasPermissionForNewBacksightPrism && m_isNewBacksightPrismButtonEnabled && canStartTool;
+            IsNavigationEnabled = canStartTool || NavigationState == NavigationState.NavigationStarted;
             // This depends on IsNavigationEnabled computed two lines above, so the order of these
             // assignments matters.
             IsRelocationEnabled = HasPermissionForRelocation && IsNavigationEnabled && m_isRelocationButtonEnabled;
             // This is true whenever navigation is enabled, including while navigation is started.
-            IsDirectionControlEnabled = isConnected || IsNavigationEnabled;
-            IsNewSegmentReferencePrismEnabled = HasPermissionForNewSegmentReferencePrism && isConnected;
-            IsSegmentReferencePrismMeasurementEnabled = HasPermissionForSegmentReferencePrismMeasurement && isConnected;
+            IsDirectionControlEnabled = canStartTool || IsNavigationEnabled;
+            IsNewSegmentReferencePrismEnabled = HasPermissionForNewSegmentReferencePrism && canStartTool;
+            IsSegmentReferencePrismMeasurementEnabled = HasPermissionForSegmentReferencePrismMeasurement && canStartTool;
             IsCoordinateManagerEnabled = HasPermissionForCoordinateManager;
             IsRingViewerEnabled = HasPermissionForRingViewer;
             // The new-prism button is hidden on moving-station systems, even when measurement is
@@ -578,13 +578,13 @@ public class TbmManagementMenuViewModel : ConnectedObservableObject, IWizardPage
         }
         try
         {
-            ServerRequestResult result = await m_webSocketService.Login(config.ConfigBase);
-            if (!result.IsFailed)
+            ServerRequestResult loginResult = await m_webSocketService.Login(config.ConfigBase);
+            if (!loginResult.IsFailed)
             {
-                var serverRequestResult = await m_webSocketService.IncreaseActiveUserConnection();
+                var increaseConnectionResult = await m_webSocketService.IncreaseActiveUserConnection();
                 var changeLanguageResult = await m_webSocketService.SendCommand(RemoteCommandPaths.Common.ChangeLanguage,
                     Preferences.Get("ActivatedCulture", "en-US"));
-                if (!serverRequestResult.IsFailed && !changeLanguageResult.IsFailed)
+                if (!increaseConnectionResult.IsFailed && !changeLanguageResult.IsFailed)
                 {
                     // The navigation module matching the system type is opened first. The delay
                     // gives the server time to load it before the state is requested.
@@ -595,7 +595,7 @@ public class TbmManagementMenuViewModel : ConnectedObservableObject, IWizardPage
                 else
                 {
                     IsLoggedIn = false;
-                    UserWarning = LanguageHelper.GetStringFromKey((serverRequestResult.IsFailed ? serverRequestResult : changeLanguageResult).ErrorMessageUserFriendly);
+                    UserWarning = LanguageHelper.GetStringFromKey((increaseConnectionResult.IsFailed ? increaseConnectionResult : changeLanguageResult).ErrorMessageUserFriendly);
                 }
             }
             else
@@ -604,7 +604,7 @@ public class TbmManagementMenuViewModel : ConnectedObservableObject, IWizardPage
                 // connection leaves UserWarning empty.
                 if (State == ConnectionState.Connected)
                 {
-                    UserWarning = LanguageHelper.GetStringFromKey(result.ErrorMessageUserFriendly);
+                    UserWarning = LanguageHelper.GetStringFromKey(loginResult.ErrorMessageUserFriendly);
                 }
             }
         }
@@ -1081,7 +1081,7 @@ public class TbmManagementMenuViewModel : ConnectedObservableObject, IWizardPage
     /// <summary>
     /// The dialog result is ignored. Any close sends OK and then refreshes the state.
     /// </summary>
-    private async void SendOkForDialog(bool obj)
+    private async void SendOkForDialog(bool dialogResult)
     {
         await m_webSocketService.SendCommand(RemoteCommandPaths.TbmManagementMenu.OkResponseForDialog);
         await GetPageState();
