@@ -566,14 +566,12 @@ public class TbmManagementMenuViewModel : ConnectedObservableObject, IWizardPage
             if (defaultEndPoint != null)
             {
                 await m_webSocketService.ConnectAsync(defaultEndPoint.url);
+                var configEndpoint = SelectedTbm?.EndPoints.FirstOrDefault();
+                if (configEndpoint != null)
                 {
-                    var configEndpoint = SelectedTbm?.EndPoints.FirstOrDefault();
-                    if (configEndpoint != null)
-                    {
-                        configEndpoint.ConnectionState = State;
-                    }
-                    OnPropertyChanged(nameof(State));
+                    configEndpoint.ConnectionState = State;
                 }
+                OnPropertyChanged(nameof(State));
             }
         }
         try
