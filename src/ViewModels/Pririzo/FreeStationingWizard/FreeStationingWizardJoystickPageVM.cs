@@ -35,7 +35,7 @@ public class FreeStationingWizardJoystickPageVM : FreeStationingWizardPageBase
 	public bool IsJoystickEnabled
 	{
 		get => m_isJoystickEnabled;
-		set => SetProperty(ref m_isJoystickEnabled, value, dependedProperties: "IsJoystickEnabled");
+		set => SetProperty(ref m_isJoystickEnabled, value, dependentProperties: "IsJoystickEnabled");
 	}
 
 	public int TurningSpeed
@@ -45,7 +45,7 @@ public class FreeStationingWizardJoystickPageVM : FreeStationingWizardPageBase
 		{
 			// Only a local edit is sent to the desktop; while a state broadcast is being applied
 			// the flag is set, so the echoed value is not sent back.
-			if (SetProperty(ref m_turningSpeed, value, dependedProperties: "TurningSpeed") && !m_hasRemoteBeenSet)
+			if (SetProperty(ref m_turningSpeed, value, dependentProperties: "TurningSpeed") && !m_hasRemoteBeenSet)
 				m_webSocketService.SendCommand(RemoteCommandPaths.FreeStationing.JoystickPage.SetTurningSpeed, TurningSpeed);
 		}
 	}

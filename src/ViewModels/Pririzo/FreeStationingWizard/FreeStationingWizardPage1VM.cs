@@ -91,7 +91,7 @@ public class FreeStationingWizardPage1VM : FreeStationingWizardPageBase
 		{
 			// Every change of mode, including one received from the desktop, is sent back and
 			// copied into the shared wizard mode used by later pages.
-			if (SetProperty(ref m_measurementMode, value, dependedProperties: nameof(MeasurementMode)))
+			if (SetProperty(ref m_measurementMode, value, dependentProperties: nameof(MeasurementMode)))
 			{
 				SetMeasurementMode(m_measurementMode);
 				m_wizardMeasurementMode = m_measurementMode;
@@ -107,7 +107,7 @@ public class FreeStationingWizardPage1VM : FreeStationingWizardPageBase
 	public bool IsMeasurementModeVisible
 	{
 		get => m_isMeasurementModeVisible;
-		set => SetProperty(ref m_isMeasurementModeVisible, value, dependedProperties: nameof(IsMeasurementModeVisible));
+		set => SetProperty(ref m_isMeasurementModeVisible, value, dependentProperties: nameof(IsMeasurementModeVisible));
 	}
 
 	public List<string> MeasurementModesList { get; }
@@ -127,7 +127,7 @@ public class FreeStationingWizardPage1VM : FreeStationingWizardPageBase
 	public List<PrismMeasurementListItemDto> BacksightPrismList
 	{
 		get => m_backsightPrismList;
-		set => SetProperty(ref m_backsightPrismList, value, dependedProperties: nameof(BacksightPrismList));
+		set => SetProperty(ref m_backsightPrismList, value, dependentProperties: nameof(BacksightPrismList));
 	}
 
 	public bool IsTwoFaces
@@ -135,7 +135,7 @@ public class FreeStationingWizardPage1VM : FreeStationingWizardPageBase
 		get => m_isTwoFaces;
 		set
 		{
-			if (SetProperty(ref m_isTwoFaces, value, dependedProperties: nameof(IsTwoFaces))
+			if (SetProperty(ref m_isTwoFaces, value, dependentProperties: nameof(IsTwoFaces))
 				&& !m_isRemoteSet)
 				SetTwoFace(m_isTwoFaces);
 		}
@@ -146,7 +146,7 @@ public class FreeStationingWizardPage1VM : FreeStationingWizardPageBase
 		get => m_numberSets;
 		set
 		{
-			if (SetProperty(ref m_numberSets, value, dependedProperties: nameof(NumberSets))
+			if (SetProperty(ref m_numberSets, value, dependentProperties: nameof(NumberSets))
 				&& !m_isRemoteSet)
 			{
 				int parsed;
@@ -161,7 +161,7 @@ public class FreeStationingWizardPage1VM : FreeStationingWizardPageBase
 		get => m_useJoystick;
 		set
 		{
-			if (SetProperty(ref m_useJoystick, value, dependedProperties: nameof(UseJoystick)))
+			if (SetProperty(ref m_useJoystick, value, dependentProperties: nameof(UseJoystick)))
 			{
 				// The shared flag is updated even for remote values, because page 2 reads it to
 				// choose its next page.
@@ -190,7 +190,7 @@ public class FreeStationingWizardPage1VM : FreeStationingWizardPageBase
 		get => m_otherPrismsExist;
 		set
 		{
-			SetProperty(ref m_otherPrismsExist, value, dependedProperties: nameof(OtherPrismsExist));
+			SetProperty(ref m_otherPrismsExist, value, dependentProperties: nameof(OtherPrismsExist));
 			OnPropertyChanged(nameof(OtherPrismsExist));
 		}
 	}
@@ -198,13 +198,13 @@ public class FreeStationingWizardPage1VM : FreeStationingWizardPageBase
 	public bool IsBacksightPrismCountValid
 	{
 		get => m_isBacksightPrismCountValid;
-		set => SetProperty(ref m_isBacksightPrismCountValid, value, dependedProperties: nameof(IsBacksightPrismCountValid));
+		set => SetProperty(ref m_isBacksightPrismCountValid, value, dependentProperties: nameof(IsBacksightPrismCountValid));
 	}
 	
 	public string BacksightPrismCountInvalidText
 	{
 		get => m_backsightPrismCountInvalidText;
-		set => SetProperty(ref m_backsightPrismCountInvalidText, value, dependedProperties: nameof(BacksightPrismCountInvalidText));
+		set => SetProperty(ref m_backsightPrismCountInvalidText, value, dependentProperties: nameof(BacksightPrismCountInvalidText));
 	}
 
 	/// <summary>

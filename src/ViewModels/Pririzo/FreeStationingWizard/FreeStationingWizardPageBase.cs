@@ -161,14 +161,14 @@ public class FreeStationingWizardPageBase : ConnectedObservableObject, IWizardPa
     /// Sets the field like the toolkit's SetProperty and, when the value changed, also raises
     /// PropertyChanged for each of the given dependent properties.
     /// </summary>
-    protected bool SetProperty<T>(ref T field, T newValue, [CallerMemberName] string propertyName = null, params string[] dependedProperties)
+    protected bool SetProperty<T>(ref T field, T newValue, [CallerMemberName] string propertyName = null, params string[] dependentProperties)
     {
         var changed = base.SetProperty(ref field, newValue, propertyName);
         if (changed)
         {
-            foreach (var dependedProperty in dependedProperties)
+            foreach (var dependentProperty in dependentProperties)
             {
-                OnPropertyChanged(dependedProperty);
+                OnPropertyChanged(dependentProperty);
             }
         }
 
@@ -177,10 +177,10 @@ public class FreeStationingWizardPageBase : ConnectedObservableObject, IWizardPa
 
     private void ShowErrorInfo(object param)
     {
-        if (param is string val)
+        if (param is string errorText)
         {
             var dialogService = DependencyRegistry.Services.GetService<IDialogService>();
-            dialogService.ShowMessageAsync(DialogFailureKey.GetStringFromKey(), val, DialogOkButtonKey.GetStringFromKey());
+            dialogService.ShowMessageAsync(DialogFailureKey.GetStringFromKey(), errorText, DialogOkButtonKey.GetStringFromKey());
         }
     }
 
@@ -218,11 +218,11 @@ public class FreeStationingWizardPageBase : ConnectedObservableObject, IWizardPa
 
     private void SetWizardMode(object messagePayload)
     {
-        if (messagePayload is string val)
+        if (messagePayload is string modeText)
         {
             // The payload is the enum value as a decimal string; a non-numeric value makes
             // Convert.ToInt32 throw.
-            m_wizardMode = (FreeStationingWizardMode)Convert.ToInt32(val);
+            m_wizardMode = (FreeStationingWizardMode)Convert.ToInt32(modeText);
             m_isWizardModeSet = true;
             // IsLastPage may be overridden to depend on the mode, so bindings re-read it.
             OnPropertyChanged(nameof(IsLastPage));
