@@ -240,9 +240,8 @@ public class FreeStationingWizardPage1VM : FreeStationingWizardPageBase
 		IsWaitingData = true;
 		// Only a FreeStationingWizardMode parameter sets the wizard mode; any other parameter
 		// leaves the previous mode in place.
-		if (param is FreeStationingWizardMode)
+		if (param is FreeStationingWizardMode mode)
 		{
-			FreeStationingWizardMode mode = (FreeStationingWizardMode)param;
 			m_wizardMode = mode;
 			m_isWizardModeSet = true;
 		}

@@ -237,8 +237,7 @@ namespace CyveLia.ViewModels.Pririzo.FreeStationingWizard
             {
                 // A payload that is not a JObject or does not deserialize shows an error and
                 // leaves the previous page state in place.
-                var pageDto = ((JObject)messagePayload).ToObject<FreeStationingWizardPage3Dto>();
-                FreeStationingWizardPage3Dto = pageDto;
+                FreeStationingWizardPage3Dto = ((JObject)messagePayload).ToObject<FreeStationingWizardPage3Dto>();
             }
             catch (Exception ex)
             {
