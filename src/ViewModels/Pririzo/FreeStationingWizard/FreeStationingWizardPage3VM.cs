@@ -309,10 +309,10 @@ namespace CyveLia.ViewModels.Pririzo.FreeStationingWizard
         /// </summary>
         private void BacksightPrismModified(object sender, PropertyChangedEventArgs requestArgs)
         {
-            var p = sender as PrismMeasurementListItemDto;
-            if (p is not null && requestArgs.PropertyName == nameof(PrismMeasurementListItemDto.IsSelected))
+            var prism = sender as PrismMeasurementListItemDto;
+            if (prism is not null && requestArgs.PropertyName == nameof(PrismMeasurementListItemDto.IsSelected))
             {
-                m_webSocketService.SendCommand(RemoteCommandPaths.FreeStationing.Page3.SetPointWhetherCalculated, new KeyValuePair<string, bool>(p.PointID, p.IsSelected));
+                m_webSocketService.SendCommand(RemoteCommandPaths.FreeStationing.Page3.SetPointWhetherCalculated, new KeyValuePair<string, bool>(prism.PointID, prism.IsSelected));
             }
         }
 

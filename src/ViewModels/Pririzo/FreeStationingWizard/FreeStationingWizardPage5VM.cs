@@ -22,7 +22,7 @@ public class FreeStationingWizardPage5VM : FreeStationingWizardPageBase
     private ObservableCollectionExt<CheckablePointId> m_prismList;
     private ObservableCollectionExt<CheckablePointIdAndPrismUsageType> m_newPrismList;
     private bool m_showMeasurementView;
-    private bool m_showMBacksightPrismList;
+    private bool m_showBacksightPrismList;
 
     /// <summary>
     /// Being the last page makes the base NextPage send Finish and return to the TBM management
@@ -64,8 +64,8 @@ public class FreeStationingWizardPage5VM : FreeStationingWizardPageBase
 
     public bool ShowBacksightPrismList
     {
-        get => m_showMBacksightPrismList;
-        set => SetProperty(ref m_showMBacksightPrismList, value);
+        get => m_showBacksightPrismList;
+        set => SetProperty(ref m_showBacksightPrismList, value);
     }
 
     public ICommand MeasureAnotherPrismCommand { get; set; }
@@ -141,8 +141,8 @@ public class FreeStationingWizardPage5VM : FreeStationingWizardPageBase
     {
         try
         {
-            var result = (JObject)messagePayload;
-            FreeStationingWizardPage5Dto = result.ToObject<FreeStationingWizardPage5Dto>();
+            var payload = (JObject)messagePayload;
+            FreeStationingWizardPage5Dto = payload.ToObject<FreeStationingWizardPage5Dto>();
         }
         catch (Exception exception)
         {
