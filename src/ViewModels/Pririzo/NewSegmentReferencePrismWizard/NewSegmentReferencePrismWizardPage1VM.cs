@@ -81,7 +81,7 @@ public class NewSegmentReferencePrismWizardPage1VM : NewSegmentReferencePrismWiz
                 return;
             // Empty or unparsable text is sent as 0 sets. The text is parsed with the current
             // culture.
-            SetNumberSets(int.TryParse(m_numberSets, out int i_numberSets) ? i_numberSets : 0);
+            SetNumberSets(int.TryParse(m_numberSets, out int numberSets) ? numberSets : 0);
         }
     }
 
@@ -175,7 +175,7 @@ public class NewSegmentReferencePrismWizardPage1VM : NewSegmentReferencePrismWiz
                 return;
             // Parsed with the invariant culture, so "1,250.5" gives 1250.5. Unparsable text is
             // sent as 0.
-            SetPosChainage(double.TryParse(m_posChainage, NumberStyles.Number, CultureInfo.InvariantCulture, out double d_posChainage) ? d_posChainage : 0d);
+            SetPosChainage(double.TryParse(m_posChainage, NumberStyles.Number, CultureInfo.InvariantCulture, out double posChainage) ? posChainage : 0d);
         }
     }
 
@@ -188,7 +188,7 @@ public class NewSegmentReferencePrismWizardPage1VM : NewSegmentReferencePrismWiz
                 return;
             if (m_isRemoteSet)
                 return;
-            SetPosHor(double.TryParse(m_posHor, NumberStyles.Number, CultureInfo.InvariantCulture, out double d_posHor) ? d_posHor : 0d);
+            SetPosHor(double.TryParse(m_posHor, NumberStyles.Number, CultureInfo.InvariantCulture, out double posHor) ? posHor : 0d);
         }
     }
 
@@ -201,7 +201,7 @@ public class NewSegmentReferencePrismWizardPage1VM : NewSegmentReferencePrismWiz
                 return;
             if (m_isRemoteSet)
                 return;
-            SetPosVert(double.TryParse(m_posVert, NumberStyles.Number, CultureInfo.InvariantCulture, out double d_posVert) ? d_posVert : 0d);
+            SetPosVert(double.TryParse(m_posVert, NumberStyles.Number, CultureInfo.InvariantCulture, out double posVert) ? posVert : 0d);
         }
     }
 

@@ -185,8 +185,8 @@ namespace CyveLia.ViewModels.Pririzo.NewSegmentReferencePrismWizard
         {
             // Non-string parameters are ignored. The string is shown as the message body as it is,
             // without a language lookup.
-            if (param is string key)
-                DependencyRegistry.Services.GetService<IDialogService>().ShowMessageAsync(LanguageHelper.GetStringFromKey("Common.Dialogs.Failure"), key, LanguageHelper.GetStringFromKey("Common.Dialogs.Buttons.Ok"));
+            if (param is string message)
+                DependencyRegistry.Services.GetService<IDialogService>().ShowMessageAsync(LanguageHelper.GetStringFromKey("Common.Dialogs.Failure"), message, LanguageHelper.GetStringFromKey("Common.Dialogs.Buttons.Ok"));
         }
         #endregion
     }
