@@ -60,7 +60,7 @@ public class NewTunnelTargetPrismWizardJoystickPageVM : NewTunnelTargetPrismWiza
         : base(webSocketService, viewProvider)
     {
         // The parameter of the command is sent as text, and null is passed through as null.
-        TurnToDirectionCommand = new RelayCommand<object?>(async _ => await TurnToDirection(_),
+        TurnToDirectionCommand = new RelayCommand<object?>(async direction => await TurnToDirection(direction),
                 _ => true);
 
         TurnToDirectionStopCommand = new RelayCommand(async () => await TurnToDirectionStop(),
