@@ -42,7 +42,7 @@ public class NewTunnelTargetPrismWizardPage1Dto : WizardPageDto, INewTunnelTarge
     public ExtendedValue<int>? NumberSets { get; set; }
 
     /// <summary>
-    /// Presumably decides whether the joystick page is shown. Only the server reads this.
+    /// Whether the wizard goes on to the joystick page after page 1.
     /// </summary>
     public bool UseJoystick { get; set; }
 
