@@ -375,10 +375,10 @@ public class NewSegmentReferencePrismWizardPage1VM : NewSegmentReferencePrismWiz
         (PreviousCommand as RelayCommand)?.NotifyCanExecuteChanged();
 
         // This must follow the AimManually assignment above, which overwrote IsWaitingData.
-        // Waiting ends only when Next is enabled or the measurement state is 1 or 2. Otherwise a
-        // later broadcast has to end it.
+        // Waiting ends only when Next is enabled or a measurement has started or is in progress.
+        // Otherwise a later broadcast has to end it.
         if (NewSegmentReferencePrismWizardPage1Dto.NextCommandEnabled
-            || NewSegmentReferencePrismWizardPage1Dto.MeasurementState is 1 or 2)
+            || NewSegmentReferencePrismWizardPage1Dto.MeasurementState is global::Pririzo.TpsLib.MeasurementState.Start or global::Pririzo.TpsLib.MeasurementState.WorkInProgress)
             IsWaitingData = false;
     }
 
