@@ -1,3 +1,6 @@
+using System.Collections.Generic;
+using CyveLia.Models;
+
 namespace CyveLia.ViewModels.Pririzo.NewSegmentReferencePrismWizard
 {
     /// <summary>
@@ -6,33 +9,29 @@ namespace CyveLia.ViewModels.Pririzo.NewSegmentReferencePrismWizard
     /// </summary>
     public class NewSegmentReferencePrismWizardPage1Dto : WizardPageDto, INewSegmentReferencePrismWizardPage1Dto
     {
-        public CyveLia.Models.ExtendedValue<string> PointId { get; set; }
+        public ExtendedValue<string> PointId { get; set; }
         public string MeasurementStateText { get; set; }
         public int MeasurementState { get; set; }
 
-        public System.Collections.Generic.IList<System.Collections.Generic.KeyValuePair<string, string>> AvailablePrismTypes { get; set; }
+        public IList<KeyValuePair<string, string>> AvailablePrismTypes { get; set; }
         public bool AimManually { get; set; }
         /// <summary>
         /// KeyValuePair is a struct, so when it is missing from the payload this is a pair of
         /// nulls, never null.
         /// </summary>
-        public System.Collections.Generic.KeyValuePair<string, string> SelectedPrismType { get; set; }
-        public CyveLia.Models.ExtendedValue<double> PosChainage { get; set; }
+        public KeyValuePair<string, string> SelectedPrismType { get; set; }
+        public ExtendedValue<double> PosChainage { get; set; }
         public string NumberFormatPosChainage { get; set; }
-        public CyveLia.Models.ExtendedValue<double> PosHor { get; set; }
+        public ExtendedValue<double> PosHor { get; set; }
         public string NumberFormatPosHor { get; set; }
-        public CyveLia.Models.ExtendedValue<double> PosVert { get; set; }
+        public ExtendedValue<double> PosVert { get; set; }
         public string NumberFormatPosVert { get; set; }
         public bool IsTwoFaces { get; set; }
-        public CyveLia.Models.ExtendedValue<int> NumberSets { get; set; }
+        public ExtendedValue<int> NumberSets { get; set; }
         public bool UseJoystick { get; set; }
         /// <summary>
         /// Nullable, so the ring number may legitimately be absent.
         /// </summary>
-        public CyveLia.Models.ExtendedValue<long?> RingNumber { get; set; }
-
-        public NewSegmentReferencePrismWizardPage1Dto()
-        {
-        }
+        public ExtendedValue<long?> RingNumber { get; set; }
     }
 }

@@ -1,3 +1,5 @@
+using CyveLia.Models;
+
 namespace CyveLia.ViewModels.Pririzo.NewSegmentReferencePrismWizard
 {
     /// <summary>
@@ -14,18 +16,14 @@ namespace CyveLia.ViewModels.Pririzo.NewSegmentReferencePrismWizard
         /// </summary>
         public string LogList { get; set; }
 
-        public CyveLia.Models.ExtendedValue<double> GlobY { get; set; }
-        public CyveLia.Models.ExtendedValue<double> GlobX { get; set; }
-        public CyveLia.Models.ExtendedValue<double> GlobZ { get; set; }
-        public CyveLia.Models.ExtendedValue<double> Chainage { get; set; }
-        public CyveLia.Models.ExtendedValue<double> OffsetHor { get; set; }
-        public CyveLia.Models.ExtendedValue<double> OffsetVert { get; set; }
+        public ExtendedValue<double> GlobY { get; set; }
+        public ExtendedValue<double> GlobX { get; set; }
+        public ExtendedValue<double> GlobZ { get; set; }
+        public ExtendedValue<double> Chainage { get; set; }
+        public ExtendedValue<double> OffsetHor { get; set; }
+        public ExtendedValue<double> OffsetVert { get; set; }
         public bool IsMeasurementRunning { get; set; }
-        public CyveLia.Models.ExtendedValue<bool> IsCreateBackSightPrism { get; set; }
-        public CyveLia.Models.ExtendedValue<bool> IsCreateSegmentReferencePrism { get; set; }
-
-        public NewSegmentReferencePrismWizardPage2Dto()
-        {
-        }
+        public ExtendedValue<bool> IsCreateBackSightPrism { get; set; }
+        public ExtendedValue<bool> IsCreateSegmentReferencePrism { get; set; }
     }
 }

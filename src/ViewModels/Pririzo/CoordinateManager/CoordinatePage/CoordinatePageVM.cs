@@ -24,14 +24,14 @@ namespace CyveLia.ViewModels.Pririzo.CoordinateManager.CoordinatePage
 
     class CoordinateDialogDto : ICoordinateDialogDto
     {
-        public System.Collections.Generic.IEnumerable<AttributeDto> Attributes { get; set; }
-        public System.Collections.Generic.IEnumerable<string> PrismTypes { get; set; }
+        public IEnumerable<AttributeDto> Attributes { get; set; }
+        public IEnumerable<string> PrismTypes { get; set; }
         public Models.ExtendedValue<string> Identifier { get; set; }
         public Models.ExtendedValue<double> Y { get; set; }
         public Models.ExtendedValue<double> X { get; set; }
         public Models.ExtendedValue<double> Z { get; set; }
         public string PrismType { get; set; }
-        public System.Collections.Generic.IEnumerable<int> SelectedAttributes { get; set; }
+        public IEnumerable<int> SelectedAttributes { get; set; }
         public bool IsValid { get; set; }
         public long? IdentifierId { get; set; }
         public bool ReadOnly { get; set; }
@@ -55,7 +55,7 @@ namespace CyveLia.ViewModels.Pririzo.CoordinateManager.CoordinatePage
         /// One shared instance, so SelectedAttribute can be matched against the list entry by
         /// reference after each reload.
         /// </summary>
-        private static readonly AttributeDto EmptyAttribute = new AttributeDto { IsErrorVisible = false, ErrorString = System.String.Empty, Value = -1, ValueString = EmptyAttributeText };
+        private static readonly AttributeDto EmptyAttribute = new AttributeDto { IsErrorVisible = false, ErrorString = string.Empty, Value = -1, ValueString = EmptyAttributeText };
 
         public override string PageTitle => LanguageHelper.GetStringFromKey("CyveLia.Modules.CoordinatePersistence.Manager.EditDialog.Title");
         public ICommand ShowInfoCommand { get; }
@@ -70,19 +70,19 @@ namespace CyveLia.ViewModels.Pririzo.CoordinateManager.CoordinatePage
             get => m_coordinateDialogDto;
             set => SetProperty(ref m_coordinateDialogDto, value);
         }
-        public System.String Identifier { get => m_identifier; set => SetRemoteValue(ref m_identifier, value, Web.WebSockets.RemoteCommandPaths.CoordinateManager.CoordinatePage.SetIdentifier); }
+        public string Identifier { get => m_identifier; set => SetRemoteValue(ref m_identifier, value, Web.WebSockets.RemoteCommandPaths.CoordinateManager.CoordinatePage.SetIdentifier); }
         /// <summary>
         /// Coordinates are held as doubles but exposed as invariant-culture strings, so a comma
         /// decimal separator from the device culture is not used in the bound text.
         /// </summary>
-        public System.String Y { get => m_y.ToInvariantString(); set => SetRemoteValueAsDoubleFromString(ref m_y, value, Web.WebSockets.RemoteCommandPaths.CoordinateManager.CoordinatePage.SetY); }
-        public System.String X { get => m_x.ToInvariantString(); set => SetRemoteValueAsDoubleFromString(ref m_x, value, Web.WebSockets.RemoteCommandPaths.CoordinateManager.CoordinatePage.SetX); }
-        public System.String Z { get => m_z.ToInvariantString(); set => SetRemoteValueAsDoubleFromString(ref m_z, value, Web.WebSockets.RemoteCommandPaths.CoordinateManager.CoordinatePage.SetZ); }
+        public string Y { get => m_y.ToInvariantString(); set => SetRemoteValueAsDoubleFromString(ref m_y, value, Web.WebSockets.RemoteCommandPaths.CoordinateManager.CoordinatePage.SetY); }
+        public string X { get => m_x.ToInvariantString(); set => SetRemoteValueAsDoubleFromString(ref m_x, value, Web.WebSockets.RemoteCommandPaths.CoordinateManager.CoordinatePage.SetX); }
+        public string Z { get => m_z.ToInvariantString(); set => SetRemoteValueAsDoubleFromString(ref m_z, value, Web.WebSockets.RemoteCommandPaths.CoordinateManager.CoordinatePage.SetZ); }
 
         public AttributeDto SelectedAttribute { get => m_selectedAttribute; set => SetRemoteValue(ref m_selectedAttribute, value, Web.WebSockets.RemoteCommandPaths.CoordinateManager.CoordinatePage.SetSelectedAttribute); }
-        public System.String SelectedPrismType { get => m_selectedPrismType; set => SetRemoteValue(ref m_selectedPrismType, value, Web.WebSockets.RemoteCommandPaths.CoordinateManager.CoordinatePage.SetSelectedPrismType); }
+        public string SelectedPrismType { get => m_selectedPrismType; set => SetRemoteValue(ref m_selectedPrismType, value, Web.WebSockets.RemoteCommandPaths.CoordinateManager.CoordinatePage.SetSelectedPrismType); }
         public IObservableList<AttributeDto> AvailableAttributes { get; set; } = new ObservableList<AttributeDto>();
-        public IObservableList<System.String> AvailablePrismTypes { get; set; } = new ObservableList<System.String>();
+        public IObservableList<string> AvailablePrismTypes { get; set; } = new ObservableList<string>();
 
         public CoordinatePageVM(IWebSocketService webSocketService, IViewProvider viewProvider) : base(webSocketService)
         {
@@ -130,7 +130,7 @@ namespace CyveLia.ViewModels.Pririzo.CoordinateManager.CoordinatePage
             return true;
         }
 
-        private async System.Threading.Tasks.Task GetPageState()
+        private async Task GetPageState()
         {
             await m_webSocketService.SendCommand(Web.WebSockets.RemoteCommandPaths.CoordinateManager.CoordinatePage.GetPageState);
         }
@@ -146,7 +146,7 @@ namespace CyveLia.ViewModels.Pririzo.CoordinateManager.CoordinatePage
 
                 UpdateLocalVariables();
             }
-            catch (System.Exception e)
+            catch (Exception e)
             {
                 // A step of UpdateLocalVariables may have thrown with sending still suppressed.
                 m_isRemoteSet = false;
