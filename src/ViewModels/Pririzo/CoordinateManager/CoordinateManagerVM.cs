@@ -139,15 +139,15 @@ namespace CyveLia.ViewModels.Pririzo.CoordinateManager
         /// </summary>
         private void UpdateCoordinates(IEnumerable<IListCoordinateDto> coordinates)
         {
-            var coordinateCommands = new List<IListCoordinateDto>();
+            var openableCoordinates = new List<IListCoordinateDto>();
             
             foreach (var item in coordinates)
             {
                 item.OpenCoordinateCommand = new AsyncRelayCommand<IListCoordinateDto>(OnOpenCoordinate);
-                coordinateCommands.Add(item);
+                openableCoordinates.Add(item);
             }
             
-            Coordinates = SortCoordinates(coordinateCommands);
+            Coordinates = SortCoordinates(openableCoordinates);
         }
 
         private async Task OnOpenCoordinate(IListCoordinateDto listCoordinate)

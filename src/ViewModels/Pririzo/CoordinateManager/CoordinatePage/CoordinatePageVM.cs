@@ -141,8 +141,8 @@ namespace CyveLia.ViewModels.Pririzo.CoordinateManager.CoordinatePage
             {
                 // The payload must be a JObject; any other type throws here and is reported
                 // through ShowErrorMessage.
-                var coordinateDialogDto = (JObject)messagePayload;
-                this.CoordinateDialogDto = coordinateDialogDto.ToObject<CoordinateDialogDto>();
+                var payload = (JObject)messagePayload;
+                this.CoordinateDialogDto = payload.ToObject<CoordinateDialogDto>();
 
                 UpdateLocalVariables();
             }
@@ -246,8 +246,8 @@ namespace CyveLia.ViewModels.Pririzo.CoordinateManager.CoordinatePage
         private async void DeleteCoordinate()
         {
             string messageText = string.Format(CultureInfo.InvariantCulture, CoordinateConstants.ResDeleteCoordinateText, CoordinateDialogDto.Identifier.Value);
-            bool result = await Microsoft.Maui.Controls.Application.Current.MainPage.DisplayAlert(CoordinateConstants.ResDeleteCoordinateTitle, messageText, CoordinateConstants.ResCommonButtonYes, CoordinateConstants.ResCommonButtonNo);
-            if (result)
+            bool confirmed = await Microsoft.Maui.Controls.Application.Current.MainPage.DisplayAlert(CoordinateConstants.ResDeleteCoordinateTitle, messageText, CoordinateConstants.ResCommonButtonYes, CoordinateConstants.ResCommonButtonNo);
+            if (confirmed)
             {
                 // The desktop dialog is cancelled before the delete so pending edits are dropped
                 // rather than saved.
