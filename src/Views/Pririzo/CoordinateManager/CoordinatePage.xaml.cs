@@ -6,8 +6,8 @@ namespace CyveLia.Views.Pririzo.CoordinateManager
     using Microsoft.Maui.Controls.Xaml;
     using CyveLia.Extensions;
 
-    [global::Microsoft.Maui.Controls.Xaml.XamlCompilationAttribute(global::Microsoft.Maui.Controls.Xaml.XamlCompilationOptions.Compile)]
-    public partial class CoordinatePage : global::Microsoft.Maui.Controls.ContentView
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class CoordinatePage : ContentView
     {
         
         /// <summary>
