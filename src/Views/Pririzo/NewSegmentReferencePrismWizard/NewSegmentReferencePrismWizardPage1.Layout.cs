@@ -17,7 +17,7 @@ namespace CyveLia.Views.Pririzo.NewSegmentReferencePrismWizard
         {
             ResourceDictionary resourceDictionary = new ResourceDictionary();
             Resources = resourceDictionary;
-            resourceDictionary.Add("InverseBoolConverter", ((IMarkupExtension)new InverseBoolConverter()).ProvideValue(null));
+            resourceDictionary.Add("InverseBoolConverter", new InverseBoolConverter());
             resourceDictionary.Add("ColumnWidthForLabel", (GridLength)new OnIdiom<GridLength> { Tablet = new GridLength(140), Phone = new GridLength(90) });
             BackgroundColor = (Color)FindResource("WizardBackground");
             SetBinding(BindingContextProperty, new Binding("NewSegmentReferencePrismWizardPage1VM", source: FindResource("Locator")));
