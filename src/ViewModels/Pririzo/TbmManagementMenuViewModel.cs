@@ -821,13 +821,6 @@ public class TbmManagementMenuViewModel : ConnectedObservableObject, IWizardPage
                 PrerequisitesError, LanguageHelper.GetStringFromKey("Common.Dialogs.Buttons.Ok"), SendOkForDialog);
         }
 
-        if (!state.IsNewBacksightPrismStarted && !state.IsFreeStationingStarted && ViewProvider.CurrentViewKey == ViewModelLocator.FreeStationingWizardPage1Key && !string.IsNullOrWhiteSpace(PrerequisitesError))
-        {
-            ViewProvider.GoBack();
-            m_dialogService.ShowMessageAsync(LanguageHelper.GetStringFromKey("Common.Dialogs.Failure"),
-                PrerequisitesError, LanguageHelper.GetStringFromKey("Common.Dialogs.Buttons.Ok"), SendOkForDialog);
-        }
-
         // While a wizard runs, the server's current page list is requested so the app can follow
         // it. The reply is handled in GoToCurrentView.
         if (IsAnyWizardActive)
