@@ -12,22 +12,7 @@ public partial class FreeStationingWizardPage1 : ContentView
     private DataTemplate CreatePointIdTemplate()
     {
         // The factory runs once per row, so each row gets its own label and frame.
-        return new DataTemplate(() =>
-        {
-            var pointIdLabel = new Label
-            {
-                FontSize = GetDefaultFontSize(),
-                VerticalTextAlignment = TextAlignment.Center
-            };
-            pointIdLabel.SetBinding(Label.TextProperty, "PointID");
-
-            return new Frame
-            {
-                BackgroundColor = Colors.Gainsboro,
-                Padding = new Thickness(8, 0, 0, 0),
-                Content = pointIdLabel
-            };
-        });
+        return new DataTemplate(() => PrismGridCells.PointId(GetDefaultFontSize(), "PointID"));
     }
 
     private double GetDefaultFontSize()

@@ -15,14 +15,5 @@ public partial class OrientationWizardPage1 : ContentView
     /// Each read builds a new template, so every cell gets its own centred Switch bound to that row
     /// item's IsToBeMeasured.
     /// </summary>
-    public DataTemplate IsToBeMeasuredTemplate => new DataTemplate(() =>
-    {
-
-        Switch toBeMeasuredSwitch = new Switch { HorizontalOptions = LayoutOptions.Center };
-
-        toBeMeasuredSwitch.SetBinding(Switch.IsToggledProperty, new Binding("IsToBeMeasured"));
-
-        return toBeMeasuredSwitch;
-
-    });
+    public DataTemplate IsToBeMeasuredTemplate => new DataTemplate(() => PrismGridCells.Toggle("IsToBeMeasured"));
 }

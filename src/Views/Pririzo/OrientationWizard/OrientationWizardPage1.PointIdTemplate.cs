@@ -6,24 +6,9 @@ public partial class OrientationWizardPage1 : ContentView
 {
     private DataTemplate CreatePointIDTemplate()
     {
-        return new DataTemplate(() =>
-        {
-            // Runs once per created cell; the cast throws unless DefaultFontSize resolves to a
-            // double.
-            var pointIdLabel = new Label
-            {
-                FontSize = (OnIdiom<double>)FindResource("DefaultFontSize"),
-                VerticalTextAlignment = TextAlignment.Center
-            };
-            pointIdLabel.SetBinding(Label.TextProperty, new Binding("PointID"));
-
-            return new Frame
-            {
-                BackgroundColor = Colors.Gainsboro,
-                Padding = new Thickness(8, 0, 0, 0),
-                Content = pointIdLabel
-            };
-        });
+        // Runs once per created cell; the cast throws unless DefaultFontSize resolves to a
+        // double.
+        return new DataTemplate(() => PrismGridCells.PointId((OnIdiom<double>)FindResource("DefaultFontSize"), "PointID"));
     }
 
     private object FindResource(string key)

@@ -5,16 +5,8 @@ public partial class RelocationWizardPage1 : ContentView
     private static DataTemplate CreateMeasureSwitchTemplate()
     {
         // Runs once per row, so each item gets its own Switch.
-        return new DataTemplate(() =>
-        {
-            var measureSwitch = new Switch
-            {
-                HorizontalOptions = LayoutOptions.Center
-            };
-            // Resolved against each row's item; IsToggled binds two-way by default, so toggling
-            // updates IsToBeMeasured.
-            measureSwitch.SetBinding(Switch.IsToggledProperty, "IsToBeMeasured");
-            return measureSwitch;
-        });
+        // Resolved against each row's item; IsToggled binds two-way by default, so toggling
+        // updates IsToBeMeasured.
+        return new DataTemplate(() => PrismGridCells.Toggle("IsToBeMeasured"));
     }
 }
