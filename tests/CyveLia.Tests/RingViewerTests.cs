@@ -146,7 +146,7 @@ public class RingViewerTests : IAsyncLifetime
         var hidden = session.Server.ShippedState(State);
         hidden["ShowRingList"] = false;
         await session.Server.PushBroadcast(State, hidden);
-        await host.WaitFor(() => list.Parent is VisualElement { IsVisible: false } && Rows()[0].Children[1] is Label { Text: "9" });
+        await host.WaitFor(() => list.Parent is VisualElement { IsVisible: false } && Rows() is { Count: 3 } rows && rows.All(r => r.Children[1] is Label { Text: "9" }));
         Assert.Equal(new[] { RingBuildListInsideMachineBackgroundColor, RingBuildListInsideMachineBackgroundColor, SKColors.White }, await host.Run(() => Rows().Select(Dot).ToArray()));
     }
 
